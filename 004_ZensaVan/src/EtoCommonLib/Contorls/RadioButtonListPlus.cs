@@ -1,0 +1,122 @@
+using System;
+
+using Eto.Forms;
+
+
+namespace ZensaVan.EtoCommonLib.Contorls
+{
+    /// <summary>
+    /// RadioButtonList raising User events only for index, key or value changes not made through
+    /// SetIndex, SetKey or SetValue.
+    /// </summary>
+    public class RadioButtonListPlus : RadioButtonList
+    {
+        #region Fields
+
+        private int? _oldIndex = null;
+        private string _oldKey = null;
+        private Object _oldValue = null;
+
+        #endregion
+
+        #region Events
+
+        public event EventHandler UserIndexChanged;
+
+        public event EventHandler UserKeyChanged;
+
+        public event EventHandler UserValueChanged;
+
+        #endregion
+        #region Constructors
+
+        public RadioButtonListPlus() : base()
+        {
+            SelectedIndexChanged += OnRadioButtonList_IndexChanged;
+            SelectedKeyChanged += OnRadioButtonList_KeyChanged;
+            SelectedValueChanged += OnRadioButtonList_ValueChanged;
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Refreshes all three snapshots, so once one handler has reported a selection, the other
+        /// two see no difference for that same selection.
+        /// </summary>
+        protected void UpdateOld()
+        {
+            _oldIndex = SelectedIndex;
+            _oldKey = SelectedKey;
+            _oldValue = SelectedValue;
+        }
+
+        protected bool IsIndexChanged()
+        {
+            var newObj = SelectedIndex;
+            return (newObj != _oldIndex);
+        }
+
+        protected bool IsKeyChanged()
+		{
+			var newObj = SelectedKey;
+			return (newObj != _oldKey);
+		}
+
+		protected bool IsValueChanged()
+		{
+			var newObj = SelectedValue;
+			// Reference comparison on object, so a distinct but equal value still counts as a
+			// change.
+			return (newObj != _oldValue);
+		}
+
+        public void SetIndex(int n_value)
+        {
+            // Stored before assigning, so the event raised by the assignment is swallowed.
+            _oldIndex = n_value;
+            SelectedIndex = _oldIndex.Value;
+        }
+
+        public void SetKey(string s_value)
+        {
+            _oldKey = s_value;
+            SelectedKey = _oldKey;
+        }
+
+        public void SetValue(Object p_value)
+        {
+            _oldValue = p_value;
+            SelectedValue = _oldValue;
+        }
+		#endregion
+
+		#region Event Handlers
+
+		private void OnRadioButtonList_IndexChanged(object p_sender, EventArgs p_e)
+        {
+            if (IsIndexChanged() == false)
+                return;
+            UpdateOld();
+            UserIndexChanged?.Invoke(this, p_e);
+        }
+
+        private void OnRadioButtonList_KeyChanged(object p_sender, EventArgs p_e)
+		{
+			if (IsKeyChanged() == false)
+				return;
+			UpdateOld();
+			UserKeyChanged?.Invoke(this, p_e);
+		}
+
+		private void OnRadioButtonList_ValueChanged(object p_sender, EventArgs p_e)
+		{
+			if (IsValueChanged() == false)
+				return;
+			UpdateOld();
+			UserValueChanged?.Invoke(this, p_e);
+		}
+		#endregion
+	}
+}
