@@ -5,7 +5,6 @@ using galvaVex.Physics.Localization;
 using Rhino;
 using Rhino.UI;
 using ZensaVan.Localization;
-using ZensaVan.Rhino.PlugInInfo;
 
 namespace galvaVex.Physics
 {

@@ -12,8 +12,8 @@ using Rhino.DocObjects;
 using Rhino.Commands;
 using ZensaVan.RhinoCommonLib;
 using ZensaVan.Wrapper;
-using C = galvaVex.Constants;
-using GL = GadgetLanguage.GadgetLanguage;
+using C = galvaVex.AlignPanel.C;
+using GL = galvaVex.AlignPanel.GL;
 
 namespace galvaVex.AlignPanel;
 

@@ -1,7 +1,7 @@
 using Rhino;
 using Rhino.Commands;
 using Rhino.UI;
-using GL;
+using static galvaVex.AlignPanel.GL;
 using RGL = ZensaVan.RhinoCommonLib.RCL;
 using galvaVex.Properties;
 

@@ -313,7 +313,7 @@ namespace galvaVex.AnnotationCommands {
     // Picks the top-left point of the table.
     void OnBase(object sender, EventArgs e) {
       // A cancelled pick keeps the current base point.
-      if (RhinoGet.GetPoint(L.STR("Pick base"), false, out Point3d pt) != Result.Success) return;
+      if (RhinoGet.GetPoint(L.STR("Pick base"), false, out Point3d pt) != Rhino.Commands.Result.Success) return;
       _tableAt = pt;
       Refresh();
     }

@@ -34,6 +34,15 @@ internal class CalloutSpot
     public bool Crowded;
 }
 
+//The shape of a callout's badge, in the order of the dialog's Type list.
+internal static class CalloutKind { public const int Circle = 0, Rectangle = 1; }
+
+//Where callouts are sent, in the order of the dialog's Direction list ("4", "2", "1").
+internal enum CalloutSpread { Quadrants, Opposite, Directional }
+
+//How callouts are numbered, in the order of the dialog's Text type list.
+internal enum CalloutNumbering { Numbers, Small, Capitals }
+
 //The values a callout is worked from.
 internal class CalloutRecipe
 {
@@ -44,9 +53,9 @@ internal class CalloutRecipe
     public double Offset;
     public double GuideSpace = 20;
     /// <summary>
-    /// Kind is stored as an int and holds a GuideKind value.
+    /// Kind is stored as an int and holds a CalloutKind value.
     /// </summary>
-    public int Kind;                       //GuideKind
+    public int Kind;                       //CalloutKind
     public double Distance = 30;
     public int MaxStep = 10;
     public double Angle = 30;

@@ -1,4 +1,4 @@
-using ZensaVan.Localization; using ZensaVan.UI;
+using ZensaVan.Localization;
 using galvaVex.UI;
 using Eto.Forms;
 using System;

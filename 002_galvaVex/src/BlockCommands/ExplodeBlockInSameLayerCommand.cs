@@ -10,9 +10,6 @@ using Rhino.Geometry;
 using Rhino.DocObjects;
 
 using ZensaVan;
-using ZensaVan.Geometry;
-using ZensaVan.Layers;
-using ZensaVan.Objects;
 
 
 namespace galvaVex.BlockCommands

@@ -6,9 +6,6 @@ using Rhino.Input;
 using Rhino.Input.Custom;
 
 using ZensaVan;
-using ZensaVan.Geometry;
-using ZensaVan.Layers;
-using ZensaVan.Objects;
 
 
 namespace galvaVex.ColorCommands

@@ -7,9 +7,6 @@ using Rhino.Input.Custom;
 using Rhino.DocObjects;
 
 using ZensaVan;
-using ZensaVan.Geometry;
-using ZensaVan.Layers;
-using ZensaVan.Objects;
 
 
 namespace galvaVex.ColorCommands

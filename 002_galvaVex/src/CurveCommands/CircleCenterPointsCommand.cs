@@ -204,7 +204,7 @@ namespace galvaVex.CurveCommands
             // Only the number column is centred; the coordinate columns keep the table's default
             // alignment.
             section.Centered.Add(0);
-            new TableReportDialog(L.STR("Title"), new List<ReportSection> { section }, multiline: false).Ask(doc);
+            new TableReportDialog(L.STR("Title"), new List<ReportSection> { section }).Ask(doc);
             return Result.Success;
         }
 

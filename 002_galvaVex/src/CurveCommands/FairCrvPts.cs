@@ -1,7 +1,9 @@
 using galvaVex.UI;
 using Eto.Forms;
 using Rhino;
+using ApplicationSettings = Rhino.ApplicationSettings;
 using Rhino.Commands;
+using Command = Rhino.Commands.Command;
 using Rhino.Display;
 using Rhino.DocObjects;
 using Rhino.Geometry;
@@ -117,6 +119,68 @@ namespace galvaVex.CurveCommands
         readonly Label _failed;
 
         public List<NurbsCurve> Faired { get; private set; }
+
+        /// <summary>
+        /// Builds the controls from the last choice, starts the preview and fairs the sources once,
+        /// so the dialog opens with the result of that choice already shown.
+        /// </summary>
+        public FairCrvPtsDialog(List<Curve> v_sources, FairChoice choice, bool b_curvature, double f_modelTolerance, int n_digits)
+        {
+            FairCrvPtsCommand.Strings.Register(L);
+            Title = L.STR("Title");
+            _sources = v_sources;
+            _preview = new FairPreview { ShowCurvature = b_curvature, Enabled = true };
+
+            // The tolerance steps by the model tolerance and shows as many decimals as the model
+            // tolerance needs; the bounds match the scripted options.
+            _tolerance = new NumericStepper { MinValue = 1e-9, MaxValue = 1e6, Increment = f_modelTolerance, DecimalPlaces = n_digits, Value = choice.Tolerance };
+            _passes = new NumericStepper { MinValue = 1, MaxValue = 50, Value = choice.Passes };
+            _start = KeepList(choice.KeepStart);
+            _end = KeepList(choice.KeepEnd);
+            _deleteInput = new CheckBox { Text = L.STR("Delete input"), Checked = choice.DeleteInput };
+            _curvature = new CheckBox { Text = L.STR("Show curvature"), Checked = b_curvature };
+            _scale = new NumericStepper { MinValue = 1, MaxValue = 1000, Value = ApplicationSettings.CurvatureGraphSettings.HairScale };
+            _density = new NumericStepper { MinValue = 1, MaxValue = 100, Value = ApplicationSettings.CurvatureGraphSettings.HairDensity };
+            Color hair = ApplicationSettings.CurvatureGraphSettings.CurveHairColor;
+            _hair = new ColorPicker { Value = ED.Color.FromArgb(hair.R, hair.G, hair.B, hair.A) };
+            _deviation = new Label();
+            _failed = new Label { Visible = false, Wrap = WrapMode.Word, TextColor = ED.Colors.Red };
+
+            _tolerance.ValueChanged += OnToleranceChanged;
+            _passes.ValueChanged += OnPassesChanged;
+            _start.SelectedIndexChanged += OnStartChanged;
+            _end.SelectedIndexChanged += OnEndChanged;
+            _curvature.CheckedChanged += OnCurvatureChanged;
+            _scale.ValueChanged += OnScaleChanged;
+            _density.ValueChanged += OnDensityChanged;
+            _hair.ValueChanged += OnHairChanged;
+
+            var body = new TableLayout { Spacing = new ED.Size(5, 5) };
+            body.Rows.Add(new TableRow(new Label { Text = L.STR("Tolerance") }, _tolerance));
+            body.Rows.Add(new TableRow(new Label { Text = L.STR("Passes") }, _passes));
+            body.Rows.Add(new TableRow(new Label { Text = L.STR("Keep start") }, _start));
+            body.Rows.Add(new TableRow(new Label { Text = L.STR("Keep end") }, _end));
+            body.Rows.Add(new TableRow(null, _deleteInput));
+            body.Rows.Add(new TableRow(null, _curvature));
+            body.Rows.Add(new TableRow(new Label { Text = L.STR("Display scale") }, _scale));
+            body.Rows.Add(new TableRow(new Label { Text = L.STR("Density") }, _density));
+            body.Rows.Add(new TableRow(new Label { Text = L.STR("Hair color") }, _hair));
+            body.Rows.Add(new TableRow(new Label { Text = L.STR("Deviation") }, _deviation));
+            body.Rows.Add(new TableRow(new TableCell(_failed, true)));
+            Build(body);
+
+            EnableGraph();
+            Refresh();
+        }
+
+        // One entry per end condition, in the order of FairChoice.KeepStart/KeepEnd
+        DropDown KeepList(int n_selected)
+        {
+            var list = new DropDown();
+            foreach (string key in new[] { "Position", "Tangency", "Curvature" }) list.Items.Add(L.STR(key));
+            list.SelectedIndex = System.Math.Max(0, System.Math.Min(2, n_selected));
+            return list;
+        }
 
         /// <summary>
         /// Builds a fresh FairChoice from the controls on every read, so callers never share state

@@ -10,7 +10,6 @@ using Rhino.Geometry;
 using Rhino.Input;
 using Rhino.Input.Custom;
 using ZensaVan.Localization;
-using ZensaVan.UI;
 using ZensaVan.Utilities;
 
 namespace galvaVex.CurveCommands

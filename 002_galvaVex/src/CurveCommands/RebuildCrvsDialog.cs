@@ -327,8 +327,8 @@ namespace galvaVex.CurveCommands
         {
             // Both points must be picked; the second prompt only runs when the first succeeds, and
             // either one failing aborts the pick without changing the length.
-            if (RhinoGet.GetPoint(L.STR("First point"), false, out Point3d a) != Result.Success
-                || RhinoGet.GetPoint(L.STR("Second point"), false, out Point3d b) != Result.Success)
+            if (RhinoGet.GetPoint(L.STR("First point"), false, out Point3d a) != Rhino.Commands.Result.Success
+                || RhinoGet.GetPoint(L.STR("Second point"), false, out Point3d b) != Rhino.Commands.Result.Success)
             {
                 RhinoApp.WriteLine(L.STR("Cancelled"));
                 return;

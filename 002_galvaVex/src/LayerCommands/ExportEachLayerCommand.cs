@@ -10,7 +10,6 @@ using Rhino.UI;
 using galvaVex.UI;
 using galvaVex.Utilities;
 
-using static ZensaVan.Log.Logger;
 using ZensaVan.Localization;
 
 namespace galvaVex.LayerCommands {

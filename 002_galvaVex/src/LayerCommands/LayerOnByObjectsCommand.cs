@@ -9,7 +9,6 @@ using Rhino.UI;
 using galvaVex.Utilities;
 using Rhino.Input.Custom;
 
-using static ZensaVan.Log.Logger;
 using ZensaVan.Localization;
 
 namespace galvaVex.LayerCommands {

@@ -8,7 +8,6 @@ using Rhino.UI;
 
 using galvaVex.Utilities;
 
-using static ZensaVan.Log.Logger;
 using ZensaVan.Localization;
 
 namespace galvaVex.LayerCommands {

@@ -5,10 +5,11 @@ using System.Reflection; // 직접 Icon 로딩을 위해 추가됨
 using Eto.Forms;
 using Rhino;
 using Rhino.Commands;
+using Command = Rhino.Commands.Command;
 using Rhino.UI;
 using Eto.Drawing;
 using galvaVex.Properties;
-using L = GL.L;
+using static galvaVex.RenderingPanelPlugin.GL;
 
 namespace galvaVex.RenderingPanelPlugin
 {

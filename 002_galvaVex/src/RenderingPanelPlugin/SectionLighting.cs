@@ -1,5 +1,5 @@
 using Eto.Forms;
-using GL;
+using static galvaVex.RenderingPanelPlugin.GL;
 using Rhino;
 using Rhino.Render;
 using Rhino.UI;

@@ -8,14 +8,11 @@ using Rhino.Display;
 using Rhino.UI;
 using System;
 using ZensaVan.RhinoCommonLib;
-using GL = ZensaVan.GL;
+using GL = galvaVex.RenderingPanelPlugin.GL;
 
 
 #region USINGS
 
-using static ZensaVan.EtoCommonLib.EtoC;
-using static ZensaVan.RhinoCommonLib.RhinoC;
-using CommandRunner = ZensaVan.EtoCommonLib.Contorls.RGCommand;
 using SliderPlus = ZensaVan.EtoCommonLib.Contorls.SliderPlus;
 
 #endregion

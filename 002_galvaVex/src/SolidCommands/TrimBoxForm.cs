@@ -252,7 +252,7 @@ namespace galvaVex.SolidCommands
                 return;
             // An object pick cannot start while another command is running, so the user is told to
             // finish it first.
-            if (Command.InCommand())
+            if (Rhino.Commands.Command.InCommand())
             {
                 RhinoApp.WriteLine(L.STR("Command running"));
                 return;

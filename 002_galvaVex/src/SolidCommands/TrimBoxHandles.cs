@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using Rhino;
+using ApplicationSettings = Rhino.ApplicationSettings;
 using Rhino.Display;
 using Rhino.Geometry;
 

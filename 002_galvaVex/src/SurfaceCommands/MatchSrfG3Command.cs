@@ -1,4 +1,5 @@
 using Rhino;
+using ApplicationSettings = Rhino.ApplicationSettings;
 using Rhino.Commands;
 using Rhino.Display;
 using Rhino.DocObjects;

@@ -111,7 +111,7 @@ namespace galvaVex.SurfaceCommands
 
             // The user draws an ordinary sphere first; only its meridian is used, and the sphere
             // itself is deleted afterwards.
-            List<RhinoObject> sphereCollected = galvaVex.Utilities.Macro.RunAndCollect(doc, "_noecho _Sphere", echo: true);
+            List<RhinoObject> sphereCollected = galvaVex.Utilities.Macro.RunAndCollect(doc, "_noecho _Sphere", b_echo: true);
             RhinoObject sphere = null;
             foreach (RhinoObject ro in sphereCollected)
             {
@@ -144,7 +144,7 @@ namespace galvaVex.SurfaceCommands
             // Points are passed as world coordinates in invariant culture so the macro parser
             // reads the same numbers in any locale.
             string script = "_Circle _Deformable _Degree=3 _PointCount=" + pointCount.ToString() + " _3Point " + W(A) + " " + W(B) + " " + W(M) + " ";
-            List<RhinoObject> circleCollected = galvaVex.Utilities.Macro.RunAndCollect(doc, script, echo: true);
+            List<RhinoObject> circleCollected = galvaVex.Utilities.Macro.RunAndCollect(doc, script, b_echo: true);
             RhinoObject circle = circleCollected.Count > 0 ? circleCollected[0] : null;
             // Only the second half of the circle's domain is kept, which becomes the profile swept
             // around the pole axis.
@@ -169,7 +169,7 @@ namespace galvaVex.SurfaceCommands
             doc.Objects.Select(halfId, true);
             // Revolves around the axis through the two poles, with U control points around the
             // full turn.
-            galvaVex.Utilities.Macro.Run("_Revolve " + W(A) + " " + W(B) + " _Deformable=_Yes _PointCount=" + u.ToString() + " _FullCircle", echo: true);
+            galvaVex.Utilities.Macro.Run("_Revolve " + W(A) + " " + W(B) + " _Deformable=_Yes _PointCount=" + u.ToString() + " _FullCircle", b_echo: true);
             // The temporary sphere, circle and half curve are always deleted; only the revolved
             // surface remains.
             Cleanup(doc, sphere, circle, halfId);

@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ZensaVan.Localization;
 using ZensaVan.Utilities;
-using ZensaVan.UI;
 using System.IO;
 using galvaVex.Utilities;
 

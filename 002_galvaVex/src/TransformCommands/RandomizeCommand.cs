@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.IO;
 using ZensaVan.Localization;
 using ZensaVan.Utilities;
-using ZensaVan.UI;
 using galvaVex.Utilities;
 
 namespace galvaVex.TransformCommands

@@ -9,11 +9,8 @@ using Rhino;
 using Rhino.Commands;
 using Rhino.Geometry;
 
-using galvaVex.Face;
 using galvaVex.UI;
 using galvaVex.Utilities;
-using ZensaVan.Face;
-using ZensaVan.UI;
 using ZensaVan.Utilities;
 
 namespace galvaVex.TransformCommands;

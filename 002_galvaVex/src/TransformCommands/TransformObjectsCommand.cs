@@ -1,6 +1,5 @@
 using static ZensaVan.Utilities.UTL;
 using ZensaVan.Localization;
-using galvaVex.Dialogs;
 using galvaVex.Utilities;
 using Rhino;
 using Rhino.Commands;

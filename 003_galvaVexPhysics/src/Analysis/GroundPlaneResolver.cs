@@ -116,13 +116,13 @@ namespace galvaVex.Physics.Analysis
             {
                 case GroundMode.Custom:
                     return p_options.CustomPlane;
-                case GroundMode.CPlane:
+                case GroundMode.FromCPlane:
                 {
                     RhinoView v_view = p_doc.Views.ActiveView;
                     // With no active view the world XY plane stands in for the construction plane.
                     return Raise(v_view != null ? v_view.MainViewport.ConstructionPlane() : Plane.WorldXY, p_options.GroundLevel);
                 }
-                case GroundMode.World:
+                case GroundMode.WorldXY:
                 {
                     return Raise(Plane.WorldXY, p_options.GroundLevel);
                 }

@@ -294,11 +294,10 @@ namespace galvaVex.Physics.Analysis
 
   public enum AccuracyMode { Exact, Fast }
   public enum BodyMode { AllAsOne, ByTopGroup, ByProximity, Separate }
-  public enum GroundMode { Auto, World, CPlane, Custom }
+  public enum GroundMode { DominantObject, WorldXY, FromCPlane, Custom }
   public enum DensityOrigin { AttributeUserText, GeometryUserText, MaterialTable, Inherited, Override, Default }
   public enum FrictionOrigin { UserText, MaterialTable, Override, Default }
   public enum ForceFailureMode { None, Tip, Slide, Lift }
-  public enum HullKind { Empty, Point, Segment, Polygon }
   public enum ContactSource { PlanarFace, EdgeOrVertex, CurvedFace, CurvedTangency, MeshVertex }
 
   public delegate void AnalysisProgress(int n_done, int n_total, string s_stage);

@@ -547,14 +547,15 @@ namespace galvaVex.Physics.Solvers
         /// The body's inertia tensor in engine units: scaled by the square of the length
         /// scale and by 0.001, matching the mass handed to the engine.
         /// </summary>
-        private static JMatrix Inertia(Model.RigidBody p_body, double f_scale)
+        private static JSymmetricMatrix Inertia(Model.RigidBody p_body, double f_scale)
         {
             // Example: with a scale of 100, a tensor entry of 2 becomes 2 × 0.001 × 10000 = 20.
             double f_factor = 0.001 * f_scale * f_scale;
             double[,] v_tensor = p_body.InertiaTensor;
-            return new JMatrix((float)(v_tensor[0, 0] * f_factor), (float)(v_tensor[0, 1] * f_factor), (float)(v_tensor[0, 2] * f_factor),
-                               (float)(v_tensor[1, 0] * f_factor), (float)(v_tensor[1, 1] * f_factor), (float)(v_tensor[1, 2] * f_factor),
-                               (float)(v_tensor[2, 0] * f_factor), (float)(v_tensor[2, 1] * f_factor), (float)(v_tensor[2, 2] * f_factor));
+            // The tensor is symmetric, so its upper triangle holds all of it.
+            return new JSymmetricMatrix((float)(v_tensor[0, 0] * f_factor), (float)(v_tensor[0, 1] * f_factor), (float)(v_tensor[0, 2] * f_factor),
+                                        (float)(v_tensor[1, 1] * f_factor), (float)(v_tensor[1, 2] * f_factor),
+                                        (float)(v_tensor[2, 2] * f_factor));
         }
 
         // ------------------------------------------------------------------- stepping
@@ -650,9 +651,9 @@ namespace galvaVex.Physics.Solvers
                 v_track.Trajectory.FinalTransform = v_track.Trajectory.Frames.Count > 0
                     ? v_track.Trajectory.Frames[v_track.Trajectory.Frames.Count - 1].Xform
                     : Transform.Identity;
-                // Unknown rather than a stable result: this solver only reports whether the body
-                // moved.
-                v_track.Trajectory.Outcome = v_track.Moved ? TippingOutcome.Moved : TippingOutcome.Unknown;
+                // This solver only reports whether the body moved: a moved body has settled in a
+                // new pose, an unmoved one did not start.
+                v_track.Trajectory.Outcome = v_track.Moved ? TippingOutcome.Overturned : TippingOutcome.DidNotStart;
             }
         }
 
@@ -737,6 +738,57 @@ namespace galvaVex.Physics.Solvers
                 }
             }
             return true;
+        }
+
+        /// <summary>
+        /// Hands each body's loads to the engine for the coming step, at their points as the
+        /// body has turned. A sustained load always acts; a live one acts until the body has
+        /// turned past its release angle, and is then released for good.
+        /// </summary>
+        private static void ApplyLoads(List<Track> v_tracks, bool b_sustained)
+        {
+            foreach (Track v_track in v_tracks)
+            {
+                if (v_track.Released || v_track.Loads.Count == 0)
+                {
+                    continue;
+                }
+                if (!b_sustained && Rotation(v_track.Body) >= v_track.ReleaseAngle)
+                {
+                    v_track.Released = true;
+                    continue;
+                }
+                foreach (EngineLoad v_load in v_track.Loads)
+                {
+                    // The offset was taken at the start pose, so it turns with the body.
+                    JVector v_point = v_track.Body.Position + JVector.Transform(v_load.Offset, v_track.Body.Orientation);
+                    v_track.Body.AddForce(v_load.Force, v_point);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Whether every body has moved no farther than the distance, and turned no more than
+        /// the rest spin allows, since the last window check; the marks then move to the
+        /// current pose for the next window.
+        /// </summary>
+        private static bool SettledOverWindow(List<Track> v_tracks, double f_distance)
+        {
+            bool b_settled = true;
+            foreach (Track v_track in v_tracks)
+            {
+                JVector v_position = v_track.Body.Position;
+                JQuaternion v_orientation = v_track.Body.Orientation;
+                // The absolute dot of two unit quaternions is the cosine of half the turn between them.
+                double f_dot = Math.Min(1.0, Math.Abs(JQuaternion.Dot(v_track.MarkOrientation, v_orientation)));
+                if ((v_position - v_track.MarkPosition).Length() > f_distance || 2.0 * Math.Acos(f_dot) > REST_SPIN * REST_WINDOW)
+                {
+                    b_settled = false;
+                }
+                v_track.MarkPosition = v_position;
+                v_track.MarkOrientation = v_orientation;
+            }
+            return b_settled;
         }
 
         /// <summary>

@@ -135,9 +135,9 @@ namespace galvaVex.Physics.Solvers {
           // Strictly inside the hull: only existing spin can carry it over an edge.
           if (spin.IsZero) {
             // With no spin and the balance point inside, the body rests. On the first pass this
-            // means it never tipped, so the outcome stays NotComputed; after any transfer it
-            // counts as Stable.
-            trajectory.Outcome = transfers == 0 ? TippingOutcome.NotComputed : TippingOutcome.Stable;
+            // means it never tipped, so the outcome stays DidNotStart; after any transfer it has
+            // settled in a new pose, Overturned.
+            trajectory.Outcome = transfers == 0 ? TippingOutcome.DidNotStart : TippingOutcome.Overturned;
             if (transfers == 0) trajectory.Warnings.Add(GL.L.STR("Will not tip"));
             break;
           }
@@ -200,7 +200,7 @@ namespace galvaVex.Physics.Solvers {
 
         if (phase.ReturnedToStart) {
           trajectory.Outcome = transfers == 0 && trajectory.Impacts == 0
-            ? TippingOutcome.WillNotTip : TippingOutcome.Stable;
+            ? TippingOutcome.ReturnedUpright : TippingOutcome.Overturned;
           Record(trajectory, TippingEventKind.Rest, time, 0, 0, 0, 0);
           break;
         }
@@ -247,7 +247,7 @@ namespace galvaVex.Physics.Solvers {
         trajectory.ImpactEnergyLoss += Math.Max(0, inc);
       }
 
-      if (trajectory.Outcome == TippingOutcome.NotComputed && trajectory.Impacts > 0)
+      if (trajectory.Outcome == TippingOutcome.DidNotStart && trajectory.Impacts > 0)
         trajectory.Outcome = TippingOutcome.Overturned;
       // Many impacts with a small average rotation each, under ROLLING_ANGLE degrees per impact,
       // mark the motion as rolling.

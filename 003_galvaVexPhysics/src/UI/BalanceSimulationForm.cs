@@ -1,4 +1,5 @@
 using Eto.Drawing;
+using Font = Eto.Drawing.Font;
 using Eto.Forms;
 
 using Jitter2.LinearMath;
@@ -485,7 +486,7 @@ namespace galvaVex.Physics.UI
 			// Index 1 is Fast, and every other index is Exact.
 			_options.Accuracy = _savedAccuracy == 1 ? AccuracyMode.Fast : AccuracyMode.Exact;
 			// 1 is world XY, 2 is the construction plane, and every other value is Auto.
-			_options.Ground = _savedGround == 1 ? GroundMode.WorldXY : _savedGround == 2 ? GroundMode.FromCPlane : GroundMode.Auto;
+			_options.Ground = _savedGround == 1 ? GroundMode.WorldXY : _savedGround == 2 ? GroundMode.FromCPlane : GroundMode.DominantObject;
 			_options.Bodies = BodiesFrom(_savedBodies);
 		}
 
@@ -668,7 +669,7 @@ namespace galvaVex.Physics.UI
 				_options.MarginalAngle = v_state.GetDouble(DOC_MARGINAL_ANGLE, _options.MarginalAngle);
 
 				_options.Accuracy = _savedAccuracy == 1 ? AccuracyMode.Fast : AccuracyMode.Exact;
-				_options.Ground = _savedGround == 1 ? GroundMode.WorldXY : _savedGround == 2 ? GroundMode.FromCPlane : GroundMode.Auto;
+				_options.Ground = _savedGround == 1 ? GroundMode.WorldXY : _savedGround == 2 ? GroundMode.FromCPlane : GroundMode.DominantObject;
 				_options.Bodies = BodiesFrom(_savedBodies);
 			}
 			finally
@@ -806,7 +807,7 @@ namespace galvaVex.Physics.UI
 			_marginalAngle.Value = _options.MarginalAngle;
 			_marginalAngle.ValueChanged += (s, e) => OnOptionChanged();
 			// Only used when the ground is not found automatically.
-			_groundLevel.Enabled = _options.Ground != GroundMode.Auto;
+			_groundLevel.Enabled = _options.Ground != GroundMode.DominantObject;
 
 			TableLayout v_analysis = new TableLayout { Spacing = new Size(GRIP_HEIGHT, 4) };
 			v_analysis.Rows.Add(Pair(GL.STR("Label accuracy"), _accuracy, GL.STR("Label ground"), _ground));
@@ -1326,13 +1327,13 @@ namespace galvaVex.Physics.UI
 			if(v_accuracy != _options.Accuracy)
 				_massCache.Clear();
 			_options.Accuracy = v_accuracy;
-			_options.Ground = _ground.SelectedIndex == 1 ? GroundMode.WorldXY : _ground.SelectedIndex == 2 ? GroundMode.FromCPlane : GroundMode.Auto;
+			_options.Ground = _ground.SelectedIndex == 1 ? GroundMode.WorldXY : _ground.SelectedIndex == 2 ? GroundMode.FromCPlane : GroundMode.DominantObject;
 			_options.Bodies = BodiesFrom(_bodies.SelectedIndex);
 			_options.PushHeight = _pushHeight.Value;
 			_options.GroundLevel = _groundLevel.Value;
 			_options.MarginalAngle = _marginalAngle.Value;
 			// The ground level field only applies with a fixed ground, not with Auto.
-			_groundLevel.Enabled = _options.Ground != GroundMode.Auto;
+			_groundLevel.Enabled = _options.Ground != GroundMode.DominantObject;
 			UpdateFastSolveVisible();
 			SaveSettings();
 			Refresh();

@@ -1,6 +1,5 @@
 using Eto.Drawing;
 using Eto.Forms;
-using galvaVex.UI;
 
 namespace galvaVex.Physics.UI;
 

@@ -131,7 +131,7 @@ namespace ZensaVan.EtoCommonLib.CustomControls
             Rectangle r = new Rectangle(Size);
             // A press dragged off the control and released outside its bounds is cancelled without
             // a Click.
-            if (_mouseDown && r.Contains(p_e.Location))
+            if (_mouseDown && r.Contains((Point)p_e.Location))
             {
                 // Toggle wins over Persistent; Persistent keeps the button pressed after the first
                 // click, and only the Pressed setter releases it.

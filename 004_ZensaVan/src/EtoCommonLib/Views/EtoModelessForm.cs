@@ -42,7 +42,7 @@ namespace ZensaVan.EtoCommonLib.Views
                 Rows =
                 {
                     // Put the cell in the middle to center the button within the dialog
-                    { null, hello_button, null }
+                    new TableRow(null, hello_button, null)
                 }
             };
 
@@ -52,7 +52,7 @@ namespace ZensaVan.EtoCommonLib.Views
                 Spacing = new Eto.Drawing.Size(5, 5),
                 Rows =
                 {
-                    { null, ok_button, null }
+                    new TableRow(null, ok_button, null)
                 }
             };
 

@@ -1,0 +1,22 @@
+// Stand-in for Grasshopper's Grasshopper.GUI.GH_CanvasMouseEvent: a mouse event in canvas coordinates.
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Grasshopper.GUI
+{
+    public class GH_CanvasMouseEvent
+    {
+        public GH_CanvasMouseEvent(MouseButtons button, PointF canvasLocation, int clicks = 1)
+        {
+            Button = button;
+            CanvasLocation = canvasLocation;
+            Clicks = clicks;
+        }
+
+        public MouseButtons Button { get; }
+        public PointF CanvasLocation { get; }
+        public float CanvasX => CanvasLocation.X;
+        public float CanvasY => CanvasLocation.Y;
+        public int Clicks { get; }
+    }
+}

@@ -1,0 +1,88 @@
+// Stand-in for Grasshopper's Grasshopper.Kernel.GH_ComponentParamServer: a component's input and output parameter lists.
+using System;
+using System.Collections.Generic;
+
+namespace Grasshopper.Kernel
+{
+    public class GH_ComponentParamServer
+    {
+        public GH_ComponentParamServer(GH_Component owner)
+        {
+            Owner = owner;
+        }
+
+        public GH_Component Owner { get; }
+
+        public List<IGH_Param> Input { get; } = new List<IGH_Param>();
+        public List<IGH_Param> Output { get; } = new List<IGH_Param>();
+
+        /// <summary>Raised by OnParametersChanged.</summary>
+        public event EventHandler ParameterChanged;
+
+        public bool RegisterInputParam(IGH_Param new_param) => RegisterInputParam(new_param, Input.Count);
+
+        public bool RegisterInputParam(IGH_Param new_param, int index)
+        {
+            if (new_param == null || Input.Contains(new_param))
+            {
+                return false;
+            }
+
+            Input.Insert(Math.Max(0, Math.Min(index, Input.Count)), new_param);
+            return true;
+        }
+
+        public bool RegisterOutputParam(IGH_Param new_param) => RegisterOutputParam(new_param, Output.Count);
+
+        public bool RegisterOutputParam(IGH_Param new_param, int index)
+        {
+            if (new_param == null || Output.Contains(new_param))
+            {
+                return false;
+            }
+
+            Output.Insert(Math.Max(0, Math.Min(index, Output.Count)), new_param);
+            return true;
+        }
+
+        public bool UnregisterInputParameter(IGH_Param param) => UnregisterInputParameter(param, true);
+
+        /// <summary>Removes the input; with isolate its wires go too.</summary>
+        public bool UnregisterInputParameter(IGH_Param param, bool isolate)
+        {
+            if (!Input.Remove(param))
+            {
+                return false;
+            }
+
+            if (isolate)
+            {
+                param.IsolateObject();
+            }
+
+            return true;
+        }
+
+        public bool UnregisterOutputParameter(IGH_Param param) => UnregisterOutputParameter(param, true);
+
+        public bool UnregisterOutputParameter(IGH_Param param, bool isolate)
+        {
+            if (!Output.Remove(param))
+            {
+                return false;
+            }
+
+            if (isolate)
+            {
+                param.IsolateObject();
+            }
+
+            return true;
+        }
+
+        public void OnParametersChanged()
+        {
+            ParameterChanged?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}

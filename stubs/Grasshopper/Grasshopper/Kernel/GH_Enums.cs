@@ -1,0 +1,41 @@
+// Stand-in for Grasshopper's kernel enums (GH_ParamAccess, GH_RuntimeMessageLevel, GH_Exposure, GH_SolutionPhase): only the values this project and the host use.
+using System;
+
+namespace Grasshopper.Kernel
+{
+    public enum GH_ParamAccess
+    {
+        item = 0,
+        list = 1,
+        tree = 2,
+    }
+
+    // Ordered by weight, so the highest level of a component is the largest value.
+    public enum GH_RuntimeMessageLevel
+    {
+        Blank = 0,
+        Remark = 1,
+        Warning = 10,
+        Error = 20,
+    }
+
+    [Flags]
+    public enum GH_Exposure
+    {
+        hidden = 0,
+        primary = 2,
+        secondary = 4,
+        tertiary = 8,
+        quarternary = 16,
+    }
+
+    public enum GH_SolutionPhase
+    {
+        Blank = 0,
+        Collecting = 1,
+        Collected = 2,
+        Computing = 3,
+        Computed = 4,
+        Failed = 5,
+    }
+}

@@ -1,0 +1,23 @@
+// Stand-in for RhinoCommon's Rhino.Commands.Style and CommandStyleAttribute.
+using System;
+
+namespace Rhino.Commands
+{
+    [Flags]
+    public enum Style
+    {
+        None = 0,
+        Hidden = 1,
+        ScriptRunner = 2,
+        Transparent = 4,
+        DoNotRepeat = 8,
+        NotUndoable = 16,
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class CommandStyleAttribute : Attribute
+    {
+        public CommandStyleAttribute(Style styles) { Styles = styles; }
+        public Style Styles { get; }
+    }
+}

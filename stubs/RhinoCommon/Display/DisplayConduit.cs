@@ -1,0 +1,83 @@
+// Stand-in for RhinoCommon's Rhino.Display.DisplayConduit and its event args: only the members this project calls.
+// An enabled conduit is run on every view redraw with a no-op pipeline, in Rhino's order.
+using System.Collections.Generic;
+using Rhino.Geometry;
+
+namespace Rhino.Display
+{
+    public abstract class DisplayConduit
+    {
+        static readonly List<DisplayConduit> s_enabled = new List<DisplayConduit>();
+        bool m_enabled;
+
+        protected DisplayConduit() { }
+
+        public bool Enabled
+        {
+            get => m_enabled;
+            set
+            {
+                if (m_enabled == value) return;
+                m_enabled = value;
+                if (value) s_enabled.Add(this); else s_enabled.Remove(this);
+            }
+        }
+
+        protected virtual void CalculateBoundingBox(CalculateBoundingBoxEventArgs e) { }
+        protected virtual void CalculateBoundingBoxZoomExtents(CalculateBoundingBoxEventArgs e) { CalculateBoundingBox(e); }
+        protected virtual void PreDrawObjects(DrawEventArgs e) { }
+        protected virtual void PostDrawObjects(DrawEventArgs e) { }
+        protected virtual void DrawForeground(DrawEventArgs e) { }
+        protected virtual void DrawOverlay(DrawEventArgs e) { }
+
+        /// <summary>Runs every enabled conduit for one view: bounding box, then the draw channels.</summary>
+        internal static void RunAll(RhinoView view)
+        {
+            if (s_enabled.Count == 0) return;
+            var conduits = s_enabled.ToArray();
+            var box = new CalculateBoundingBoxEventArgs(view);
+            foreach (var c in conduits) if (c.m_enabled) c.CalculateBoundingBox(box);
+            var e = new DrawEventArgs(view);
+            foreach (var c in conduits) if (c.m_enabled) c.PreDrawObjects(e);
+            foreach (var c in conduits) if (c.m_enabled) c.PostDrawObjects(e);
+            foreach (var c in conduits) if (c.m_enabled) c.DrawForeground(e);
+            foreach (var c in conduits) if (c.m_enabled) c.DrawOverlay(e);
+        }
+    }
+
+    public class DrawEventArgs : System.EventArgs
+    {
+        readonly RhinoView m_view;
+        readonly RhinoViewport m_viewport;
+
+        public DrawEventArgs(RhinoView view) : this(view, view?.ActiveViewport) { }
+
+        public DrawEventArgs(RhinoView view, RhinoViewport viewport)
+        {
+            m_view = view;
+            m_viewport = viewport ?? new RhinoViewport();
+            Display = new DisplayPipeline(m_viewport);
+        }
+
+        public RhinoView View => m_view;
+        public RhinoViewport Viewport => m_viewport;
+        public DisplayPipeline Display { get; }
+        public RhinoDoc RhinoDoc => m_view?.Document;
+    }
+
+    public class CalculateBoundingBoxEventArgs : DrawEventArgs
+    {
+        BoundingBox m_box = BoundingBox.Empty;
+
+        public CalculateBoundingBoxEventArgs(RhinoView view) : base(view) { }
+
+        /// <summary>The union of the boxes the conduits included.</summary>
+        public BoundingBox BoundingBox => m_box;
+
+        public void IncludeBoundingBox(BoundingBox box)
+        {
+            if (!box.IsValid) return;
+            m_box.Union(box);
+        }
+    }
+}

@@ -1,0 +1,127 @@
+// Stand-in for RhinoCommon's Rhino.Display.RhinoView and RhinoPageView: only the members this project calls.
+using System;
+using System.Collections.Generic;
+using Rhino.DocObjects.Tables;
+using Rhino.Geometry;
+
+namespace Rhino.Display
+{
+    /// <summary>A view window: one main viewport, no screen; Redraw runs the enabled conduits on a no-op pipeline.</summary>
+    public class RhinoView
+    {
+        readonly ViewTable m_table;
+        static uint s_nextSerial = 1;
+
+        internal RhinoView(ViewTable table, DefinedViewportProjection projection)
+        {
+            m_table = table;
+            RuntimeSerialNumber = s_nextSerial++;
+            MainViewport = new RhinoViewport(this, projection);
+        }
+
+        internal RhinoView(ViewTable table, RhinoViewport mainViewport)
+        {
+            m_table = table;
+            RuntimeSerialNumber = s_nextSerial++;
+            MainViewport = mainViewport;
+        }
+
+        public RhinoDoc Document => m_table?.Document;
+        public uint RuntimeSerialNumber { get; }
+        public RhinoViewport MainViewport { get; }
+        public virtual RhinoViewport ActiveViewport => MainViewport;
+        public Guid ActiveViewportID => ActiveViewport.Id;
+        public bool Maximized { get; set; }
+        public bool Floating { get; set; }
+        public bool TitleVisible { get; set; } = true;
+        public bool ShowTitleBar { get => TitleVisible; set => TitleVisible = value; }
+        public bool Closed { get; private set; }
+        public string Title => MainViewport.Name;
+        public System.Drawing.Size Size
+        {
+            get => MainViewport.Size;
+            set => MainViewport.Size = value;
+        }
+        public System.Drawing.Rectangle ClientRectangle => new System.Drawing.Rectangle(System.Drawing.Point.Empty, Size);
+        public System.Drawing.Rectangle ScreenRectangle => ClientRectangle;
+
+        /// <summary>Number of times this view was drawn.</summary>
+        public int RedrawCount { get; private set; }
+
+        public void Redraw()
+        {
+            if (m_table != null && !m_table.RedrawEnabled) return;
+            DrawNow();
+        }
+
+        internal void DrawNow()
+        {
+            RedrawCount++;
+            m_table?.Redrawn();
+            DisplayConduit.RunAll(this);
+        }
+
+        public System.Drawing.Bitmap CaptureToBitmap() => null;
+        public System.Drawing.Bitmap CaptureToBitmap(System.Drawing.Size size) => null;
+        public System.Drawing.Bitmap CaptureToBitmap(bool grid, bool worldAxes, bool cplaneAxes) => null;
+
+        public bool Close()
+        {
+            if (Closed) return false;
+            Closed = true;
+            m_table?.Remove(this);
+            return true;
+        }
+    }
+
+    /// <summary>A layout (page) view: its main viewport is the paper; details are added to the document.</summary>
+    public class RhinoPageView : RhinoView
+    {
+        readonly List<DocObjects.DetailViewObject> m_details = new List<DocObjects.DetailViewObject>();
+        RhinoViewport m_active;
+
+        internal RhinoPageView(ViewTable table, string name, double width, double height)
+            : base(table, RhinoViewport.ForPage(name))
+        {
+            PageWidth = width;
+            PageHeight = height;
+            PageName = name;
+        }
+
+        public string PageName
+        {
+            get => MainViewport.Name;
+            set => MainViewport.Name = value;
+        }
+        public double PageWidth { get; set; }
+        public double PageHeight { get; set; }
+        public int PageNumber { get; set; }
+        public bool PageIsActive => m_active == null;
+        public override RhinoViewport ActiveViewport => m_active ?? MainViewport;
+
+        public void SetPageAsActive() => m_active = null;
+
+        public DocObjects.DetailViewObject[] GetDetailViews() => m_details.FindAll(d => !d.IsDeleted).ToArray();
+
+        /// <summary>Adds a detail (a DetailViewObject in page space) spanning two page corners, looking in a standard projection.</summary>
+        public DocObjects.DetailViewObject AddDetailView(string title, Point2d corner0, Point2d corner1, DefinedViewportProjection initialProjection)
+        {
+            var doc = Document;
+            double w = System.Math.Abs(corner1.X - corner0.X), h = System.Math.Abs(corner1.Y - corner0.Y);
+            if (doc == null || initialProjection == DefinedViewportProjection.None || !(w > 0) || !(h > 0)) return null;
+            var vp = new RhinoViewport(this, initialProjection);
+            if (!string.IsNullOrEmpty(title)) vp.Name = title;
+            // Pixels follow the page rectangle's shape.
+            double scale = 800.0 / System.Math.Max(w, h);
+            vp.Size = new System.Drawing.Size(System.Math.Max(1, (int)System.Math.Round(w * scale)), System.Math.Max(1, (int)System.Math.Round(h * scale)));
+            var geometry = new DetailView { IsParallelProjection = initialProjection != DefinedViewportProjection.Perspective && initialProjection != DefinedViewportProjection.TwoPointPerspective };
+            var detail = new DocObjects.DetailViewObject(geometry, vp);
+            detail.Attributes.Space = DocObjects.ActiveSpace.PageSpace;
+            detail.Attributes.ViewportId = MainViewport.Id;
+            if (!string.IsNullOrEmpty(title)) detail.Attributes.Name = title;
+            if (doc.Objects.AddRhinoObject(detail) == System.Guid.Empty) return null;
+            m_details.Add(detail);
+            return detail;
+        }
+    }
+}

@@ -1,0 +1,43 @@
+// Stand-in for RhinoCommon's Rhino.Display.ViewCapture and ViewCaptureSettings: capture answers null (no rendering here).
+using System.Drawing;
+
+namespace Rhino.Display
+{
+    public class ViewCapture
+    {
+        public int Width { get; set; }
+        public int Height { get; set; }
+        public bool ScaleScreenItems { get; set; }
+        public bool DrawAxes { get; set; } = true;
+        public bool DrawGrid { get; set; } = true;
+        public bool DrawGridAxes { get; set; } = true;
+        public bool TransparentBackground { get; set; }
+        public bool Preview { get; set; }
+        public bool RealtimeRenderPasses { get; set; }
+
+        public Bitmap CaptureToBitmap(RhinoView sourceView) => null;
+        public static Bitmap CaptureToBitmap(ViewCaptureSettings settings) => null;
+    }
+
+    public class ViewCaptureSettings
+    {
+        public ViewCaptureSettings() { }
+        public ViewCaptureSettings(RhinoView sourceView, Size mediaSize, double dpi)
+        {
+            View = sourceView; MediaSize = mediaSize; Resolution = dpi;
+        }
+
+        public RhinoView View { get; }
+        public Size MediaSize { get; set; }
+        public double Resolution { get; set; }
+        public bool IsValid => View != null && MediaSize.Width > 0 && MediaSize.Height > 0;
+        public bool RasterMode { get; set; }
+        public bool DrawBackground { get; set; } = true;
+        public bool DrawBackgroundBitmap { get; set; } = true;
+        public bool DrawGrid { get; set; }
+        public bool DrawAxis { get; set; }
+        public bool DrawWallpaper { get; set; }
+        public bool DrawLights { get; set; }
+        public bool DrawSelectedObjectsOnly { get; set; }
+    }
+}

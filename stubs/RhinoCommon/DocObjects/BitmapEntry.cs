@@ -1,0 +1,14 @@
+// Stand-in for RhinoCommon's Rhino.DocObjects.BitmapEntry: a bitmap of the document's bitmap table.
+using System;
+
+namespace Rhino.DocObjects
+{
+    public class BitmapEntry
+    {
+        internal BitmapEntry() { }
+        public string FileName { get; internal set; } = "";
+        public Guid Id { get; internal set; }
+        public int Index { get; internal set; } = -1;
+        public bool IsReference { get; internal set; }
+    }
+}

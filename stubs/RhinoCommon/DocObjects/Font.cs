@@ -1,0 +1,79 @@
+// Stand-in for RhinoCommon's Rhino.DocObjects.Font and FontQuartet: only the members this project calls.
+using System;
+using System.Collections.Generic;
+
+namespace Rhino.DocObjects
+{
+    public class Font
+    {
+        public enum FontWeight { Unset = 0, Thin = 1, Ultralight = 2, Light = 3, Normal = 4, Medium = 5, Semibold = 6, Bold = 7, Ultrabold = 8, Heavy = 9 }
+        public enum FontStyle { Unset = 0, Upright = 1, Italic = 2, Oblique = 3 }
+        public enum FontStretch { Unset = 0, Ultracondensed = 1, Extracondensed = 2, Condensed = 3, Semicondensed = 4, Medium = 5, Semiexpanded = 6, Expanded = 7, Extraexpanded = 8, Ultraexpanded = 9 }
+
+        /// <summary>The faces the stand-in knows as installed.</summary>
+        static readonly string[] s_installed = { "Arial", "Courier New", "Segoe UI", "Times New Roman" };
+
+        public Font(string familyName) : this(familyName, FontWeight.Normal, FontStyle.Upright, false, false) { }
+
+        public Font(string familyName, FontWeight weight, FontStyle style, bool underlined, bool strikethrough)
+        {
+            FamilyName = string.IsNullOrEmpty(familyName) ? "Arial" : familyName;
+            Weight = weight;
+            Style = style;
+            Underlined = underlined;
+            Strikeout = strikethrough;
+        }
+
+        public string FamilyName { get; }
+        public string FaceName => FamilyName;
+        public string QuartetName => FamilyName;
+        public string EnglishFamilyName => FamilyName;
+        public string EnglishFaceName => FamilyName;
+        public string Description => FamilyName + (Bold ? " Bold" : "") + (Italic ? " Italic" : "");
+        public FontWeight Weight { get; }
+        public FontStyle Style { get; }
+        public FontStretch Stretch => FontStretch.Medium;
+        public bool Bold => Weight >= FontWeight.Semibold;
+        public bool Italic => Style == FontStyle.Italic || Style == FontStyle.Oblique;
+        public bool Underlined { get; }
+        public bool Strikeout { get; }
+        public bool IsInstalled => Array.IndexOf(s_installed, FamilyName) >= 0;
+        public int Index { get; internal set; } = -1;
+
+        /// <summary>The face of the named quartet with the given bold and italic; null for an empty name.</summary>
+        public static Font FromQuartetProperties(string quartetName, bool bold, bool italic)
+        {
+            if (string.IsNullOrEmpty(quartetName)) return null;
+            return new Font(quartetName, bold ? FontWeight.Bold : FontWeight.Normal, italic ? FontStyle.Italic : FontStyle.Upright, false, false);
+        }
+
+        public static FontQuartet[] InstalledFontsAsQuartets()
+        {
+            var list = new List<FontQuartet>();
+            foreach (string s in s_installed) list.Add(new FontQuartet(s, true, true, true, true));
+            return list.ToArray();
+        }
+
+        public static string[] AvailableFontFaceNames() => (string[])s_installed.Clone();
+
+        public override string ToString() => Description;
+    }
+
+    public class FontQuartet
+    {
+        public FontQuartet(string name, bool supportsRegular, bool supportsBold, bool supportsItalic, bool supportsBoldItalic)
+        {
+            QuartetName = name;
+            HasRegularFont = supportsRegular;
+            HasBoldFont = supportsBold;
+            HasItalicFont = supportsItalic;
+            HasBoldItalicFont = supportsBoldItalic;
+        }
+        public string QuartetName { get; }
+        public bool HasRegularFont { get; }
+        public bool HasBoldFont { get; }
+        public bool HasItalicFont { get; }
+        public bool HasBoldItalicFont { get; }
+        public override string ToString() => QuartetName;
+    }
+}

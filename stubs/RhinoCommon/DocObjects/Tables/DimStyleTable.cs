@@ -1,0 +1,29 @@
+// Stand-in for RhinoCommon's Rhino.DocObjects.Tables.DimStyleTable: only the members this project calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Rhino.DocObjects.Tables
+{
+    /// <summary>The dimension styles. A new document holds one, "Default", which is current.</summary>
+    public sealed class DimStyleTable : IEnumerable<DimensionStyle>
+    {
+        readonly List<DimensionStyle> m_styles = new List<DimensionStyle>();
+        int m_current;
+
+        internal DimStyleTable(RhinoDoc doc)
+        {
+            Document = doc;
+            m_styles.Add(new DimensionStyle { Name = "Default", Id = Guid.NewGuid(), Index = 0 });
+        }
+
+        public RhinoDoc Document { get; }
+        public int Count => m_styles.Count;
+        public DimensionStyle this[int index] => index >= 0 && index < m_styles.Count ? m_styles[index] : null;
+        public DimensionStyle Current => m_styles[m_current];
+        public int CurrentIndex => m_current;
+
+        public IEnumerator<DimensionStyle> GetEnumerator() => ((IEnumerable<DimensionStyle>)m_styles.ToArray()).GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}

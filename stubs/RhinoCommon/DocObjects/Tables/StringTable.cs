@@ -1,0 +1,43 @@
+// Stand-in for RhinoCommon's Rhino.DocObjects.Tables.StringTable: the document's section/entry text store.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Rhino.DocObjects.Tables
+{
+    public sealed class StringTable
+    {
+        readonly Dictionary<string, string> m_values = new Dictionary<string, string>();
+
+        internal StringTable(RhinoDoc doc) { Document = doc; }
+
+        public RhinoDoc Document { get; }
+        public int Count => m_values.Count;
+
+        static string Key(string section, string entry) => section + "\\" + entry;
+
+        public string GetValue(string key) => key != null && m_values.TryGetValue(key, out var v) ? v : null;
+        public string GetValue(string section, string entry) => GetValue(Key(section, entry));
+
+        /// <summary>Stores the value; returns the one it replaced (null when there was none).</summary>
+        public string SetString(string key, string value)
+        {
+            string old = GetValue(key);
+            if (key == null) return null;
+            if (value == null) m_values.Remove(key); else m_values[key] = value;
+            Document.Modified = true;
+            return old;
+        }
+        public string SetString(string section, string entry, string value) => SetString(Key(section, entry), value);
+
+        public void Delete(string key) { if (key != null && m_values.Remove(key)) Document.Modified = true; }
+        public void Delete(string section, string entry)
+        {
+            if (entry == null)
+                foreach (var k in m_values.Keys.Where(k => k.StartsWith(section + "\\")).ToArray()) m_values.Remove(k);
+            else Delete(Key(section, entry));
+        }
+
+        public string[] GetSectionNames() => m_values.Keys.Where(k => k.Contains("\\")).Select(k => k.Substring(0, k.IndexOf('\\'))).Distinct().ToArray();
+        public string[] GetEntryNames(string section) => m_values.Keys.Where(k => k.StartsWith(section + "\\")).Select(k => k.Substring(section.Length + 1)).ToArray();
+    }
+}

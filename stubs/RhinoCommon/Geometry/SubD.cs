@@ -1,0 +1,113 @@
+// Stand-in for RhinoCommon's Rhino.Geometry.SubD, its vertices and options: only the members this project calls.
+using System.Collections.Generic;
+using Rhino.Geometry.Collections;
+
+namespace Rhino.Geometry
+{
+    /// <summary>A subdivision surface kept as its control net points only; evaluating the limit surface
+    /// or converting it needs the kernel and answers plainly.</summary>
+    public class SubD : GeometryBase
+    {
+        internal readonly List<SubDVertex> m_vertices = new List<SubDVertex>();
+
+        public SubD() { }
+
+        public override Rhino.DocObjects.ObjectType ObjectType => Rhino.DocObjects.ObjectType.SubD;
+
+        public SubDVertexList Vertices => new SubDVertexList(this);
+
+        /// <summary>Whether the SubD is a closed solid needs its faces, which the stand-in does not hold.</summary>
+        public bool IsSolid => false;
+
+        public override bool IsValid => true;
+
+        /// <summary>Converting to a brep needs the kernel: null.</summary>
+        public Brep ToBrep(SubDToBrepOptions options) => null;
+        public Brep ToBrep() => null;
+
+        public void ClearEvaluationCache() { }
+        public uint UpdateAllTagsAndSectorCoefficients() => 0;
+
+        public SubDVertex AddVertex(Point3d point)
+        {
+            SubDVertex v = new SubDVertex(this, (uint)m_vertices.Count + 1) { ControlNetPoint = point };
+            m_vertices.Add(v);
+            return v;
+        }
+
+        public override GeometryBase Duplicate()
+        {
+            SubD copy = new SubD();
+            foreach (SubDVertex v in m_vertices) copy.AddVertex(v.ControlNetPoint);
+            return CopyBaseTo(copy);
+        }
+
+        public override bool Transform(Transform xform)
+        {
+            foreach (SubDVertex v in m_vertices) { Point3d p = v.ControlNetPoint; p.Transform(xform); v.ControlNetPoint = p; }
+            return true;
+        }
+
+        internal override IEnumerable<Point3d> HullPoints()
+        {
+            foreach (SubDVertex v in m_vertices) yield return v.ControlNetPoint;
+        }
+    }
+
+    public class SubDVertex
+    {
+        private readonly SubD m_owner;
+        internal SubDVertex(SubD owner, uint id) { m_owner = owner; Id = id; }
+
+        public uint Id { get; }
+        public Point3d ControlNetPoint { get; set; }
+
+        public SubDVertex Next
+        {
+            get
+            {
+                int i = m_owner.m_vertices.IndexOf(this);
+                return i >= 0 && i + 1 < m_owner.m_vertices.Count ? m_owner.m_vertices[i + 1] : null;
+            }
+        }
+
+        public SubDVertex Previous
+        {
+            get
+            {
+                int i = m_owner.m_vertices.IndexOf(this);
+                return i > 0 ? m_owner.m_vertices[i - 1] : null;
+            }
+        }
+    }
+
+    public class SubDToBrepOptions
+    {
+        public SubDToBrepOptions() { }
+        public static SubDToBrepOptions Default => new SubDToBrepOptions();
+        public static SubDToBrepOptions DefaultPacked => new SubDToBrepOptions { PackFaces = true };
+        public static SubDToBrepOptions DefaultUnpacked => new SubDToBrepOptions();
+        public bool PackFaces { get; set; }
+    }
+
+    public class SubDDisplayParameters
+    {
+        public SubDDisplayParameters() { }
+        public static SubDDisplayParameters Default => new SubDDisplayParameters();
+        public uint AbsoluteDisplayDensity { get; set; } = 4;
+        public uint DisplayDensity(SubD subd) => AbsoluteDisplayDensity;
+    }
+}
+
+namespace Rhino.Geometry.Collections
+{
+    public class SubDVertexList
+    {
+        private readonly SubD m_subd;
+        internal SubDVertexList(SubD subd) { m_subd = subd; }
+        public int Count => m_subd.m_vertices.Count;
+        public SubDVertex First => m_subd.m_vertices.Count > 0 ? m_subd.m_vertices[0] : null;
+        public SubDVertex Find(int id) => m_subd.m_vertices.Find(v => v.Id == id);
+        public SubDVertex Add(Point3d vertexLocation) => m_subd.AddVertex(vertexLocation);
+    }
+}

@@ -1,0 +1,117 @@
+// Stand-in for RhinoCommon's Rhino.Input.Custom.GetPoint and its event arguments: a point is typed as "x,y" or "x,y,z".
+using System;
+using Rhino.Display;
+using Rhino.Geometry;
+
+namespace Rhino.Input.Custom
+{
+    public class GetPoint : GetBaseClass
+    {
+        Plane? m_constrainPlane;
+        Line? m_constrainLine;
+
+        public GetPoint() { AcceptPoint(true); }
+
+        public event EventHandler<GetPointDrawEventArgs> DynamicDraw;
+        public event EventHandler<GetPointMouseEventArgs> MouseMove;
+        public event EventHandler<GetPointMouseEventArgs> MouseDown;
+        public event EventHandler<DrawEventArgs> PostDrawObjects;
+
+        protected virtual void OnDynamicDraw(GetPointDrawEventArgs e) => DynamicDraw?.Invoke(this, e);
+        protected virtual void OnMouseMove(GetPointMouseEventArgs e) => MouseMove?.Invoke(this, e);
+        protected virtual void OnMouseDown(GetPointMouseEventArgs e) => MouseDown?.Invoke(this, e);
+        protected virtual void OnPostDrawObjects(DrawEventArgs e) => PostDrawObjects?.Invoke(this, e);
+
+        public Point3d BasePoint { get; private set; } = Point3d.Unset;
+        public void SetBasePoint(Point3d basePoint, bool showDistanceInStatusBar) => BasePoint = basePoint;
+        public void DrawLineFromPoint(Point3d startPoint, bool showDistanceInStatusBar) { }
+        public void EnableDrawLineFromPoint(bool enable) { }
+        public void EnableSnapToCurves(bool enable) { }
+        public void EnableObjectSnapCursors(bool enable) { }
+        public void EnableCurveSnapArrow(bool drawDirectionArrowAtSnapPoint, bool reverseArrow) { }
+        public void EnableCurveSnapTangentBar(bool drawTangentBarAtSnapPoint, bool drawEndPoints) { }
+        public void EnableCurveSnapPerpBar(bool drawPerpBarAtSnapPoint, bool drawEndPoints) { }
+        public void PermitObjectSnap(bool permit) { }
+        public void PermitOrthoSnap(bool permit) { }
+        public void PermitConstraintOptions(bool permit) { }
+        public void PermitElevatorMode(int permitMode) { }
+        public void PermitFromOption(bool permit) { }
+        public void PermitTabMode(bool permit) { }
+        public int DynamicDrawColor { get; set; }
+
+        // Typed points are pulled onto a plane or line constraint; other constraints need the kernel and are taken as given.
+        public bool Constrain(Plane plane, bool allowElevator) { ClearConstraints(); m_constrainPlane = plane; return true; }
+        public bool Constrain(Line line) { ClearConstraints(); m_constrainLine = line; return true; }
+        public bool Constrain(Point3d from, Point3d to) => Constrain(new Line(from, to));
+        public bool Constrain(Curve curve, bool allowPickingPointOffObject) { ClearConstraints(); return curve != null; }
+        public bool Constrain(Surface surface, bool allowPickingPointOffObject) { ClearConstraints(); return surface != null; }
+        public bool Constrain(Brep brep, int wireDensity, int faceIndex, bool allowPickingPointOffObject) { ClearConstraints(); return brep != null; }
+        public bool Constrain(Mesh mesh, bool allowPickingPointOffObject) { ClearConstraints(); return mesh != null; }
+        public bool Constrain(Circle circle) { ClearConstraints(); return true; }
+        public bool Constrain(Arc arc) { ClearConstraints(); return true; }
+        public bool Constrain(Sphere sphere) { ClearConstraints(); return true; }
+        public bool Constrain(Cylinder cylinder) { ClearConstraints(); return true; }
+        public bool ConstrainToConstructionPlane(bool throughBasePoint) { ClearConstraints(); return true; }
+        public void ConstrainToTargetPlane() { }
+        public bool ConstrainToVirtualCPlaneIntersection(Plane plane) => true;
+        public void ConstrainDistanceFromBasePoint(double distance) { }
+        public void ClearConstraints() { m_constrainPlane = null; m_constrainLine = null; }
+
+        public Curve PointOnCurve(out double t) { t = RhinoMath.UnsetValue; return null; }
+        public BrepFace PointOnBrep(out double u, out double v) { u = v = RhinoMath.UnsetValue; return null; }
+        public Surface PointOnSurface(out double u, out double v) { u = v = RhinoMath.UnsetValue; return null; }
+        public DocObjects.ObjRef PointOnObject() => null;
+
+        public GetResult Get() => ReadInput();
+        public GetResult Get(bool onMouseUp) => ReadInput();
+        public GetResult Get(bool onMouseUp, bool get2DPoint) => ReadInput();
+
+        internal override bool TryValue(string word, out GetResult result)
+        {
+            if (AcceptsPoint && CommandLineInput.TryParsePoint(word, out var pt))
+            {
+                if (m_constrainPlane.HasValue) pt = m_constrainPlane.Value.ClosestPoint(pt);
+                else if (m_constrainLine.HasValue) pt = m_constrainLine.Value.ClosestPoint(pt, false);
+                result = SetPoint(pt);
+                return true;
+            }
+            if (AcceptsNumber && CommandLineInput.TryParseNumber(word, out var d)) { result = SetNumber(d); return true; }
+            if (AcceptsString) { result = SetString(word); return true; }
+            result = GetResult.NoResult;
+            return false;
+        }
+    }
+
+    public class GetPointDrawEventArgs : DrawEventArgs
+    {
+        public GetPointDrawEventArgs(RhinoView view, GetPoint source, Point3d currentPoint)
+            : base(view)
+        {
+            Source = source;
+            CurrentPoint = currentPoint;
+        }
+        public GetPoint Source { get; }
+        public Point3d CurrentPoint { get; }
+    }
+
+    public class GetPointMouseEventArgs : EventArgs
+    {
+        public GetPointMouseEventArgs(RhinoViewport viewport, System.Drawing.Point windowPoint, Point3d point, GetPoint source)
+        {
+            Viewport = viewport;
+            WindowPoint = windowPoint;
+            Point = point;
+            Source = source;
+        }
+        public GetPoint Source { get; }
+        public RhinoViewport Viewport { get; }
+        public System.Drawing.Point WindowPoint { get; }
+        public Point3d Point { get; }
+        public bool LeftButtonDown { get; set; }
+        public bool RightButtonDown { get; set; }
+        public bool MiddleButtonDown { get; set; }
+        public bool ShiftKeyDown { get; set; }
+        public bool ControlKeyDown { get; set; }
+        public bool Interrupt { get; set; }
+    }
+}

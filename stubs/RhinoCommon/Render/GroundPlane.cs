@@ -1,0 +1,18 @@
+// Stand-in for RhinoCommon's Rhino.Render.GroundPlane: only the members this project calls.
+using System;
+
+namespace Rhino.Render
+{
+    public class GroundPlane
+    {
+        public GroundPlane(RhinoDoc doc) { Document = doc; }
+
+        public RhinoDoc Document { get; }
+        public bool Enabled { get; set; }
+        public bool ShadowOnly { get; set; } = true;
+        public Guid MaterialInstanceId { get; set; }
+        public double Altitude { get; set; }
+        public bool AutoAltitude { get; set; } = true;
+        public bool ShowUnderside { get; set; }
+    }
+}
