@@ -15,7 +15,6 @@ namespace ZensaVan.Tests
         /// <summary>What the next Get calls read, one answer a line.</summary>
         public static void Type(params string[] a_lines)
         {
-            CommandLineInput.EchoPrompts = false;
             CommandLineInput.Input = new StringReader(string.Join("\n", a_lines) + "\n");
         }
 

@@ -27,6 +27,25 @@ namespace lanviNex.Tests
         }
     }
 
+    /// <summary>
+    /// The host's Save command, which the stand-in does not hold: it takes the SaveTextures answer the
+    /// packer types and writes the document to its path.
+    /// </summary>
+    public class HostSave : Rhino.Commands.Command
+    {
+        public static readonly HostSave Instance = new HostSave();
+        public static readonly List<string> Answers = new List<string>();
+        public override string EnglishName => "Save";
+
+        protected override Rhino.Commands.Result RunCommand(RhinoDoc p_doc, Rhino.Commands.RunMode e_mode)
+        {
+            string str_answer = "";
+            Rhino.Input.RhinoGet.GetString("Save textures", true, ref str_answer);
+            Answers.Add(str_answer);
+            return p_doc.Save() ? Rhino.Commands.Result.Success : Rhino.Commands.Result.Failure;
+        }
+    }
+
     /// <summary>A temporary folder holding a saved model.3dm and the image files a test writes.</summary>
     public sealed class Scene : IDisposable
     {
@@ -35,6 +54,8 @@ namespace lanviNex.Tests
 
         public Scene(bool b_saved = true)
         {
+            Rhino.Commands.Command.Register(HostSave.Instance, null);
+            HostSave.Answers.Clear();
             Directory.CreateDirectory(Dir);
             if (b_saved)
                 Doc.Path = File(@"model.3dm", 16);
@@ -70,6 +91,14 @@ namespace lanviNex.Tests
 
     public static class Kit
     {
+        /// <summary>The plug-in sits in the output folder as lanviNex.rhp: the tests' references to it load that file.</summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void ResolvePlugIn()
+        {
+            System.Runtime.Loader.AssemblyLoadContext.Default.Resolving += (ctx, name) =>
+                name.Name == "lanviNex" ? Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, "lanviNex.rhp")) : null;
+        }
+
         /// <summary>A private field of a dialog (its controls).</summary>
         public static T Field<T>(object p_owner, string s_name)
             => (T)p_owner.GetType().GetField(s_name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(p_owner);

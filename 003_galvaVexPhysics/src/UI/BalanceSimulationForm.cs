@@ -2608,7 +2608,7 @@ namespace galvaVex.Physics.UI
 			// Set around the changes, so the document events raised by the moves do not trigger a
 			// refresh.
 			_suppressEvents = true;
-			uint v_undo = _doc.BeginUndoRecord(GL.STR("Button settle"));
+			uint v_undo = _doc.BeginUndoRecord(GL.STR("physics Settle"));
 			try
 			{
 				foreach(BodyResult v_entry in _result.Bodies)

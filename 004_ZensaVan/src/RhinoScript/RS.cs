@@ -400,6 +400,7 @@ namespace ZensaVan.RhinoScript
             }
 
             TextEntity pText = TextEntity.Create(strText, stPlane, dimCurrent, false, 0.0, 0.0);
+            pText.TextHeight = fHeight;
             if (!string.IsNullOrEmpty(strFont))
             {
                 pText.Font = fntRhino;

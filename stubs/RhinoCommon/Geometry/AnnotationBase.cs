@@ -23,17 +23,12 @@ namespace Rhino.Geometry
     {
         public Plane Plane { get; set; } = Plane.WorldXY;
         public virtual string PlainText { get; set; } = "";
-        public string Text { get => PlainText; set => PlainText = value; }
-        public string RichText { get => PlainText; set => PlainText = value; }
-        public string PlainTextWithFields => PlainText;
         public Font Font { get; set; } = new Font("Arial");
         public double TextHeight { get; set; } = 1.0;
         public Guid DimensionStyleId { get; set; }
         public double DimensionScale { get; set; } = 1.0;
         public TextHorizontalAlignment TextHorizontalAlignment { get; set; } = TextHorizontalAlignment.Left;
         public TextVerticalAlignment TextVerticalAlignment { get; set; } = TextVerticalAlignment.Top;
-        public double TextRotationRadians { get; set; }
-        public virtual AnnotationType AnnotationType => AnnotationType.Text;
 
         private bool m_bold, m_italic, m_underline;
         public bool SetBold(bool setOn) { m_bold = setOn; return true; }

@@ -12,13 +12,13 @@ namespace Rhino.Geometry
         double m_radius, m_a0, m_a1;
         Interval m_domain;
 
-        public ArcCurve(Arc arc) : this(arc, 0, Math.Abs(arc.AngleDomain.T1 - arc.AngleDomain.T0)) { }
+        public ArcCurve(Arc arc) : this(arc, 0, arc.Radius * Math.Abs(arc.AngleDomain.T1 - arc.AngleDomain.T0) > 0 ? arc.Radius * Math.Abs(arc.AngleDomain.T1 - arc.AngleDomain.T0) : 1.0) { }
         ArcCurve(Arc arc, double t0, double t1)
         {
             m_plane = arc.Plane; m_radius = arc.Radius; m_a0 = arc.AngleDomain.T0; m_a1 = arc.AngleDomain.T1;
             m_domain = new Interval(t0, t1);
         }
-        public ArcCurve(Circle circle) : this(circle, 0, 2 * Math.PI) { }
+        public ArcCurve(Circle circle) : this(circle, 0, circle.Radius > 0 ? 2 * Math.PI * circle.Radius : 1.0) { }
         ArcCurve(Circle circle, double t0, double t1)
         {
             m_plane = circle.Plane; m_radius = circle.Radius; m_a0 = 0; m_a1 = 2 * Math.PI;

@@ -72,17 +72,25 @@ namespace Rhino.Geometry
             // clip the iso line against the loops in (u, v)
             var cuts = new List<double>();
             foreach (var loop in m_loops)
-            {
-                var poly = loop.UvPolygon();
-                for (int i = 0; i < poly.Count; i++)
+                foreach (var trim in loop.m_trims)
                 {
-                    var a = poly[i]; var b = poly[(i + 1) % poly.Count];
-                    double ca = direction == 0 ? a.Y : a.X, cb = direction == 0 ? b.Y : b.X;
-                    if ((ca - constantParameter) * (cb - constantParameter) > 0 || ca == cb) continue;
-                    double s = (constantParameter - ca) / (cb - ca);
-                    cuts.Add(direction == 0 ? a.X + s * (b.X - a.X) : a.Y + s * (b.Y - a.Y));
+                    double C(double t) { var q = trim.PointAt(t); return (direction == 0 ? q.Y : q.X) - constantParameter; }
+                    double Along(double t) { var q = trim.PointAt(t); return direction == 0 ? q.X : q.Y; }
+                    var ts = trim.DenseParams(64).ToArray();
+                    for (int i = 0; i + 1 < ts.Length; i++)
+                    {
+                        double ca = C(ts[i]), cb = C(ts[i + 1]);
+                        if (ca == 0) { cuts.Add(Along(ts[i])); continue; }
+                        if (ca * cb >= 0) continue;
+                        double lo = ts[i], hi = ts[i + 1];
+                        for (int it = 0; it < 100; it++)
+                        {
+                            double m = 0.5 * (lo + hi);
+                            if (C(m) * ca > 0) lo = m; else hi = m;
+                        }
+                        cuts.Add(Along(0.5 * (lo + hi)));
+                    }
                 }
-            }
             cuts.Sort();
             var res = new List<Curve>();
             for (int i = 0; i + 1 < cuts.Count; i += 2)

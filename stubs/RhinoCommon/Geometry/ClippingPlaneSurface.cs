@@ -5,24 +5,19 @@ using System.Linq;
 
 namespace Rhino.Geometry
 {
-    /// <summary>A clipping plane: its plane, the viewports it clips and the objects it takes part with.</summary>
+    /// <summary>A clipping plane: a plane surface, the viewports it clips and the objects it takes part with.</summary>
     public class ClippingPlaneSurface : PlaneSurface
     {
-        private List<Guid> m_viewportIds = new List<Guid>();
-        private List<Guid> m_objectIds = new List<Guid>();
-        private List<int> m_layerIndices = new List<int>();
+        internal List<Guid> m_viewportIds = new List<Guid>();
+        internal List<Guid> m_objectIds = new List<Guid>();
+        internal List<int> m_layerIndices = new List<int>();
+        internal bool m_isExclusionList;
 
-        public ClippingPlaneSurface(Plane plane) { ClipPlane = plane; }
+        public ClippingPlaneSurface(Plane plane) : base(plane, new Interval(-1.0, 1.0), new Interval(-1.0, 1.0)) { }
 
-        public Plane ClipPlane { get; set; }
         public bool ParticipationListsEnabled { get; set; }
-        public bool IsExclusionList { get; private set; }
-        public double PlaneDepth { get; set; }
-        public bool PlaneDepthEnabled { get; set; }
 
         public override Rhino.DocObjects.ObjectType ObjectType => Rhino.DocObjects.ObjectType.ClipPlane;
-
-        public Guid[] ViewportIds() => m_viewportIds.ToArray();
 
         public bool AddClipViewportId(Guid viewportId)
         {
@@ -31,20 +26,11 @@ namespace Rhino.Geometry
             return true;
         }
 
-        public bool RemoveClipViewportId(Guid viewportId) => m_viewportIds.Remove(viewportId);
-
         public void SetClipParticipation(IEnumerable<Guid> objectIds, IEnumerable<int> layerIndices, bool isExclusionList)
         {
             m_objectIds = objectIds == null ? new List<Guid>() : objectIds.ToList();
             m_layerIndices = layerIndices == null ? new List<int>() : layerIndices.ToList();
-            IsExclusionList = isExclusionList;
-        }
-
-        public void GetClipParticipation(out IEnumerable<Guid> objectIds, out IEnumerable<int> layerIndices, out bool isExclusionList)
-        {
-            objectIds = m_objectIds.ToArray();
-            layerIndices = m_layerIndices.ToArray();
-            isExclusionList = IsExclusionList;
+            m_isExclusionList = isExclusionList;
         }
 
         public override GeometryBase Duplicate()
@@ -54,14 +40,6 @@ namespace Rhino.Geometry
             copy.m_objectIds = new List<Guid>(m_objectIds);
             copy.m_layerIndices = new List<int>(m_layerIndices);
             return copy;
-        }
-
-        public override bool Transform(Transform xform)
-        {
-            Plane p = ClipPlane;
-            bool ok = p.Transform(xform);
-            ClipPlane = p;
-            return ok;
         }
     }
 }

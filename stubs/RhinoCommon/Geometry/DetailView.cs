@@ -8,8 +8,8 @@ namespace Rhino.Geometry
 
         public override Rhino.DocObjects.ObjectType ObjectType => Rhino.DocObjects.ObjectType.Detail;
 
-        public bool IsParallelProjection { get; set; } = true;
-        public bool IsProjectionLocked { get; set; }
+        /// <summary>Set by whoever makes a perspective detail; such a detail takes no scale.</summary>
+        internal bool IsParallelProjection { get; set; } = true;
 
         /// <summary>Page length over model length, both in the same unit.</summary>
         public double PageToModelRatio { get; private set; } = 1.0;
@@ -25,6 +25,6 @@ namespace Rhino.Geometry
         }
 
         public override GeometryBase Duplicate() =>
-            CopyBaseTo(new DetailView { IsParallelProjection = IsParallelProjection, IsProjectionLocked = IsProjectionLocked, PageToModelRatio = PageToModelRatio });
+            CopyBaseTo(new DetailView { IsParallelProjection = IsParallelProjection, PageToModelRatio = PageToModelRatio });
     }
 }

@@ -9,7 +9,7 @@ namespace Rhino.Geometry
         private string m_override;
 
         /// <summary>The measured value, in model units.</summary>
-        public abstract double NumericValue { get; }
+        internal abstract double NumericValue { get; }
 
         /// <summary>The shown text: a text set on the dimension, else the measurement to two decimals.</summary>
         public override string PlainText
@@ -23,8 +23,6 @@ namespace Rhino.Geometry
     /// dimension line, all in plane coordinates; the line runs along the plane's X axis.</summary>
     public class LinearDimension : Dimension
     {
-        public LinearDimension() { }
-
         public LinearDimension(Plane dimensionPlane, Point2d extensionLine1End, Point2d extensionLine2End, Point2d pointOnDimensionLine)
         {
             Plane = dimensionPlane;
@@ -33,14 +31,12 @@ namespace Rhino.Geometry
             DimensionLinePoint = pointOnDimensionLine;
         }
 
-        public Point2d ExtensionLine1End { get; set; }
-        public Point2d ExtensionLine2End { get; set; }
-        public Point2d DimensionLinePoint { get; set; }
+        internal Point2d ExtensionLine1End { get; set; }
+        internal Point2d ExtensionLine2End { get; set; }
+        internal Point2d DimensionLinePoint { get; set; }
         public bool Aligned { get; set; }
 
-        public override AnnotationType AnnotationType => Aligned ? AnnotationType.Aligned : AnnotationType.Rotated;
-
-        public override double NumericValue => Math.Abs(ExtensionLine2End.X - ExtensionLine1End.X);
+        internal override double NumericValue => Math.Abs(ExtensionLine2End.X - ExtensionLine1End.X);
 
         /// <summary>An aligned dimension from two points, its line through the third.</summary>
         public static LinearDimension FromPoints(Point3d extensionLine1End, Point3d extensionLine2End, Point3d pointOnDimensionLine)

@@ -30,6 +30,7 @@ namespace Rhino.Geometry
             return e;
         }
 
+        public override Rhino.DocObjects.ObjectType ObjectType => Rhino.DocObjects.ObjectType.Extrusion;
         public Point3d PathStart => m_start;
         public Point3d PathEnd => m_end;
         public override bool IsValid => m_profile != null && m_start.DistanceTo(m_end) > 0;
@@ -88,7 +89,7 @@ namespace Rhino.Geometry
             return true;
         }
 
-        public new Brep ToBrep()
+        public override Brep ToBrep()
         {
             var prof = Profile3d(0, 0.0);
             if (prof == null) return null;

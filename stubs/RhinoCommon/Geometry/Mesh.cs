@@ -10,7 +10,7 @@ namespace Rhino.Geometry
 
     public enum MeshPipeCapStyle { None = 0, Flat = 1, Box = 2, Dome = 3, Round = 4 }
 
-    public struct MeshFace : IEquatable<MeshFace>
+    public struct MeshFace
     {
         public MeshFace(int a, int b, int c) { A = a; B = b; C = c; D = c; }
         public MeshFace(int a, int b, int c, int d) { A = a; B = b; C = c; D = d; }
@@ -20,7 +20,7 @@ namespace Rhino.Geometry
         public int C { get; set; }
         public int D { get; set; }
 
-        public int this[int index]
+        internal int this[int index]
         {
             get
             {
@@ -48,29 +48,19 @@ namespace Rhino.Geometry
 
         public bool IsTriangle => C == D;
         public bool IsQuad => C != D;
-        public static MeshFace Unset => new MeshFace(-1, -1, -1);
+        internal bool IsValid() => A >= 0 && B >= 0 && C >= 0 && D >= 0 && A != B && B != C && C != A && (IsTriangle || (D != A && D != B));
+        internal bool IsValid(int vertexCount) => IsValid() && A < vertexCount && B < vertexCount && C < vertexCount && D < vertexCount;
 
-        public bool IsValid() => A >= 0 && B >= 0 && C >= 0 && D >= 0 && A != B && B != C && C != A && (IsTriangle || (D != A && D != B));
-        public bool IsValid(int vertexCount) => IsValid() && A < vertexCount && B < vertexCount && C < vertexCount && D < vertexCount;
+        internal MeshFace Flip() => IsQuad ? new MeshFace(A, D, C, B) : new MeshFace(A, C, B);
 
-        public MeshFace Flip() => IsQuad ? new MeshFace(A, D, C, B) : new MeshFace(A, C, B);
-
-        public MeshFace Set(int a, int b, int c) { A = a; B = b; C = c; D = c; return this; }
-        public MeshFace Set(int a, int b, int c, int d) { A = a; B = b; C = c; D = d; return this; }
-
-        public bool Equals(MeshFace other) => A == other.A && B == other.B && C == other.C && D == other.D;
-        public override bool Equals(object obj) => obj is MeshFace f && Equals(f);
-        public override int GetHashCode() => A ^ (B * 397) ^ (C * 7919) ^ (D * 104729);
         public override string ToString() => IsQuad ? $"Q({A}, {B}, {C}, {D})" : $"T({A}, {B}, {C})";
     }
 
-    /// <summary>A point on a mesh: the face it lies on and its barycentric weights on the face's corners.</summary>
+    /// <summary>A point on a mesh and the face it lies on.</summary>
     public class MeshPoint
     {
-        public Mesh Mesh { get; internal set; }
         public int FaceIndex { get; internal set; } = -1;
         public Point3d Point { get; internal set; }
-        public double[] T { get; internal set; } = new double[4];
     }
 
     public class Mesh : GeometryBase
@@ -177,23 +167,6 @@ namespace Rhino.Geometry
             if (m_normals.Count > 0 || m_faceNormals.Count > 0) RebuildNormals();
         }
 
-        /// <summary>Gives every face its own corners, so no vertex is shared.</summary>
-        public void Unweld(double angleToleranceRadians, bool modifyNormals)
-        {
-            List<Point3d> v_points = new List<Point3d>();
-            List<MeshFace> v_faces = new List<MeshFace>();
-            foreach (MeshFace f in m_faces)
-            {
-                int n = v_points.Count;
-                v_points.Add(m_vertices[f.A]); v_points.Add(m_vertices[f.B]); v_points.Add(m_vertices[f.C]);
-                if (f.IsQuad) { v_points.Add(m_vertices[f.D]); v_faces.Add(new MeshFace(n, n + 1, n + 2, n + 3)); }
-                else v_faces.Add(new MeshFace(n, n + 1, n + 2));
-            }
-            m_vertices.Clear(); m_vertices.AddRange(v_points);
-            m_faces.Clear(); m_faces.AddRange(v_faces);
-            m_normals.Clear();
-            if (modifyNormals || m_faceNormals.Count > 0) RebuildNormals();
-        }
 
         internal int CombineIdenticalCore()
         {
@@ -384,22 +357,6 @@ namespace Rhino.Geometry
             }
         }
 
-        public bool IsManifold(bool topologicalTest, out bool isOriented, out bool hasBoundary)
-        {
-            int[] topo = TopologyMap(out _);
-            Dictionary<(int, int), List<int>> edges = EdgeFaces(topo);
-            hasBoundary = edges.Values.Any(l => l.Count == 1);
-            isOriented = true;
-            foreach (var pair in edges)
-            {
-                if (pair.Value.Count != 2) continue;
-                int n_forward = 0;
-                foreach (int fi in pair.Value)
-                    if (Sides(m_faces[fi], topo).Any(s => s.Item1 == pair.Key.Item1 && s.Item2 == pair.Key.Item2)) n_forward++;
-                if (n_forward != 1) { isOriented = false; break; }
-            }
-            return edges.Values.All(l => l.Count <= 2);
-        }
 
         /// <summary>The edges used by one face only, chained into polylines.</summary>
         public Polyline[] GetNakedEdges()
@@ -442,8 +399,6 @@ namespace Rhino.Geometry
             }
             return result.ToArray();
         }
-
-        public int DisjointMeshCount => Components().Count;
 
         public Mesh[] SplitDisjointPieces()
         {
@@ -505,42 +460,11 @@ namespace Rhino.Geometry
             return v;
         }
 
-        /// <summary>Volume centroid of a closed mesh by the divergence theorem (signed tetrahedra from the origin).</summary>
-        internal bool VolumeCentroid(out double volume, out Point3d centroid)
-        {
-            volume = 0; double x = 0, y = 0, z = 0;
-            foreach (var (a, b, c) in Triangles())
-            {
-                double v = (a.X * (b.Y * c.Z - b.Z * c.Y) - a.Y * (b.X * c.Z - b.Z * c.X) + a.Z * (b.X * c.Y - b.Y * c.X)) / 6.0;
-                volume += v;
-                x += v * (a.X + b.X + c.X) / 4.0;
-                y += v * (a.Y + b.Y + c.Y) / 4.0;
-                z += v * (a.Z + b.Z + c.Z) / 4.0;
-            }
-            centroid = volume != 0 ? new Point3d(x / volume, y / volume, z / volume) : Point3d.Unset;
-            return volume != 0;
-        }
 
-        /// <summary>Area and area centroid of all faces.</summary>
-        internal double AreaCentroid(out Point3d centroid)
-        {
-            double area = 0, x = 0, y = 0, z = 0;
-            foreach (var (a, b, c) in Triangles())
-            {
-                double t = Vector3d.CrossProduct(b - a, c - a).Length / 2.0;
-                area += t;
-                x += t * (a.X + b.X + c.X) / 3.0;
-                y += t * (a.Y + b.Y + c.Y) / 3.0;
-                z += t * (a.Z + b.Z + c.Z) / 3.0;
-            }
-            centroid = area > 0 ? new Point3d(x / area, y / area, z / area) : Point3d.Unset;
-            return area;
-        }
 
         /// <summary>Signed volume of a closed mesh (positive when its faces point outward); zero for an open mesh.</summary>
         public double Volume() => IsClosed ? SignedVolume() : 0.0;
 
-        public double Area() => AreaCentroid(out _);
 
         // ---- closest points ----------------------------------------------------------------
 
@@ -550,20 +474,6 @@ namespace Rhino.Geometry
             return mp == null ? Point3d.Unset : mp.Point;
         }
 
-        public int ClosestPoint(Point3d testPoint, out Point3d pointOnMesh, double maximumDistance)
-        {
-            MeshPoint mp = ClosestMeshPoint(testPoint, maximumDistance);
-            pointOnMesh = mp == null ? Point3d.Unset : mp.Point;
-            return mp == null ? -1 : mp.FaceIndex;
-        }
-
-        public int ClosestPoint(Point3d testPoint, out Point3d pointOnMesh, out Vector3d normalAtPoint, double maximumDistance)
-        {
-            MeshPoint mp = ClosestMeshPoint(testPoint, maximumDistance);
-            pointOnMesh = mp == null ? Point3d.Unset : mp.Point;
-            normalAtPoint = mp == null ? Vector3d.Unset : FaceNormal(m_faces[mp.FaceIndex]);
-            return mp == null ? -1 : mp.FaceIndex;
-        }
 
         /// <summary>The nearest point on any face; a maximum distance of zero or less means no limit.</summary>
         public MeshPoint ClosestMeshPoint(Point3d testPoint, double maximumDistance)
@@ -576,17 +486,16 @@ namespace Rhino.Geometry
                 if (!f.IsValid(m_vertices.Count)) continue;
                 Point3d a = m_vertices[f.A], b = m_vertices[f.B], c = m_vertices[f.C];
                 Point3d p = ClosestOnTriangle(testPoint, a, b, c, out double wa, out double wb, out double wc);
-                double[] t = { wa, wb, wc, 0 };
-                if (f.IsQuad)
+                                if (f.IsQuad)
                 {
                     Point3d q = ClosestOnTriangle(testPoint, a, c, m_vertices[f.D], out double qa, out double qc, out double qd);
-                    if (q.DistanceToSquared(testPoint) < p.DistanceToSquared(testPoint)) { p = q; t = new[] { qa, 0, qc, qd }; }
+                    if (q.DistanceToSquared(testPoint) < p.DistanceToSquared(testPoint)) { p = q; }
                 }
                 double d = p.DistanceTo(testPoint);
                 if (d < d_best)
                 {
                     d_best = d;
-                    best = new MeshPoint { Mesh = this, FaceIndex = i, Point = p, T = t };
+                    best = new MeshPoint { FaceIndex = i, Point = p };
                 }
             }
             if (best == null) return null;
@@ -671,22 +580,6 @@ namespace Rhino.Geometry
 
         // ---- construction ------------------------------------------------------------------
 
-        public static Mesh CreateFromPlane(Plane plane, Interval xInterval, Interval yInterval, int xCount, int yCount)
-        {
-            if (xCount < 1 || yCount < 1) return null;
-            Mesh m = new Mesh();
-            for (int j = 0; j <= yCount; j++)
-                for (int i = 0; i <= xCount; i++)
-                    m.m_vertices.Add(plane.PointAt(xInterval.ParameterAt((double)i / xCount), yInterval.ParameterAt((double)j / yCount)));
-            for (int j = 0; j < yCount; j++)
-                for (int i = 0; i < xCount; i++)
-                {
-                    int a = j * (xCount + 1) + i;
-                    m.m_faces.Add(new MeshFace(a, a + 1, a + xCount + 2, a + xCount + 1));
-                }
-            m.RebuildNormals();
-            return m;
-        }
 
         /// <summary>A box with each side divided into a grid, faces pointing outward.</summary>
         public static Mesh CreateFromBox(Box box, int xCount, int yCount, int zCount)
@@ -695,11 +588,6 @@ namespace Rhino.Geometry
             return CreateFromCorners(box.GetCorners(), xCount, yCount, zCount);
         }
 
-        public static Mesh CreateFromBox(BoundingBox box, int xCount, int yCount, int zCount)
-        {
-            if (!box.IsValid) return null;
-            return CreateFromCorners(box.GetCorners(), xCount, yCount, zCount);
-        }
 
         private static Mesh CreateFromCorners(Point3d[] c, int nx, int ny, int nz)
         {
@@ -758,7 +646,6 @@ namespace Rhino.Geometry
         /// <summary>Meshing a brep needs the kernel: an empty array.</summary>
         public static Mesh[] CreateFromBrep(Brep brep, MeshingParameters meshingParameters) => new Mesh[0];
 
-        public static Mesh[] CreateFromBrep(Brep brep) => new Mesh[0];
 
         /// <summary>Meshing an extrusion needs the kernel: null.</summary>
         public static Mesh CreateFromExtrusion(Extrusion extrusion, MeshingParameters meshingParameters) => null;
@@ -798,17 +685,5 @@ namespace Rhino.Geometry
 
         internal override IEnumerable<Point3d> HullPoints() => m_vertices;
 
-        internal BoundingBox BoxOf(IEnumerable<Point3d> points)
-        {
-            bool any = false;
-            double x0 = 0, y0 = 0, z0 = 0, x1 = 0, y1 = 0, z1 = 0;
-            foreach (Point3d p in points)
-            {
-                if (!any) { x0 = x1 = p.X; y0 = y1 = p.Y; z0 = z1 = p.Z; any = true; continue; }
-                x0 = Math.Min(x0, p.X); y0 = Math.Min(y0, p.Y); z0 = Math.Min(z0, p.Z);
-                x1 = Math.Max(x1, p.X); y1 = Math.Max(y1, p.Y); z1 = Math.Max(z1, p.Z);
-            }
-            return any ? new BoundingBox(new Point3d(x0, y0, z0), new Point3d(x1, y1, z1)) : BoundingBox.Empty;
-        }
     }
 }

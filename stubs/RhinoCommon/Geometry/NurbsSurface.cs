@@ -53,6 +53,13 @@ namespace Rhino.Geometry
         public NurbsSurfaceKnotList KnotsU => new NurbsSurfaceKnotList(this, 0);
         public NurbsSurfaceKnotList KnotsV => new NurbsSurfaceKnotList(this, 1);
         public bool IsRational => m_rational;
+        /// <summary>Drops the weights, keeping each control point where it is.</summary>
+        public bool MakeNonRational()
+        {
+            for (int i = 0; i < CountU; i++) for (int j = 0; j < CountV; j++) { var p = Cv(i, j); m_cv[i, j] = new[] { p.X, p.Y, p.Z, 1.0 }; }
+            m_rational = false;
+            return true;
+        }
         public override int Degree(int direction) => (direction == 0 ? m_orderU : m_orderV) - 1;
         internal override int SpanCount(int direction) => Math.Max(1, GetSpanVector(direction).Length - 1);
         internal override double[] GetSpanVector(int direction)

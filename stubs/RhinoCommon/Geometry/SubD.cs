@@ -19,18 +19,15 @@ namespace Rhino.Geometry
         /// <summary>Whether the SubD is a closed solid needs its faces, which the stand-in does not hold.</summary>
         public bool IsSolid => false;
 
-        public override bool IsValid => true;
-
         /// <summary>Converting to a brep needs the kernel: null.</summary>
         public Brep ToBrep(SubDToBrepOptions options) => null;
-        public Brep ToBrep() => null;
 
         public void ClearEvaluationCache() { }
         public uint UpdateAllTagsAndSectorCoefficients() => 0;
 
-        public SubDVertex AddVertex(Point3d point)
+        internal SubDVertex AddVertex(Point3d point)
         {
-            SubDVertex v = new SubDVertex(this, (uint)m_vertices.Count + 1) { ControlNetPoint = point };
+            SubDVertex v = new SubDVertex(this) { ControlNetPoint = point };
             m_vertices.Add(v);
             return v;
         }
@@ -57,9 +54,8 @@ namespace Rhino.Geometry
     public class SubDVertex
     {
         private readonly SubD m_owner;
-        internal SubDVertex(SubD owner, uint id) { m_owner = owner; Id = id; }
+        internal SubDVertex(SubD owner) { m_owner = owner; }
 
-        public uint Id { get; }
         public Point3d ControlNetPoint { get; set; }
 
         public SubDVertex Next
@@ -71,31 +67,17 @@ namespace Rhino.Geometry
             }
         }
 
-        public SubDVertex Previous
-        {
-            get
-            {
-                int i = m_owner.m_vertices.IndexOf(this);
-                return i > 0 ? m_owner.m_vertices[i - 1] : null;
-            }
-        }
     }
 
     public class SubDToBrepOptions
     {
-        public SubDToBrepOptions() { }
-        public static SubDToBrepOptions Default => new SubDToBrepOptions();
-        public static SubDToBrepOptions DefaultPacked => new SubDToBrepOptions { PackFaces = true };
-        public static SubDToBrepOptions DefaultUnpacked => new SubDToBrepOptions();
-        public bool PackFaces { get; set; }
+        public static SubDToBrepOptions DefaultPacked => new SubDToBrepOptions();
     }
 
     public class SubDDisplayParameters
     {
-        public SubDDisplayParameters() { }
-        public static SubDDisplayParameters Default => new SubDDisplayParameters();
-        public uint AbsoluteDisplayDensity { get; set; } = 4;
-        public uint DisplayDensity(SubD subd) => AbsoluteDisplayDensity;
+        /// <summary>The display density a SubD would be meshed at: Rhino's default of 4.</summary>
+        public uint DisplayDensity(SubD subd) => 4;
     }
 }
 
@@ -105,9 +87,6 @@ namespace Rhino.Geometry.Collections
     {
         private readonly SubD m_subd;
         internal SubDVertexList(SubD subd) { m_subd = subd; }
-        public int Count => m_subd.m_vertices.Count;
         public SubDVertex First => m_subd.m_vertices.Count > 0 ? m_subd.m_vertices[0] : null;
-        public SubDVertex Find(int id) => m_subd.m_vertices.Find(v => v.Id == id);
-        public SubDVertex Add(Point3d vertexLocation) => m_subd.AddVertex(vertexLocation);
     }
 }

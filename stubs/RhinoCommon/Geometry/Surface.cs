@@ -155,7 +155,7 @@ namespace Rhino.Geometry
 
         public virtual Surface Trim(Interval u, Interval v) => ToNurbsSurface()?.Trim(u, v);
         public Surface Extend(IsoStatus edge, double extensionLength, bool smooth) => null;
-        public Brep ToBrep() => Brep.CreateFromSurface(this);
+        public virtual Brep ToBrep() => Brep.CreateFromSurface(this);
 
         public static Surface CreateExtrusion(Curve profile, Vector3d direction)
         {

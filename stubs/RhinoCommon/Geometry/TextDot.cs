@@ -8,17 +8,14 @@ namespace Rhino.Geometry
         public TextDot(string text, Point3d location) { Text = text; Point = location; }
 
         public string Text { get; set; }
-        public string SecondaryText { get; set; }
         public Point3d Point { get; set; }
         public int FontHeight { get; set; } = 14;
         public string FontFace { get; set; } = "Arial";
-        public bool AlwaysOnTop { get; set; } = true;
 
         public override Rhino.DocObjects.ObjectType ObjectType => Rhino.DocObjects.ObjectType.TextDot;
         public override bool IsValid => Point.IsValid;
 
-        public override GeometryBase Duplicate() =>
-            CopyBaseTo(new TextDot(Text, Point) { SecondaryText = SecondaryText, FontHeight = FontHeight, FontFace = FontFace, AlwaysOnTop = AlwaysOnTop });
+        public override GeometryBase Duplicate() => CopyBaseTo(new TextDot(Text, Point) { FontHeight = FontHeight, FontFace = FontFace });
 
         public override bool Transform(Transform xform)
         {

@@ -5,8 +5,6 @@ namespace Rhino.Geometry
     {
         public TextEntity() { }
 
-        public TextJustification Justification { get; set; } = TextJustification.None;
-
         /// <summary>A text on the plane, taking its height, font and alignment from the style.</summary>
         public static TextEntity Create(string text, Plane plane, Rhino.DocObjects.DimensionStyle style, bool wrapped, double rectWidth, double rotationRadians)
         {
@@ -15,7 +13,6 @@ namespace Rhino.Geometry
             t.TakeStyle(style);
             t.Plane = plane;
             t.PlainText = text;
-            t.TextRotationRadians = rotationRadians;
             return t;
         }
 
@@ -27,7 +24,5 @@ namespace Rhino.Geometry
 
         /// <summary>Glyph outlines need the font engine: none are made.</summary>
         public Curve[] Explode() => new Curve[0];
-
-        public override GeometryBase Duplicate() => base.Duplicate();
     }
 }

@@ -68,7 +68,7 @@ namespace ZensaVan.EtoCommonLib.Contorls
         {
             _oldIndex = SelectedIndex;
             _oldKey = SelectedKey;
-            _oldValue = SelectedKey;
+            _oldValue = SelectedValue;
         }
 
         public void SetIndex(int n_index)

@@ -9,7 +9,7 @@ namespace Grasshopper.Kernel
 {
     public static class GH_Convert
     {
-        /// <summary>The geometry inside goo or a plain value; lines and polylines become curves; null otherwise.</summary>
+        /// <summary>The geometry inside goo or a plain value; points become point objects, lines and polylines curves; null otherwise.</summary>
         public static GeometryBase ToGeometryBase(object data)
         {
             if (data is IGH_Goo goo)
@@ -21,6 +21,8 @@ namespace Grasshopper.Kernel
             {
                 case GeometryBase geometry:
                     return geometry;
+                case Point3d point:
+                    return new Rhino.Geometry.Point(point);
                 case Line line:
                     return new LineCurve(line);
                 case Polyline polyline:
