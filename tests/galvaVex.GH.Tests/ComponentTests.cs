@@ -44,7 +44,7 @@ namespace galvaVex.GH.Tests
             v_c.ClearInputs();
             for (int i = 0; i < a_inputs.Length; i++)
             {
-                if (a_inputs[i] is System.Collections.IList v_list && !(a_inputs[i] is string)) v_c.SetInputList(i, v_list);
+                if (a_inputs[i] is System.Collections.IList v_list) v_c.SetInputList(i, v_list);
                 else if (a_inputs[i] != null) v_c.SetInput(i, a_inputs[i]);
             }
 

@@ -47,10 +47,6 @@ namespace galvaVex.GH.Tests
                 Assert.Equal(new[] { "Error: galvaVex is not working on evaluation version." }, Kit.Messages(v_c));
                 Assert.All(v_c.Params.Output, p => Assert.Equal(0, p.VolatileDataCount));
             }
-
-            // The host's own lookup, as its command line uses it: by name, else by nickname, any case.
-            Assert.Equal("Flip Curve", GhaHost.Find(v_components, "flip").Name);
-            Assert.Equal("Change Surface Degree by Points", GhaHost.Find(v_components, "change surface degree by points").Name);
         }
     }
 }

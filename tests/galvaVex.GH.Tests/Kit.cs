@@ -49,8 +49,8 @@ namespace galvaVex.GH.Tests
             => new[] { GH_RuntimeMessageLevel.Error, GH_RuntimeMessageLevel.Warning, GH_RuntimeMessageLevel.Remark, GH_RuntimeMessageLevel.Blank }
                 .SelectMany(l => v_obj.RuntimeMessages(l).Select(m => l + ": " + m)).ToList();
 
-        /// <summary>An empty folder of its own under the temp folder (not created).</summary>
-        public static string Folder() => Path.Combine(Path.GetTempPath(), "galvaVex.GH.Tests", Guid.NewGuid().ToString("N"));
+        /// <summary>A folder of its own beside the test assembly, not created yet.</summary>
+        public static string Folder() => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "scratch", Guid.NewGuid().ToString("N"));
 
         public static void Near(Point3d a, Point3d b, double d_tol = 1e-6)
             => Xunit.Assert.True(a.DistanceTo(b) <= d_tol, $"expected {b}, got {a}");

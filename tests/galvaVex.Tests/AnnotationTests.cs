@@ -69,11 +69,12 @@ public class AnnotationTests
     [Fact]
     public void Spread_Opposite_and_Directional_narrow_the_quadrants_searched()
     {
-        var r = Plan(new CalloutRecipe { Spread = (int)CalloutSpread.Directional });
+        // The recipe holds the dialog's Direction index: "4", "2", "1".
+        var r = Plan(new CalloutRecipe { Spread = 2 });
         Assert.All(r.Spots, s => Assert.True(s.At.X > s.Anchor.X && s.At.Y > s.Anchor.Y));
 
         // Opposite: the upper half aims at the first quadrant, the lower half at the third.
-        r = Plan(new CalloutRecipe { Spread = (int)CalloutSpread.Opposite });
+        r = Plan(new CalloutRecipe { Spread = 1 });
         foreach (var s in r.Spots)
         {
             int n_side = Math.Sign(s.Anchor.Y);
@@ -103,12 +104,15 @@ public class AnnotationTests
         Assert.Equal(IDS, Order(r));
         Assert.Null(r.Guide);
 
-        foreach (string s_sort in new[] { "Spiral", "Zigzag" })
-        {
-            r = Plan(new CalloutRecipe { Sort = s_sort });
-            Assert.IsType<PolylineCurve>(r.Guide);
-            Assert.Equal(4, r.Spots.Select(s => s.Id).Distinct().Count());
-        }
+        // Spiral and Zigzag: by where each object falls along a path over a grid of GuideSpace cells
+        // (6 x 5 here), the path itself the guide. The spiral starts in a corner and walks round;
+        // the zigzag turns back on every other row, ending on the far row's start.
+        r = Plan(new CalloutRecipe { Sort = "Spiral" });
+        Assert.Equal(new[] { IDS[3], IDS[2], IDS[0], IDS[1] }, Order(r));
+        Assert.Equal(new Point3d(-60, -50, 1), Assert.IsType<PolylineCurve>(r.Guide).PointAtStart);
+        r = Plan(new CalloutRecipe { Sort = "Zigzag" });
+        Assert.Equal(new[] { IDS[3], IDS[2], IDS[1], IDS[0] }, Order(r));
+        Assert.Equal(new Point3d(-60, 55, 1), r.Guide.PointAtEnd);
 
         // Reverse runs the order and the guide backwards; numbers still count from 1.
         var ahead = Plan(new CalloutRecipe());
@@ -121,7 +125,8 @@ public class AnnotationTests
     [Fact]
     public void Rectangle_badges_plane_shift_and_lettered_numbering()
     {
-        var r = Plan(new CalloutRecipe { Kind = CalloutKind.Rectangle, Width = 10, Height = 4, PlaneShift = 4, Numbering = (int)CalloutNumbering.Small });
+        // Kind and Numbering hold the dialog's indexes: Circle, Rectangle; "1,2,3", "a,b,c", "A,B,C".
+        var r = Plan(new CalloutRecipe { Kind = 1, Width = 10, Height = 4, PlaneShift = 4, Numbering = 1 });
         Assert.Equal(new[] { "a", "b", "c", "d" }, r.Spots.Select(s => s.Text));
         foreach (var s in r.Spots)
         {
@@ -135,13 +140,13 @@ public class AnnotationTests
             Assert.True(s.Badge.ClosestPoint(s.Leader.To, out double t) && s.Badge.PointAt(t).DistanceTo(s.Leader.To) < 1e-6);
         }
 
-        Assert.Equal("7", CalloutPlan.Numbered(7, (int)CalloutNumbering.Numbers));
-        Assert.Equal("z", CalloutPlan.Numbered(26, (int)CalloutNumbering.Small));
-        Assert.Equal("aa", CalloutPlan.Numbered(27, (int)CalloutNumbering.Small));
-        Assert.Equal("zz", CalloutPlan.Numbered(702, (int)CalloutNumbering.Small));
-        Assert.Equal("aaa", CalloutPlan.Numbered(703, (int)CalloutNumbering.Small));
-        Assert.Equal("AB", CalloutPlan.Numbered(28, (int)CalloutNumbering.Capitals));
-        Assert.Equal("", CalloutPlan.Numbered(0, (int)CalloutNumbering.Small));
+        Assert.Equal("7", CalloutPlan.Numbered(7, 0));
+        Assert.Equal("z", CalloutPlan.Numbered(26, 1));
+        Assert.Equal("aa", CalloutPlan.Numbered(27, 1));
+        Assert.Equal("zz", CalloutPlan.Numbered(702, 1));
+        Assert.Equal("aaa", CalloutPlan.Numbered(703, 1));
+        Assert.Equal("AB", CalloutPlan.Numbered(28, 2));
+        Assert.Equal("", CalloutPlan.Numbered(0, 1));
     }
 
     [Fact]

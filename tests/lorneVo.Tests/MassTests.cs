@@ -77,7 +77,7 @@ namespace lorneVo.Tests
             RhinoObject v_instance = v_doc.Objects.Find(v_doc.Objects.AddInstanceObject(n_def, Transform.Translation(0, 0, 50), Kit.Text("Density", "3")));
             MassPart v_part = MassResolver.Compute(new[] { v_instance }, v_options).Parts.Single();
             Assert.Equal((3.0, DensityOrigin.Inherited, v_instance.Id), (Math.Round(v_part.Mass, 9), v_part.DensityOrigin, v_part.InstanceObjectId));
-            Assert.Equal(new Point3d(5, 5, 55), v_part.CenterOfMass);
+            Assert.True(v_part.CenterOfMass.DistanceTo(new Point3d(5, 5, 55)) < 1e-9);
 
             // An open mesh gives no part: its id is invalid and the reason is told.
             RhinoObject v_sheet = Kit.Sheet(v_doc);

@@ -7,7 +7,6 @@ using Rhino;
 using Rhino.ApplicationSettings;
 using Rhino.Commands;
 using Rhino.DocObjects;
-using Rhino.Geometry;
 using Xunit;
 using ZensaVan.Localization;
 

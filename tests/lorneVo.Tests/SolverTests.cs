@@ -96,6 +96,9 @@ namespace lorneVo.Tests
             Assert.Equal(2, v_runs.Count);
             Point3d v_box = Kit.Moved(v_scene.Bodies[0].Body.CenterOfMass, v_runs[0].FinalTransform);
             Assert.True(v_box.DistanceTo(new Point3d(10, 10, 10)) < 0.5, v_box.ToString());
+            Assert.Equal(TippingOutcome.DidNotStart, v_runs[0].Outcome);
+            // The run ends once the scene rests, long before the 20 s limit.
+            Assert.True(v_runs[1].Duration < 5, v_runs[1].Duration.ToString());
             Point3d v_post = Kit.Moved(v_scene.Bodies[1].Body.CenterOfMass, v_runs[1].FinalTransform);
             Assert.True(v_post.Z < 10, v_post.ToString());
             Assert.Equal(TippingOutcome.Overturned, v_runs[1].Outcome);

@@ -779,7 +779,8 @@ namespace galvaVex.Physics.Solvers
             {
                 JVector v_position = v_track.Body.Position;
                 JQuaternion v_orientation = v_track.Body.Orientation;
-                // The absolute dot of two unit quaternions is the cosine of half the turn between them.
+                // The absolute dot of two unit quaternions is the cosine of half the turn between
+                // them.
                 double f_dot = Math.Min(1.0, Math.Abs(JQuaternion.Dot(v_track.MarkOrientation, v_orientation)));
                 if ((v_position - v_track.MarkPosition).Length() > f_distance || 2.0 * Math.Acos(f_dot) > REST_SPIN * REST_WINDOW)
                 {
