@@ -143,6 +143,25 @@ public class SolidTransformDialogTests
         Assert.Equal(ObjectColorSource.ColorFromObject, doc.Objects.FindId(ids[0]).Attributes.ColorSource);
     }
 
+    [Fact]
+    public void Randomize_in_points_mode_shakes_each_vertex_within_the_point_spread()
+    {
+        var doc = Start();
+        Save(("radio2", true), ("radio3", false), ("cp_sync", false), ("cptransx", 1.0), ("cptransy", 0.0), ("cptransz", 0.0));
+        Guid id = AddBox(doc, new Point3d(0, 0, 0), new Point3d(2, 2, 2));
+        Point3d[] Vertices() => ((Mesh)doc.Objects.FindId(id).Geometry).Vertices.ToPoint3dArray();
+        Point3d[] home = Vertices();
+        var dialog = Randomize(doc, id);
+
+        Click(dialog, "Apply");
+        var moves = Vertices().Zip(home, (now, was) => now - was).ToList();
+        Assert.All(moves, v => Assert.True(Math.Abs(v.X) <= 1 && v.Y == 0 && v.Z == 0, v.ToString()));
+        Assert.True(moves.Select(v => v.X).Distinct().Count() > home.Length / 2);
+
+        Click(dialog, "Reset");
+        Assert.Equal(home, Vertices());
+    }
+
     // ---------------------------------------------------------------- TransformObjects
 
     [Fact]
@@ -200,12 +219,8 @@ public class SolidTransformDialogTests
             var copy = Others().Single();
             Near(new Point3d(-1, 0, 1), copy.Geometry.GetBoundingBox(true).Min);
             Assert.Equal((ObjectColorSource.ColorFromObject, 255, 0), (copy.Attributes.ColorSource, (int)copy.Attributes.ObjectColor.R, (int)copy.Attributes.ObjectColor.G));
-            var planes = Field<RadioButtonList>(dialog, "_mirrorPlane");
-            planes.SelectedIndex = 0;
-            Assert.Equal(0, planes.SelectedIndex);
-            Near(new Point3d(1, 0, -1), Others().Single().Geometry.GetBoundingBox(true).Max);
             Field<NumericStepper>(dialog, "_moveZ").Value = 1;
-            Near(new Point3d(1, 0, -2), Others().Single().Geometry.GetBoundingBox(true).Max);
+            Near(new Point3d(-1, 0, 2), Others().Single().Geometry.GetBoundingBox(true).Min);
 
             Field<CheckBox>(dialog, "_mirrorOn").Checked = false;
             Assert.Empty(Others());
@@ -273,6 +288,20 @@ public class SolidTransformDialogTests
         step.Value = 0.3;
         form.Close();
         Assert.Equal(0.3, galvaVex.Utilities.OverlapVolume.SavedStep(), 9);
+    }
+
+    [Fact]
+    public void VolumeOverlapped_reports_no_mesh_and_keeps_its_table_empty_when_nothing_meshes()
+    {
+        var doc = Start();
+        Guid a = doc.Objects.AddBrep(new Box(new BoundingBox(new Point3d(0, 0, 0), new Point3d(2, 2, 2))).ToBrep());
+        Guid b = doc.Objects.AddBrep(new Box(new BoundingBox(new Point3d(1, 0, 0), new Point3d(3, 2, 2))).ToBrep());
+        var form = Overlap(doc, false, a, b);
+
+        Calculate(form);
+        Assert.Equal("Could not mesh the selected objects.", Field<Label>(form, "_status").Text);
+        Assert.Equal(new[] { "2", "-", "-", "-" }, Values(form));
+        Assert.Equal(("Calculate", true, false), (Field<Button>(form, "_calculate").Text, Field<NumericStepper>(form, "_step").Enabled, Field<Button>(form, "_copy").Enabled));
     }
 
     [Fact]

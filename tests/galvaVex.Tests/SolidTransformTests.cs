@@ -7,6 +7,7 @@ using Rhino;
 using Rhino.Display;
 using Rhino.DocObjects;
 using Rhino.Geometry;
+using Rhino.UI;
 using Xunit;
 
 namespace galvaVex.Tests;
@@ -175,6 +176,80 @@ public class SolidTransformTests
         Assert.Equal((fills, styles), (after.ShowClippingFills, after.UseSectionStyles));
     }
 
+    [Fact]
+    public void TrimBoxForm_carries_mouse_drags_and_typed_sizes_to_the_session_and_keeps_its_settings()
+    {
+        Host.Start();
+        Eto.Headless.HeadlessPlatform.Start();
+        var doc = RhinoDoc.Create(null);
+        Guid a = AddBox(doc, new Point3d(1, 1, 0), new Point3d(2, 2, 1));
+        ZensaVan.Utilities.UTL.SaveSetting(IniPath, "trimbox", "fill", true);
+        TrimBoxForm.Open(doc, Frame(), new List<Guid> { a });
+        TrimBoxForm Open() => (TrimBoxForm)typeof(TrimBoxForm).GetField("_open", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        var form = Open();
+        var session = Field<TrimBoxSession>(form, "_session");
+        var sizes = Field<NumericStepper[]>(form, "_sizes");
+        Assert.Equal(new[] { 10.0, 4, 2 }, sizes.Select(s => s.Value));
+
+        // A drag on the +X arrow in the Top view pushes that face by the pointer's travel, and the steppers follow.
+        var view = doc.Views.Find("Top", false);
+        view.ActiveViewport.ZoomBoundingBox(new BoundingBox(new Point3d(-95, -98, -99), new Point3d(105, 102, 101)));
+        view.ActiveViewport.GetWorldToScreenScale(session.Box.Centre, out double pixels);
+        void Drag(int from, int to)
+        {
+            System.Drawing.Point centre = ToScreen(view.ActiveViewport, session.Box.Centre);
+            MouseCallbackEventArgs At(int dx) => new(view, MouseButton.Left, new System.Drawing.Point(centre.X + dx, centre.Y));
+            MouseCallback.RaiseMouseDown(At(from));
+            if (to != from) MouseCallback.RaiseMouseMove(At(to));
+            MouseCallback.RaiseMouseUp(At(to));
+        }
+        Drag(45, 75);
+        Assert.Equal(5 + 30 / pixels, session.Box.X.Max, 6);
+        Assert.Equal(Math.Round(10 + 30 / pixels, 6), sizes[0].Value);
+        // A drag on the centre moves the whole box; a click without travel on a face asks for a
+        // number, and none typed changes nothing.
+        Drag(0, -60);
+        Assert.Equal(5 + (15 - 60) / pixels, session.Box.Centre.X, 6);
+        TrimFrame before = session.Box;
+        Drag(45, 45);
+        Assert.Equal((before.Centre, before.X), (session.Box.Centre, session.Box.X));
+        Assert.False(Field<TrimBoxHandles>(form, "_handles").Dragging);
+
+        // A typed size spreads about the middle; one at or below the least width is put back.
+        sizes[1].Value = 20;
+        Assert.Equal(20, session.Box.Y.Length, 9);
+        sizes[2].Value = 0;
+        Assert.Equal((2.0, 2.0), (sizes[2].Value, session.Box.Z.Length));
+
+        Field<CheckBox>(form, "_fill").Checked = false;
+        var plane = doc.Objects.First(o => session.Owns(o.Id));
+        Assert.Equal(SectionBackgroundFillMode.None, plane.Attributes.CustomSectionStyle.BackgroundFillMode);
+        Field<CheckBox>(form, "_showHandles").Checked = false;
+        Assert.False(Field<TrimBoxHandles>(form, "_handles").Enabled || Field<TrimBoxMouse>(form, "_mouse").Enabled);
+
+        // Opening another panel closes this one, ends its session and hands its settings on.
+        TrimBoxForm.Open(doc, Frame(), new List<Guid> { a });
+        Assert.True(session.Ended);
+        Assert.DoesNotContain(doc.Objects, o => session.Owns(o.Id));
+        var next = Open();
+        Assert.NotSame(form, next);
+        Assert.Equal((false, false), (Field<CheckBox>(next, "_fill").Checked, Field<CheckBox>(next, "_showHandles").Checked));
+        next.Close();
+        Assert.False(TrimBoxForm.IsOpen);
+        ZensaVan.Utilities.UTL.SaveSetting(IniPath, "trimbox", "showhandles", true);
+    }
+
+    [Fact]
+    public void TrimBoxInput_reads_a_number_and_takes_blank_or_unreadable_text_as_cancel()
+    {
+        MethodInfo parse = typeof(TrimBoxInput).GetMethod("Parse", BindingFlags.NonPublic | BindingFlags.Static);
+        double? Parse(string text) => (double?)parse.Invoke(null, new object[] { text });
+        Assert.Equal(-2.5, Parse("-2.5"));
+        Assert.Equal(1e3, Parse("1e3"));
+        Assert.Null(Parse("  "));
+        Assert.Null(Parse("ten"));
+    }
+
     // ---------------------------------------------------------------- z alignment
 
     [Fact]
@@ -239,22 +314,22 @@ public class SolidTransformTests
         Point3d At(Guid id) => BoxOf(doc, id).Min;
         dialog.Shown += delegate
         {
-            Field<NumericStepper>(dialog, "_scale").Value = 2;
-            // Slider 100 of 200 at scale 2 pushes each home its own distance again along X.
+            Field<NumericStepper>(dialog, "_scale").Value = 3;
+            // Slider 100 of 200 at scale 3 pushes each home one and a half times its distance out along X.
             x.Value = 100;
-            Near(new Point3d(20, 0, 0), At(one));
-            Near(new Point3d(-20, 4, 2), At(two));
+            Near(new Point3d(25, 0, 0), At(one));
+            Near(new Point3d(-25, 4, 2), At(two));
             y.Value = 50;
-            Near(new Point3d(20, -1, 0), At(one));
+            Near(new Point3d(25, -1.5, 0), At(one));
 
             Field<CheckBox>(dialog, "_linked").Checked = true;
             Assert.False(y.Enabled || z.Enabled);
             Assert.Equal((100, 100), (y.Value, z.Value));
-            Near(new Point3d(20, -2, -1), At(one));
+            Near(new Point3d(25, -3, -1.5), At(one));
             x.Value = 0;
             Near(new Point3d(10, 0, 0), At(one));
             x.Value = 200;
-            Near(new Point3d(-30, 8, 4), At(two));
+            Near(new Point3d(-40, 10, 5), At(two));
             dialog.AbortButton.PerformClick();
         };
         dialog.ShowModal();
@@ -263,7 +338,7 @@ public class SolidTransformTests
         Near(new Point3d(-10, 4, 2), At(two));
         // Scale and link are remembered even on cancel, and read back by the next dialog.
         var again = new ExplodedViewDialog(bundles, homes, Point3d.Origin);
-        Assert.Equal(2, Field<NumericStepper>(again, "_scale").Value);
+        Assert.Equal(3, Field<NumericStepper>(again, "_scale").Value);
         Assert.False(Field<Slider>(again, "_alongY").Enabled);
     }
 

@@ -25,6 +25,7 @@ namespace lorneVo.Tests
             string s_home = Path.Combine(Path.GetTempPath(), "lorneVo-tests-" + Environment.ProcessId);
             Directory.CreateDirectory(s_home);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", s_home);
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(s_home, true); } catch (IOException) { } };
         }
 
         public static RhinoDoc Doc() => RhinoDoc.Create(null);
