@@ -228,6 +228,7 @@ namespace Rhino.Geometry
                 res.Add(t);
             }
             if (includeEnds && !IsClosed && Math.Abs(total % segmentLength) < 1e-9 * Math.Max(1, total)) res.Add(reverse ? Domain.T0 : Domain.T1);
+            if (reverse) res.Reverse();
             return res.ToArray();
         }
 

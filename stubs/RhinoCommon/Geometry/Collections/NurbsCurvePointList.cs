@@ -41,7 +41,7 @@ namespace Rhino.Geometry.Collections
             var d = m_curve.Domain;
             if (value <= d.T0 || value >= d.T1 || multiplicity < 1) return false;
             int have = NurbsKit.Multiplicity(m_curve.m_knots, value);
-            int add = Math.Min(multiplicity, m_curve.Degree) - have;
+            int add = Math.Min(multiplicity, m_curve.Degree - have);
             if (add <= 0) return true;
             NurbsKit.Insert(ref m_curve.m_knots, ref m_curve.m_cv, m_curve.m_order, value, add);
             return true;
