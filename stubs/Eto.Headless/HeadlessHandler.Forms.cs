@@ -25,6 +25,12 @@ namespace Eto.Headless
                 (p_args[0] as Action)?.Invoke();
                 return true;
             }
+            if (s_name == "get_VisualControls")
+            {
+                // A container's children are what it shows, so loading recurses to them.
+                result = (Owner as Eto.Forms.Container)?.Controls.Where(c => c != null).ToArray() ?? new Control[0];
+                return true;
+            }
             if (Is<MessageBox.IHandler>() && s_name == "ShowDialog")
             {
                 result = DialogResult.None;

@@ -167,6 +167,7 @@ namespace Eto.Headless
                 case "ShowHeader":
                 case "Closeable":
                 case "AllowEmptySelection":
+                case "RecurseToChildren":
                     if (type == typeof(bool)) return true;
                     break;
                 case "SelectedIndex":

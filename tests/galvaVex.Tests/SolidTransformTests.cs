@@ -19,8 +19,6 @@ namespace galvaVex.Tests;
 /// </summary>
 public class SolidTransformTests
 {
-    const double TOL = 1e-9;
-
     /// <summary>A box 10 by 4 by 2 with its low corner at the origin.</summary>
     static TrimFrame Frame() => TrimFrame.From(new Box(Plane.WorldXY, new Interval(0, 10), new Interval(0, 4), new Interval(0, 2)));
 
