@@ -2,6 +2,7 @@ using galvaVex.UI;
 using galvaVex.Utilities;
 using Rhino;
 using Rhino.Geometry;
+using Button = Eto.Forms.Button;
 using Xunit;
 using ZensaVan.Utilities;
 
@@ -140,5 +141,35 @@ public class UtilityTests
 
         var v_grid = new DensityGridPanel("hint");
         Assert.Equal(new[] { "Steel", "Gold" }, v_grid.Rows.Select(e => e.Name));
+    }
+
+    [Fact]
+    public void Report_dialogs_copy_their_text_and_sort_numbers_as_numbers()
+    {
+        Host.Start();
+        Eto.Headless.HeadlessPlatform.Start();
+        var v_report = new ReportDialog("Title", "a\nb");
+        v_report.DefaultButton.PerformClick();
+        Assert.Equal("a\nb", Eto.Forms.Clipboard.Instance.Text);
+
+        var v_sections = new List<ReportSection>
+        {
+            new ReportSection("First", new[] { "N", "Name" }, new List<string[]> { new[] { "10", "b" }, new[] { "9", "a" } }),
+            new ReportSection(null, new[] { "X" }, new List<string[]> { new[] { "1" } }),
+        };
+        Button Copy(Eto.Forms.Dialog<bool> v_dialog) => v_dialog.Children.OfType<Button>().Single(b => b.Text.StartsWith("Copy"));
+        var v_stacked = new TableReportDialog("T", v_sections);
+        // Header clicks sort numbers as numbers, descending first.
+        var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+        var v_sheet = ((System.Collections.IList)typeof(TableReportDialog).GetField("_sheets", flags).GetValue(v_stacked))[0];
+        var v_grid = (Eto.Forms.GridView)v_sheet.GetType().GetField("Grid").GetValue(v_sheet);
+        var v_click = typeof(TableReportDialog).GetMethod("OnHeaderClick", flags);
+        v_click.Invoke(null, new[] { v_sheet, new Eto.Forms.GridColumnEventArgs(v_grid.Columns[0]) });
+        v_click.Invoke(null, new[] { v_sheet, new Eto.Forms.GridColumnEventArgs(v_grid.Columns[0]) });
+        Copy(v_stacked).PerformClick();
+        Assert.Equal("First\nN\tName\n9\ta\n10\tb\n\nX\n1\n\n", Eto.Forms.Clipboard.Instance.Text.Replace("\r", ""));
+
+        Copy(new TableReportDialog("T", v_sections, true)).PerformClick();
+        Assert.Equal("First\t\t\t\nN\tName\t\tX\n10\tb\t\t1\n9\ta\t\t\n", Eto.Forms.Clipboard.Instance.Text.Replace("\r", ""));
     }
 }
