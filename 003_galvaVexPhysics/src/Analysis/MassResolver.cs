@@ -251,7 +251,7 @@ namespace galvaVex.Physics.Analysis
                     bool b_fastClosed = b_fast && (v_mesh.IsClosed || v_brep.IsSolid);
                     if (b_closed || b_fastClosed)
                     {
-                        e_source = (b_closed ? MassSource.PolyhedralMesh : MassSource.RenderMesh);
+                        e_source = (b_closed ? MassSource.PolyhedralMesh : MassSource.SubDMesh);
                         VolumeMassProperties v_meshProps = VolumeMassProperties.Compute(v_mesh);
                         if (v_meshProps != null)
                         {
