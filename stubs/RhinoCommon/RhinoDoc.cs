@@ -34,13 +34,6 @@ namespace Rhino
         /// <summary>Makes a new empty document that is not the active one.</summary>
         public static RhinoDoc CreateHeadless(string file3dmTemplatePath) => new RhinoDoc(true);
 
-        public static RhinoDoc FromRuntimeSerialNumber(uint serialNumber)
-            => s_docs.Find(d => d.RuntimeSerialNumber == serialNumber);
-
-        public static RhinoDoc FromId(int docId) => s_docs.Find(d => d.DocumentId == docId);
-
-        public static RhinoDoc[] OpenDocuments() => s_docs.ToArray();
-
         RhinoDoc(bool headless)
         {
             IsHeadless = headless;
@@ -61,14 +54,7 @@ namespace Rhino
         }
 
         public uint RuntimeSerialNumber { get; }
-        public int DocumentId => (int)RuntimeSerialNumber;
         public bool IsHeadless { get; }
-        public bool IsAvailable => !m_disposed;
-        public bool IsOpening => false;
-        public bool IsClosing => false;
-        public bool IsLocked => false;
-        public bool IsReadOnly => false;
-        public bool IsSendingMail => false;
 
         public ObjectTable Objects { get; }
         public LayerTable Layers { get; }
@@ -85,25 +71,14 @@ namespace Rhino
 
         public string Name { get; set; } = "";
         public string Path { get; set; } = "";
-        public string TemplateFileUsed => "";
         public bool Modified { get; set; }
 
         public double ModelAbsoluteTolerance { get; set; } = 0.001;
-        public double ModelRelativeTolerance { get; set; } = 0.0;
         public double ModelAngleToleranceRadians { get; set; } = Math.PI / 180.0;
-        public double ModelAngleToleranceDegrees
-        {
-            get => ModelAngleToleranceRadians * 180.0 / Math.PI;
-            set => ModelAngleToleranceRadians = value * Math.PI / 180.0;
-        }
-        public double ModelDistanceDisplayPrecision { get; set; } = 2;
-        public int DistanceDisplayPrecision { get; set; } = 2;
         public UnitSystem ModelUnitSystem { get; set; } = UnitSystem.Millimeters;
         public double PageAbsoluteTolerance { get; set; } = 0.001;
-        public double PageAngleToleranceRadians { get; set; } = Math.PI / 180.0;
         public UnitSystem PageUnitSystem { get; set; } = UnitSystem.Millimeters;
         public bool LayoutSpaceAnnotationScalingEnabled { get; set; } = true;
-        public bool ModelSpaceAnnotationScalingEnabled { get; set; } = true;
 
         public ObjectAttributes CreateDefaultAttributes()
             => new ObjectAttributes { LayerIndex = Layers.CurrentLayerIndex };
@@ -119,7 +94,6 @@ namespace Rhino
         uint m_nextUndo = 1;
         readonly Stack<uint> m_undo = new Stack<uint>();
 
-        public bool UndoRecordingEnabled { get; set; } = true;
         public bool UndoRecordingIsActive => m_undo.Count > 0;
         public uint CurrentUndoRecordSerialNumber => m_undo.Count > 0 ? m_undo.Peek() : 0;
 
@@ -168,13 +142,10 @@ namespace Rhino
             if (ReferenceEquals(s_active, this)) SetActive(null);
         }
 
-        public override string ToString() => string.IsNullOrEmpty(Name) ? "Untitled" : Name;
-
         // ---- static events raised by the tables ----
         public static event EventHandler<DocumentEventArgs> NewDocument;
         public static event EventHandler<DocumentEventArgs> CloseDocument;
         public static event EventHandler<DocumentEventArgs> ActiveDocumentChanged;
-        public static event EventHandler<DocumentOpenEventArgs> EndOpenDocument;
         public static event EventHandler<RhinoObjectEventArgs> AddRhinoObject;
         public static event EventHandler<RhinoObjectEventArgs> DeleteRhinoObject;
         public static event EventHandler<RhinoObjectEventArgs> UndeleteRhinoObject;
@@ -186,7 +157,6 @@ namespace Rhino
 
         internal void OnAdd(RhinoObject o) { Modified = true; AddRhinoObject?.Invoke(this, new RhinoObjectEventArgs(o)); }
         internal void OnDelete(RhinoObject o) { Modified = true; DeleteRhinoObject?.Invoke(this, new RhinoObjectEventArgs(o)); }
-        internal void OnUndelete(RhinoObject o) { Modified = true; UndeleteRhinoObject?.Invoke(this, new RhinoObjectEventArgs(o)); }
         internal void OnReplace(RhinoObject oldObject, RhinoObject newObject) { Modified = true; ReplaceRhinoObject?.Invoke(this, new RhinoReplaceObjectEventArgs(this, oldObject, newObject)); }
         internal void OnModifyAttributes(RhinoObject o, ObjectAttributes oldAttributes, ObjectAttributes newAttributes) { Modified = true; ModifyObjectAttributes?.Invoke(this, new RhinoModifyObjectAttributesEventArgs(this, o, oldAttributes, newAttributes)); }
         internal void OnSelect(RhinoObject[] objects, bool selected)

@@ -7,20 +7,13 @@ namespace Rhino
     {
         public const double ZeroTolerance = 2.3283064365386963e-10;
         public const double UnsetValue = -1.23432101234321e+308;
-        public const float UnsetSingle = -1.234321e+38f;
         public const double SqrtEpsilon = 1.490116119385e-8;
-        public const double Epsilon = 2.2204460492503131e-16;
-        public const double DefaultAngleTolerance = Math.PI / 180.0;
-        public const double DefaultDistanceToleranceMillimeters = 0.01;
         public const double TwoPI = 2.0 * Math.PI;
-        public const double HalfPI = 0.5 * Math.PI;
-        public const double QuarterPI = 0.25 * Math.PI;
 
         public static double ToRadians(double degrees) => degrees * (Math.PI / 180.0);
         public static double ToDegrees(double radians) => radians * (180.0 / Math.PI);
 
         public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);
-        public static bool IsValidSingle(float x) => x != UnsetSingle && !float.IsNaN(x) && !float.IsInfinity(x);
 
         public static bool EpsilonEquals(double x, double y, double epsilon)
         {
@@ -30,29 +23,6 @@ namespace Rhino
             if (Math.Abs(x) < epsilon && Math.Abs(y) < epsilon) return Math.Abs(x - y) < epsilon;
             if (x >= y - epsilon && x <= y + epsilon) return true;
             return false;
-        }
-
-        public static bool EpsilonEquals(float x, float y, float epsilon) => EpsilonEquals((double)x, (double)y, (double)epsilon);
-
-        public static double Clamp(double value, double bound1, double bound2)
-        {
-            double lo = Math.Min(bound1, bound2), hi = Math.Max(bound1, bound2);
-            return value < lo ? lo : (value > hi ? hi : value);
-        }
-
-        public static int Clamp(int value, int bound1, int bound2)
-        {
-            int lo = Math.Min(bound1, bound2), hi = Math.Max(bound1, bound2);
-            return value < lo ? lo : (value > hi ? hi : value);
-        }
-
-        public static double Wrap(double value, double bound1, double bound2)
-        {
-            double lo = Math.Min(bound1, bound2), hi = Math.Max(bound1, bound2), span = hi - lo;
-            if (span <= 0.0) return lo;
-            double r = (value - lo) % span;
-            if (r < 0) r += span;
-            return lo + r;
         }
 
         // Metres per one unit of each unit system (CustomUnits/None/Unset: 1).

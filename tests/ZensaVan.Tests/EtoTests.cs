@@ -177,8 +177,8 @@ namespace ZensaVan.Tests
         }
 
         /// <summary>
-        /// Loads as a shown window's content does (the list makes its buttons on load). The headless platform does not
-        /// load a window's content, so the test does the platform's part.
+        /// Loads as a shown window's content does (the list makes its buttons on load); the list is on no window, so the
+        /// test loads it itself.
         /// </summary>
         private class LoadedRadioButtonList : RadioButtonListPlus
         {

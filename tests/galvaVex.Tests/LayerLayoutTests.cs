@@ -217,8 +217,8 @@ public class LayerLayoutTests
         var named = dialog.Children.OfType<DropDown>().First(d => d.Items.Count > 2);
         var unit = dialog.Children.OfType<DropDown>().First(d => d.Items.Count == 2);
         var turn = dialog.Children.OfType<RadioButtonList>().Single();
-        // The headless platform loads no child of a window, and a radio list makes its buttons
-        // (and answers a change) only once loaded: load it as an opening window would.
+        // The dialog is not shown, and a radio list makes its buttons (and answers a change) only
+        // once loaded: load it as an opening window would.
         typeof(Control).GetMethod("OnLoad", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(turn, new object[] { EventArgs.Empty });
         var steppers = dialog.Children.OfType<NumericStepper>().ToList();
         // Custom first, then the library: A4 is the sixth entry.

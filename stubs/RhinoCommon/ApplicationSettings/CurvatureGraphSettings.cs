@@ -6,10 +6,7 @@ namespace Rhino.ApplicationSettings
     public static class CurvatureGraphSettings
     {
         public static Color CurveHairColor { get; set; } = Color.FromArgb(255, 0, 0);
-        public static Color SurfaceHairColor1 { get; set; } = Color.FromArgb(255, 0, 0);
-        public static Color SurfaceHairColor2 { get; set; } = Color.FromArgb(0, 255, 0);
         public static int HairScale { get; set; } = 100;
         public static int HairDensity { get; set; } = 1;
-        public static int SampleDensity { get; set; } = 2;
     }
 }

@@ -12,21 +12,8 @@ namespace Rhino.Collections
 
         public ArchivableDictionary() { }
 
-        public int Count => m_items.Count;
-        public ICollection<string> Keys => m_items.Keys;
-        public object this[string key]
-        {
-            get => m_items.TryGetValue(key, out object v) ? v : null;
-            set => m_items[key] = value;
-        }
-        public bool ContainsKey(string key) => m_items.ContainsKey(key);
-        public bool Remove(string key) => m_items.Remove(key);
-        public void Clear() => m_items.Clear();
-
         public bool Set(string key, bool value) { m_items[key] = value; return true; }
         public bool Set(string key, int value) { m_items[key] = value; return true; }
-        public bool Set(string key, double value) { m_items[key] = value; return true; }
-        public bool Set(string key, string value) { m_items[key] = value; return true; }
 
         public bool TryGetInteger(string key, out int value)
         {

@@ -24,22 +24,8 @@ namespace Rhino.Commands
         public virtual string LocalName => EnglishName;
         public Guid Id { get; }
         public PlugIn PlugIn { get; internal set; }
-        public PersistentSettings Settings
-        {
-            get
-            {
-                if (m_settings == null)
-                    m_settings = PlugIn != null ? PlugIn.Settings.AddChild("Commands").AddChild(EnglishName) : new PersistentSettings();
-                return m_settings;
-            }
-        }
-        PersistentSettings m_settings;
-
-        public virtual bool IsRunning => s_stack.Contains(this);
 
         protected abstract Result RunCommand(RhinoDoc doc, RunMode mode);
-
-        protected virtual void OnHelp() { }
 
         /// <summary>Runs the command the way the command line does: while it runs, InCommand() is true.</summary>
         public Result Run(RhinoDoc doc, RunMode mode)
@@ -51,21 +37,7 @@ namespace Rhino.Commands
 
         public static bool InCommand() => s_stack.Count > 0;
 
-        public static Command[] GetCommandStack() => s_stack.ToArray();
-
         public static bool IsCommand(string name) => Find(name) != null;
-
-        public static bool IsValidCommandName(string name)
-            => !string.IsNullOrEmpty(name) && char.IsLetter(name[0]) && name.All(c => char.IsLetterOrDigit(c) || c == '_');
-
-        public static Guid LookupCommandId(string name, bool searchForEnglishName)
-            => Find(name)?.Id ?? Guid.Empty;
-
-        public static string LookupCommandName(Guid commandId, bool englishName)
-        {
-            var c = s_registered.FirstOrDefault(x => x.Id == commandId);
-            return c == null ? null : (englishName ? c.EnglishName : c.LocalName);
-        }
 
         /// <summary>Adds a command to the table that RhinoApp.RunScript looks names up in.</summary>
         public static void Register(Command command, PlugIn plugIn)
@@ -85,8 +57,6 @@ namespace Rhino.Commands
             return s_registered.FirstOrDefault(c => string.Equals(c.EnglishName, name, StringComparison.OrdinalIgnoreCase))
                 ?? s_registered.FirstOrDefault(c => string.Equals(c.LocalName, name, StringComparison.OrdinalIgnoreCase));
         }
-
-        public static Command[] RegisteredCommands() => s_registered.ToArray();
 
         internal static Guid DeterministicId(string text)
         {

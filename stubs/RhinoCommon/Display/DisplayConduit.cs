@@ -24,7 +24,6 @@ namespace Rhino.Display
         }
 
         protected virtual void CalculateBoundingBox(CalculateBoundingBoxEventArgs e) { }
-        protected virtual void CalculateBoundingBoxZoomExtents(CalculateBoundingBoxEventArgs e) { CalculateBoundingBox(e); }
         protected virtual void PreDrawObjects(DrawEventArgs e) { }
         protected virtual void PostDrawObjects(DrawEventArgs e) { }
         protected virtual void DrawForeground(DrawEventArgs e) { }
@@ -59,10 +58,8 @@ namespace Rhino.Display
             Display = new DisplayPipeline(m_viewport);
         }
 
-        public RhinoView View => m_view;
         public RhinoViewport Viewport => m_viewport;
         public DisplayPipeline Display { get; }
-        public RhinoDoc RhinoDoc => m_view?.Document;
     }
 
     public class CalculateBoundingBoxEventArgs : DrawEventArgs
@@ -70,9 +67,6 @@ namespace Rhino.Display
         BoundingBox m_box = BoundingBox.Empty;
 
         public CalculateBoundingBoxEventArgs(RhinoView view) : base(view) { }
-
-        /// <summary>The union of the boxes the conduits included.</summary>
-        public BoundingBox BoundingBox => m_box;
 
         public void IncludeBoundingBox(BoundingBox box)
         {

@@ -53,11 +53,6 @@ namespace Rhino.Display
         public string EnglishName { get; set; }
         public string LocalName { get; set; }
         public DisplayPipelineAttributes DisplayAttributes { get; }
-        public bool InMenu { get; set; } = true;
-
-        public override string ToString() => EnglishName;
-
-        public static DisplayModeDescription[] GetDisplayModes() => s_modes.Select(m => new DisplayModeDescription(m)).ToArray();
 
         public static DisplayModeDescription GetDisplayMode(Guid id)
         {
@@ -82,17 +77,6 @@ namespace Rhino.Display
             s_modes[i] = new DisplayModeDescription(displayMode);
             return true;
         }
-
-        public static Guid AddDisplayMode(DisplayModeDescription displayMode)
-        {
-            if (displayMode == null) return Guid.Empty;
-            var copy = new DisplayModeDescription(Guid.NewGuid(), displayMode.EnglishName);
-            copy.DisplayAttributes.CopyFrom(displayMode.DisplayAttributes);
-            s_modes.Add(copy);
-            return copy.Id;
-        }
-
-        public static bool DeleteDisplayMode(Guid id) => s_modes.RemoveAll(x => x.Id == id) > 0;
     }
 
     public class DisplayPipelineAttributes
@@ -110,11 +94,6 @@ namespace Rhino.Display
         public FrameBufferFillMode FillMode { get; set; } = FrameBufferFillMode.DefaultColor;
 
         public void SetFill(Color singleColor) { m_fillTop = m_fillBottom = m_fillTopRight = m_fillBottomRight = singleColor; }
-        public void SetFill(Color gradientTop, Color gradientBottom) { m_fillTop = m_fillTopRight = gradientTop; m_fillBottom = m_fillBottomRight = gradientBottom; }
-        public void SetFill(Color gradientTopLeft, Color gradientBottomLeft, Color gradientTopRight, Color gradientBottomRight)
-        {
-            m_fillTop = gradientTopLeft; m_fillBottom = gradientBottomLeft; m_fillTopRight = gradientTopRight; m_fillBottomRight = gradientBottomRight;
-        }
         public void GetFill(out Color topLeft, out Color bottomLeft, out Color topRight, out Color bottomRight)
         {
             topLeft = m_fillTop; bottomLeft = m_fillBottom; topRight = m_fillTopRight; bottomRight = m_fillBottomRight;
@@ -122,8 +101,6 @@ namespace Rhino.Display
 
         public bool ShowClippingFills { get; set; } = true;
         public bool UseSectionStyles { get; set; }
-        public bool ShowGrid { get; set; } = true;
-        public bool CastShadows { get; set; }
 
         public int ShadowMemoryUsage { get; set; } = 4;
         public int SkylightShadowQuality { get; set; } = 1;
@@ -138,16 +115,6 @@ namespace Rhino.Display
         {
             var c = (DisplayPipelineAttributes)MemberwiseClone();
             return c;
-        }
-
-        internal void CopyFrom(DisplayPipelineAttributes other)
-        {
-            FillMode = other.FillMode;
-            other.GetFill(out m_fillTop, out m_fillBottom, out m_fillTopRight, out m_fillBottomRight);
-            ShowClippingFills = other.ShowClippingFills; UseSectionStyles = other.UseSectionStyles; ShowGrid = other.ShowGrid; CastShadows = other.CastShadows;
-            ShadowMemoryUsage = other.ShadowMemoryUsage; SkylightShadowQuality = other.SkylightShadowQuality; ShadowSoftEdgeQuality = other.ShadowSoftEdgeQuality;
-            ShadowEdgeBlur = other.ShadowEdgeBlur; ShadowBiasX = other.ShadowBiasX; ShadowTransparencyTolerance = other.ShadowTransparencyTolerance;
-            ShadowColor = other.ShadowColor; ShadowIntensity = other.ShadowIntensity;
         }
     }
 }

@@ -34,16 +34,11 @@ namespace Rhino.Display
         public bool Maximized { get; set; }
         public bool Floating { get; set; }
         public bool TitleVisible { get; set; } = true;
-        public bool ShowTitleBar { get => TitleVisible; set => TitleVisible = value; }
-        public bool Closed { get; private set; }
-        public string Title => MainViewport.Name;
         public System.Drawing.Size Size
         {
             get => MainViewport.Size;
             set => MainViewport.Size = value;
         }
-        public System.Drawing.Rectangle ClientRectangle => new System.Drawing.Rectangle(System.Drawing.Point.Empty, Size);
-        public System.Drawing.Rectangle ScreenRectangle => ClientRectangle;
 
         /// <summary>Number of times this view was drawn.</summary>
         public int RedrawCount { get; private set; }
@@ -59,18 +54,6 @@ namespace Rhino.Display
             RedrawCount++;
             m_table?.Redrawn();
             DisplayConduit.RunAll(this);
-        }
-
-        public System.Drawing.Bitmap CaptureToBitmap() => null;
-        public System.Drawing.Bitmap CaptureToBitmap(System.Drawing.Size size) => null;
-        public System.Drawing.Bitmap CaptureToBitmap(bool grid, bool worldAxes, bool cplaneAxes) => null;
-
-        public bool Close()
-        {
-            if (Closed) return false;
-            Closed = true;
-            m_table?.Remove(this);
-            return true;
         }
     }
 
@@ -95,8 +78,6 @@ namespace Rhino.Display
         }
         public double PageWidth { get; set; }
         public double PageHeight { get; set; }
-        public int PageNumber { get; set; }
-        public bool PageIsActive => m_active == null;
         public override RhinoViewport ActiveViewport => m_active ?? MainViewport;
 
         public void SetPageAsActive() => m_active = null;

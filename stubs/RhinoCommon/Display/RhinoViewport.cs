@@ -39,12 +39,9 @@ namespace Rhino.Display
             return vp;
         }
 
-        internal void Attach(RhinoView parent) => ParentView = parent;
-
         public RhinoView ParentView { get; private set; }
         public Guid Id { get; }
         public string Name { get; set; }
-        public bool IsValid => IsValidCamera;
 
         // ---- size -----------------------------------------------------------------------------
         public Size Size
@@ -52,7 +49,6 @@ namespace Rhino.Display
             get => m_size;
             set { if (value.Width > 0 && value.Height > 0) m_size = value; }
         }
-        public Rectangle Bounds => new Rectangle(System.Drawing.Point.Empty, m_size);
         double Aspect => m_size.Height > 0 ? (double)m_size.Width / m_size.Height : 1.0;
 
         // ---- display ----------------------------------------------------------------------------
@@ -80,8 +76,6 @@ namespace Rhino.Display
 
         // ---- projection -------------------------------------------------------------------------
         public bool IsParallelProjection => m_parallel;
-        public bool IsPerspectiveProjection => !m_parallel;
-        public bool IsPlanView => m_parallel && Math.Abs(CameraZ * m_cplane.ZAxis) > 1.0 - 1e-9;
 
         public bool ChangeToParallelProjection(bool symmetricFrustum)
         {
@@ -99,18 +93,6 @@ namespace Rhino.Display
             if (lensLength > 0) m_lens = lensLength;
             m_parallel = false;
             return true;
-        }
-
-        public bool ChangeToPerspectiveProjection(double targetDistance, bool symmetricFrustum, double lensLength)
-        {
-            if (targetDistance > 0) m_location = m_target - CameraDirection * targetDistance;
-            return ChangeToPerspectiveProjection(symmetricFrustum, lensLength);
-        }
-
-        public double Camera35mmLensLength
-        {
-            get => m_lens;
-            set { if (value > 0) m_lens = value; }
         }
 
         /// <summary>Sets a standard view (Top, Front, ... Perspective); the name follows when asked.</summary>
@@ -186,7 +168,6 @@ namespace Rhino.Display
         public Vector3d CameraX => Vector3d.CrossProduct(CameraY, CameraZ);
         public double TargetDistance => m_location.DistanceTo(m_target);
         public bool IsValidCamera => m_location.IsValid && m_target.IsValid && m_location.DistanceTo(m_target) > 1e-12 && !Vector3d.CrossProduct(m_up, CameraDirection).IsTiny(1e-12);
-        public bool IsValidFrustum => m_parallel ? m_halfHeight > 0 : m_lens > 0;
 
         public bool GetCameraFrame(out Plane frame)
         {
@@ -196,52 +177,11 @@ namespace Rhino.Display
             return true;
         }
 
-        public bool GetCameraAngles(out double halfDiagonalAngle, out double halfVerticalAngle, out double halfHorizontalAngle)
-        {
-            GetFrustum(out double l, out double r, out double b, out double t, out double n, out _);
-            halfVerticalAngle = Math.Atan(t / n);
-            halfHorizontalAngle = Math.Atan(r / n);
-            halfDiagonalAngle = Math.Atan(Math.Sqrt(r * r + t * t) / n);
-            return !m_parallel;
-        }
-
         public void SetCameraLocations(Point3d targetLocation, Point3d cameraLocation)
         {
             if (targetLocation.DistanceTo(cameraLocation) <= 1e-12) return;
             m_target = targetLocation;
             m_location = cameraLocation;
-        }
-
-        public void SetCameraLocation(Point3d cameraLocation, bool updateTargetLocation)
-        {
-            if (updateTargetLocation)
-            {
-                var move = cameraLocation - m_location;
-                m_target += move;
-                m_location = cameraLocation;
-            }
-            else if (cameraLocation.DistanceTo(m_target) > 1e-12)
-                m_location = cameraLocation;
-        }
-
-        public void SetCameraTarget(Point3d targetLocation, bool updateCameraLocation)
-        {
-            if (updateCameraLocation)
-            {
-                var move = targetLocation - m_target;
-                m_location += move;
-                m_target = targetLocation;
-            }
-            else if (targetLocation.DistanceTo(m_location) > 1e-12)
-                m_target = targetLocation;
-        }
-
-        public void SetCameraDirection(Vector3d cameraDirection, bool updateTargetLocation)
-        {
-            if (!cameraDirection.Unitize()) return;
-            double d = Math.Max(TargetDistance, 1e-6);
-            if (updateTargetLocation) m_target = m_location + cameraDirection * d;
-            else m_location = m_target - cameraDirection * d;
         }
 
         public bool SetCameraUp(Vector3d up)
@@ -277,17 +217,8 @@ namespace Rhino.Display
             return IsValidCamera;
         }
 
-        public bool SetFrustum(double left, double right, double bottom, double top, double nearDistance, double farDistance)
-        {
-            if (!(right > left) || !(top > bottom)) return false;
-            if (m_parallel) m_halfHeight = (top - bottom) / 2.0;
-            else if (nearDistance > 0) m_lens = 12.0 * nearDistance / (Math.Min(right - left, top - bottom) / 2.0);
-            return true;
-        }
-
         /// <summary>Corners of the near plane: left bottom, right bottom, left top, right top.</summary>
         public Point3d[] GetNearRect() => Rect(NearDistance);
-        public Point3d[] GetFarRect() => Rect(FarDistance);
 
         Point3d[] Rect(double depth)
         {
@@ -319,11 +250,6 @@ namespace Rhino.Display
             }
             return true;
         }
-
-        public bool GetFrustumLine(Point2d screenPoint, out Line worldLine) => GetFrustumLine(screenPoint.X, screenPoint.Y, out worldLine);
-
-        public Line ClientToWorld(Point2d clientPoint) => GetFrustumLine(clientPoint.X, clientPoint.Y, out Line line) ? line : new Line(Point3d.Unset, Point3d.Unset);
-        public Line ClientToWorld(System.Drawing.Point clientPoint) => ClientToWorld(new Point2d(clientPoint.X, clientPoint.Y));
 
         /// <summary>Client (pixel) coordinates of a world point, y down; Unset behind a perspective camera.</summary>
         public Point2d WorldToClient(Point3d worldPoint)
@@ -385,27 +311,6 @@ namespace Rhino.Display
             return true;
         }
 
-        /// <summary>Zooms to the model-space objects of the document (a detail's viewport: all of them).</summary>
-        public bool ZoomExtents()
-        {
-            var doc = ParentView?.Document;
-            if (doc == null) return false;
-            var box = BoundingBox.Empty;
-            foreach (var obj in doc.Objects)
-                if (obj?.Geometry != null && obj.Attributes.Space != DocObjects.ActiveSpace.PageSpace) box.Union(obj.Geometry.GetBoundingBox(true));
-            return ZoomBoundingBox(box);
-        }
-
-        public bool ZoomExtentsSelected()
-        {
-            var doc = ParentView?.Document;
-            if (doc == null) return false;
-            var box = BoundingBox.Empty;
-            foreach (var obj in doc.Objects)
-                if (obj?.Geometry != null && obj.IsSelected(false) > 0) box.Union(obj.Geometry.GetBoundingBox(true));
-            return ZoomBoundingBox(box);
-        }
-
         /// <summary>Magnifies by a factor: a parallel frustum (or a perspective one with mode true) shrinks; otherwise the camera dollies.</summary>
         public bool Magnify(double magnificationFactor, bool mode)
         {
@@ -415,7 +320,5 @@ namespace Rhino.Display
             else m_location = m_target - CameraDirection * (TargetDistance / magnificationFactor);
             return true;
         }
-
-        public bool Magnify(double magnificationFactor, bool mode, Point2d fixedScreenPoint) => Magnify(magnificationFactor, mode);
     }
 }

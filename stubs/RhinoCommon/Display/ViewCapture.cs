@@ -12,8 +12,6 @@ namespace Rhino.Display
         public bool DrawGrid { get; set; } = true;
         public bool DrawGridAxes { get; set; } = true;
         public bool TransparentBackground { get; set; }
-        public bool Preview { get; set; }
-        public bool RealtimeRenderPasses { get; set; }
 
         public Bitmap CaptureToBitmap(RhinoView sourceView) => null;
         public static Bitmap CaptureToBitmap(ViewCaptureSettings settings) => null;
@@ -21,7 +19,6 @@ namespace Rhino.Display
 
     public class ViewCaptureSettings
     {
-        public ViewCaptureSettings() { }
         public ViewCaptureSettings(RhinoView sourceView, Size mediaSize, double dpi)
         {
             View = sourceView; MediaSize = mediaSize; Resolution = dpi;
@@ -30,14 +27,10 @@ namespace Rhino.Display
         public RhinoView View { get; }
         public Size MediaSize { get; set; }
         public double Resolution { get; set; }
-        public bool IsValid => View != null && MediaSize.Width > 0 && MediaSize.Height > 0;
         public bool RasterMode { get; set; }
         public bool DrawBackground { get; set; } = true;
         public bool DrawBackgroundBitmap { get; set; } = true;
         public bool DrawGrid { get; set; }
         public bool DrawAxis { get; set; }
-        public bool DrawWallpaper { get; set; }
-        public bool DrawLights { get; set; }
-        public bool DrawSelectedObjectsOnly { get; set; }
     }
 }

@@ -23,7 +23,6 @@ namespace Rhino.DocObjects.Tables
         }
 
         public RhinoDoc Document { get; }
-        public int Count => m_views.Count;
 
         public RhinoView ActiveView
         {
@@ -70,20 +69,6 @@ namespace Rhino.DocObjects.Tables
             return m_views.FirstOrDefault(v => string.Equals(v.MainViewport.Name, mainViewportName, cmp));
         }
 
-        public RhinoView Find(Guid mainViewportId) => m_views.FirstOrDefault(v => v.MainViewport.Id == mainViewportId);
-
-        public RhinoView Add(string title, DefinedViewportProjection projection, System.Drawing.Rectangle position, bool floating)
-        {
-            var view = new RhinoView(this, projection) { Floating = floating };
-            if (!string.IsNullOrEmpty(title)) view.MainViewport.Name = title;
-            view.MainViewport.Size = position.Size.IsEmpty ? view.MainViewport.Size : position.Size;
-            m_views.Add(view);
-            m_active = view;
-            return view;
-        }
-
-        public RhinoPageView AddPageView(string title) => AddPageView(title, 297.0, 210.0);
-
         public RhinoPageView AddPageView(string title, double pageWidth, double pageHeight)
         {
             int n = m_views.OfType<RhinoPageView>().Count() + 1;
@@ -91,12 +76,6 @@ namespace Rhino.DocObjects.Tables
             m_views.Add(page);
             m_active = page;
             return page;
-        }
-
-        internal void Remove(RhinoView view)
-        {
-            m_views.Remove(view);
-            if (ReferenceEquals(m_active, view)) m_active = m_views.Count > 0 ? m_views[m_views.Count - 1] : null;
         }
 
         public IEnumerator<RhinoView> GetEnumerator() => ((IEnumerable<RhinoView>)m_views.ToArray()).GetEnumerator();

@@ -6,9 +6,6 @@ namespace Rhino.Display
     public abstract class VisualAnalysisMode
     {
         public static readonly Guid RhinoCurvatureColorAnalyisModeId = new Guid("5a1d0c3e-7b21-4e0f-8a55-0c0ffee00001");
-        public static readonly Guid RhinoZebraStripeAnalysisModeId = new Guid("5a1d0c3e-7b21-4e0f-8a55-0c0ffee00002");
-        public static readonly Guid RhinoEmapAnalysisModeId = new Guid("5a1d0c3e-7b21-4e0f-8a55-0c0ffee00003");
-        public static readonly Guid RhinoDraftAngleAnalysisModeId = new Guid("5a1d0c3e-7b21-4e0f-8a55-0c0ffee00004");
 
         /// <summary>No analysis meshes are kept here: nothing to adjust.</summary>
         public static void AdjustAnalysisMeshes(RhinoDoc doc, Guid analysisModeId) { }

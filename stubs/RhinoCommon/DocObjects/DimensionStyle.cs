@@ -16,8 +16,5 @@ namespace Rhino.DocObjects
         public Font Font { get; set; } = new Font("Arial");
         public TextHorizontalAlignment TextHorizontalAlignment { get; set; } = TextHorizontalAlignment.Left;
         public TextVerticalAlignment TextVerticalAlignment { get; set; } = TextVerticalAlignment.Top;
-
-        public DimensionStyle Duplicate() => (DimensionStyle)MemberwiseClone();
-        public override string ToString() => Name;
     }
 }

@@ -8,7 +8,6 @@ namespace Rhino.DocObjects
     {
         public enum FontWeight { Unset = 0, Thin = 1, Ultralight = 2, Light = 3, Normal = 4, Medium = 5, Semibold = 6, Bold = 7, Ultrabold = 8, Heavy = 9 }
         public enum FontStyle { Unset = 0, Upright = 1, Italic = 2, Oblique = 3 }
-        public enum FontStretch { Unset = 0, Ultracondensed = 1, Extracondensed = 2, Condensed = 3, Semicondensed = 4, Medium = 5, Semiexpanded = 6, Expanded = 7, Extraexpanded = 8, Ultraexpanded = 9 }
 
         /// <summary>The faces the stand-in knows as installed.</summary>
         static readonly string[] s_installed = { "Arial", "Courier New", "Segoe UI", "Times New Roman" };
@@ -27,17 +26,12 @@ namespace Rhino.DocObjects
         public string FamilyName { get; }
         public string FaceName => FamilyName;
         public string QuartetName => FamilyName;
-        public string EnglishFamilyName => FamilyName;
-        public string EnglishFaceName => FamilyName;
-        public string Description => FamilyName + (Bold ? " Bold" : "") + (Italic ? " Italic" : "");
         public FontWeight Weight { get; }
         public FontStyle Style { get; }
-        public FontStretch Stretch => FontStretch.Medium;
         public bool Bold => Weight >= FontWeight.Semibold;
         public bool Italic => Style == FontStyle.Italic || Style == FontStyle.Oblique;
         public bool Underlined { get; }
         public bool Strikeout { get; }
-        public bool IsInstalled => Array.IndexOf(s_installed, FamilyName) >= 0;
         public int Index { get; internal set; } = -1;
 
         /// <summary>The face of the named quartet with the given bold and italic; null for an empty name.</summary>
@@ -53,10 +47,6 @@ namespace Rhino.DocObjects
             foreach (string s in s_installed) list.Add(new FontQuartet(s, true, true, true, true));
             return list.ToArray();
         }
-
-        public static string[] AvailableFontFaceNames() => (string[])s_installed.Clone();
-
-        public override string ToString() => Description;
     }
 
     public class FontQuartet
@@ -74,6 +64,5 @@ namespace Rhino.DocObjects
         public bool HasBoldFont { get; }
         public bool HasItalicFont { get; }
         public bool HasBoldItalicFont { get; }
-        public override string ToString() => QuartetName;
     }
 }

@@ -18,10 +18,7 @@ namespace Rhino.DocObjects
         public Guid Id { get; internal set; }
         public int Index { get; internal set; } = -1;
         public bool IsDeleted { get; internal set; }
-        public bool IsReference => false;
-        public int ObjectCount => m_objects.Count;
 
-        public RhinoObject Object(int index) => index >= 0 && index < m_objects.Count ? m_objects[index] : null;
         public RhinoObject[] GetObjects() => m_objects.ToArray();
 
         /// <summary>The instances of this definition in the document (wheretoLook is not used here).</summary>
@@ -30,9 +27,5 @@ namespace Rhino.DocObjects
             if (m_doc == null) return new InstanceObject[0];
             return m_doc.Objects.OfType<InstanceObject>().Where(o => ReferenceEquals(o.InstanceDefinition, this)).ToArray();
         }
-
-        public bool InUse(int wheretoLook) => GetReferences(wheretoLook).Length > 0;
-
-        public override string ToString() => Name;
     }
 }

@@ -23,11 +23,8 @@ namespace Rhino.DocObjects
         public Rhino.Render.RenderMaterial RenderMaterial { get; set; }
         public bool IsVisible { get; set; } = true;
         public bool IsLocked { get; set; }
-        public bool IsExpanded { get; set; } = true;
         public bool IsDeleted { get; internal set; }
         public bool IsReference => false;
-        public bool IsValid => !string.IsNullOrEmpty(Name);
-        public bool IsDocumentControlled => m_doc != null;
 
         /// <summary>Names from the top parent down, joined by "::".</summary>
         public string FullPath
@@ -49,10 +46,6 @@ namespace Rhino.DocObjects
             return list.Count == 0 ? null : list.ToArray();
         }
 
-        public bool CommitChanges() => m_doc != null && Index >= 0 && m_doc.Layers.Modify(this, Index, true);
-
         internal Layer Copy() => (Layer)MemberwiseClone();
-
-        public override string ToString() => FullPath;
     }
 }

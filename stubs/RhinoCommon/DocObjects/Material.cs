@@ -18,12 +18,6 @@ namespace Rhino.DocObjects
         public int Index { get; internal set; } = -1;
         public bool IsDeleted { get; internal set; }
         public Color DiffuseColor { get; set; } = Color.White;
-        public Color AmbientColor { get; set; } = Color.Black;
-        public Color EmissionColor { get; set; } = Color.Black;
-        public Color SpecularColor { get; set; } = Color.White;
-        public double Shine { get; set; }
-        public double Transparency { get; set; }
-        public double Reflectivity { get; set; }
 
         // ---- textures: kept by slot; the physically based view shares them ----
         internal Dictionary<TextureType, Texture> m_textures = new Dictionary<TextureType, Texture>();
@@ -32,7 +26,6 @@ namespace Rhino.DocObjects
         public PhysicallyBasedMaterial PhysicallyBased => new PhysicallyBasedMaterial(this);
 
         public Texture[] GetTextures() => m_textures.Values.Select(t => t.Copy()).ToArray();
-        public Texture GetTexture(TextureType which) => m_textures.TryGetValue(which, out var t) ? t.Copy() : null;
 
         public bool SetTexture(Texture texture, TextureType which)
         {
@@ -58,15 +51,12 @@ namespace Rhino.DocObjects
         readonly Material m_material;
         internal PhysicallyBasedMaterial(Material material) { m_material = material; }
         public bool SetTexture(Texture texture, TextureType which) => m_material.SetTexture(texture, which);
-        public Texture GetTexture(TextureType which) => m_material.GetTexture(which);
     }
 
     public class Texture
     {
         public string FileName { get; set; } = "";
         public TextureType TextureType { get; set; } = TextureType.Bitmap;
-        public bool Enabled { get; set; } = true;
-        public Guid Id { get; set; } = Guid.NewGuid();
         internal Texture Copy() => (Texture)MemberwiseClone();
     }
 

@@ -11,8 +11,6 @@ namespace Rhino.DocObjects
         readonly RhinoObject m_object;     // the object when made from one (grips are not in the table)
         readonly Point3d m_selectionPoint = Point3d.Unset;
 
-        public ObjRef(Guid id) : this(RhinoDoc.ActiveDoc, id) { }
-
         public ObjRef(RhinoDoc doc, Guid id)
         {
             m_doc = doc;
@@ -28,16 +26,8 @@ namespace Rhino.DocObjects
             GeometryComponentIndex = ComponentIndex.Unset;
         }
 
-        /// <summary>A reference to a part of an object, picked at a point (used by the object getters).</summary>
-        public ObjRef(RhinoObject rhinoObject, ComponentIndex componentIndex, Point3d selectionPoint) : this(rhinoObject)
-        {
-            GeometryComponentIndex = componentIndex;
-            m_selectionPoint = selectionPoint;
-        }
-
         public Guid ObjectId { get; }
         public ComponentIndex GeometryComponentIndex { get; }
-        public RhinoDoc Document => m_doc;
         public uint SelectionViewDetailSerialNumber() => 0;
         public Point3d SelectionPoint() => m_selectionPoint;
 
@@ -66,7 +56,6 @@ namespace Rhino.DocObjects
         public Curve Curve() => Geometry() as Curve;
         public BrepEdge Edge() => Geometry() as BrepEdge;
         public Point Point() => Geometry() as Point;
-        public TextDot TextDot() => Geometry() as TextDot;
         public Mesh Mesh() => Object()?.Geometry as Mesh;
 
         /// <summary>The Brep: a Brep object's own, or an extrusion's or surface's as a Brep.</summary>

@@ -14,28 +14,17 @@ namespace Rhino.DocObjects
 
         public Guid ObjectId { get; set; }
         public string Name { get; set; } = "";
-        public string Url { get; set; } = "";
         public Color ObjectColor { get; set; } = Color.Black;
         public ObjectColorSource ColorSource { get; set; } = ObjectColorSource.ColorFromLayer;
         public int LayerIndex { get; set; }
         public int MaterialIndex { get; set; } = -1;
         public ObjectMaterialSource MaterialSource { get; set; } = ObjectMaterialSource.MaterialFromLayer;
-        public int LinetypeIndex { get; set; } = -1;
-        public ObjectLinetypeSource LinetypeSource { get; set; } = ObjectLinetypeSource.LinetypeFromLayer;
-        public Color PlotColor { get; set; } = Color.Black;
-        public ObjectPlotColorSource PlotColorSource { get; set; } = ObjectPlotColorSource.PlotColorFromLayer;
-        public double PlotWeight { get; set; }
-        public ObjectPlotWeightSource PlotWeightSource { get; set; } = ObjectPlotWeightSource.PlotWeightFromLayer;
         public int WireDensity { get; set; } = 1;
-        public int DisplayOrder { get; set; }
         public bool Visible { get; set; } = true;
         public ObjectMode Mode { get; set; } = ObjectMode.Normal;
         public ActiveSpace Space { get; set; } = ActiveSpace.ModelSpace;
         public Guid ViewportId { get; set; }
-        public bool CastsShadows { get; set; } = true;
-        public bool ReceivesShadows { get; set; } = true;
         public ObjectSectionAttributesSource SectionAttributesSource { get; set; } = ObjectSectionAttributesSource.FromLayer;
-        public bool IsInstanceDefinitionObject => Mode == ObjectMode.InstanceDefinitionObject;
 
         public ObjectAttributes Duplicate()
         {
@@ -47,15 +36,12 @@ namespace Rhino.DocObjects
         }
 
         // ---- groups ----
-        public int GroupCount => m_groups.Count;
         public int[] GetGroupList() => m_groups.Count == 0 ? null : m_groups.ToArray();
         public void AddToGroup(int groupIndex) { if (groupIndex >= 0 && !m_groups.Contains(groupIndex)) m_groups.Add(groupIndex); }
         public void RemoveFromGroup(int groupIndex) => m_groups.Remove(groupIndex);
         public void RemoveFromAllGroups() => m_groups.Clear();
-        public bool TopGroup(out int groupIndex) { groupIndex = m_groups.Count > 0 ? m_groups[m_groups.Count - 1] : -1; return groupIndex >= 0; }
 
         // ---- user strings ----
-        public int UserStringCount => m_userStrings.Count;
         public bool SetUserString(string key, string value)
         {
             if (string.IsNullOrEmpty(key)) return false;
@@ -63,19 +49,10 @@ namespace Rhino.DocObjects
             return true;
         }
         public string GetUserString(string key) => key != null && m_userStrings.TryGetValue(key, out var v) ? v : null;
-        public NameValueCollection GetUserStrings()
-        {
-            var c = new NameValueCollection();
-            foreach (var kv in m_userStrings) c.Add(kv.Key, kv.Value);
-            return c;
-        }
-        public bool DeleteUserString(string key) => key != null && m_userStrings.Remove(key);
-        public void DeleteAllUserStrings() => m_userStrings.Clear();
 
         // ---- section style ----
         public void SetCustomSectionStyle(SectionStyle sectionStyle) => m_sectionStyle = sectionStyle?.Duplicate();
         public SectionStyle CustomSectionStyle => m_sectionStyle;
-        public void RemoveCustomSectionStyle() => m_sectionStyle = null;
 
         /// <summary>The colour the object is drawn with: its own, its layer's or its material's.</summary>
         public Color DrawColor(RhinoDoc document)
@@ -90,10 +67,5 @@ namespace Rhino.DocObjects
             }
             return document.Layers.FindIndex(LayerIndex)?.Color ?? ObjectColor;
         }
-        public Color DrawColor(RhinoDoc document, Guid viewportId) => DrawColor(document);
-
-        public Color ComputedPlotColor(RhinoDoc document)
-            => PlotColorSource == ObjectPlotColorSource.PlotColorFromObject || document == null
-                ? PlotColor : (document.Layers.FindIndex(LayerIndex)?.PlotColor ?? PlotColor);
     }
 }

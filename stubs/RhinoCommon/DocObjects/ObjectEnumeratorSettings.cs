@@ -10,12 +10,7 @@ namespace Rhino.DocObjects
         public bool LockedObjects { get; set; } = true;
         public bool HiddenObjects { get; set; } = false;
         public bool DeletedObjects { get; set; } = false;
-        public bool ActiveObjects { get; set; } = true;
-        public bool ReferenceObjects { get; set; } = true;
         public bool IdefObjects { get; set; } = false;
-        public bool IncludeLights { get; set; } = false;
-        public bool IncludeGrips { get; set; } = false;
-        public bool IncludePhantoms { get; set; } = false;
         public bool SelectedObjectsFilter { get; set; } = false;
         public bool VisibleFilter { get; set; } = false;
         public string NameFilter { get; set; }

@@ -77,37 +77,17 @@ namespace Rhino.DocObjects
             }
         }
 
-        public string Name
-        {
-            get => m_attributes.Name;
-            set => m_attributes.Name = value;
-        }
-
         /// <summary>The groups the object is in; null when it is in none.</summary>
         public int[] GetGroupList() => m_attributes.GetGroupList();
 
         public bool IsDeleted => m_deleted;
-        public bool IsValid => m_geometry != null && m_geometry.IsValid;
-        public bool IsReference => false;
-        public bool IsNormal => m_attributes.Mode == ObjectMode.Normal && m_attributes.Visible;
         public bool IsHidden => m_attributes.Mode == ObjectMode.Hidden || !m_attributes.Visible;
         public bool IsLocked => m_attributes.Mode == ObjectMode.Locked;
         public bool Visible => !IsHidden && !m_deleted;
         public bool IsInstanceDefinitionGeometry => m_attributes.Mode == ObjectMode.InstanceDefinitionObject;
-        public virtual string ShortDescription(bool plural) => ObjectType.ToString().ToLowerInvariant() + (plural ? "s" : "");
 
         // ---- selection ----
         public int IsSelected(bool checkSubObjects) => m_selected;
-
-        public bool IsSelectable() => IsSelectable(false, false, false, false);
-        public bool IsSelectable(bool ignoreSelectionState, bool ignoreGripsState, bool ignoreLayerLocking, bool ignoreLayerVisibility)
-        {
-            if (m_deleted || (!ignoreSelectionState && m_selected != 0)) return false;
-            if (IsHidden || IsLocked) return false;
-            var layer = Document?.Layers.FindIndex(m_attributes.LayerIndex);
-            if (layer != null && ((!ignoreLayerVisibility && !layer.IsVisible) || (!ignoreLayerLocking && layer.IsLocked))) return false;
-            return true;
-        }
 
         public int Select(bool on) => Select(on, true, true, false, false, false);
         public int Select(bool on, bool syncHighlight) => Select(on, syncHighlight, true, false, false, false);
@@ -130,9 +110,6 @@ namespace Rhino.DocObjects
             return m_selected;
         }
 
-        public bool Highlight(bool enable) => true;
-        public bool IsHighlighted(bool checkSubObjects) => m_selected != 0;
-
         /// <summary>Writes back changes made to Attributes or to the geometry in place.</summary>
         public bool CommitChanges()
         {
@@ -141,12 +118,9 @@ namespace Rhino.DocObjects
             return true;
         }
 
-        public GeometryBase DuplicateGeometry() => m_geometry?.Duplicate();
-
         // ---- grips: the stand-in shows no grips ----
         bool m_gripsOn;
         public bool GripsOn { get => m_gripsOn; set => m_gripsOn = value; }
-        public bool GripsSelected => false;
         public GripObject[] GetGrips() => m_gripsOn ? new GripObject[0] : null;
 
         // ---- meshes ----
@@ -155,8 +129,6 @@ namespace Rhino.DocObjects
             if (m_geometry is Mesh m) return new[] { m };
             return m_renderMeshes ?? new Mesh[0];
         }
-
-        public int MeshCount(MeshType meshType, MeshingParameters parameters) => GetMeshes(meshType).Length;
 
         public MeshingParameters GetRenderMeshParameters() => MeshingParameters.FastRenderMesh;
 
@@ -169,17 +141,5 @@ namespace Rhino.DocObjects
             m_renderMeshes = made != null && made.Length > 0 ? made : null;
             return m_renderMeshes?.Length ?? 0;
         }
-
-        // ---- materials ----
-        public Material GetMaterial(bool frontMaterial)
-        {
-            if (Document == null) return null;
-            int index = m_attributes.MaterialSource == ObjectMaterialSource.MaterialFromObject
-                ? m_attributes.MaterialIndex
-                : (Document.Layers.FindIndex(m_attributes.LayerIndex)?.RenderMaterialIndex ?? -1);
-            return Document.Materials.FindIndex(index);
-        }
-
-        public override string ToString() => ShortDescription(false) + " " + Id;
     }
 }

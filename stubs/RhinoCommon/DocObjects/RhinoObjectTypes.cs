@@ -37,7 +37,6 @@ namespace Rhino.DocObjects
         public DetailView DetailGeometry => Geometry as DetailView;
         public Rhino.Display.RhinoViewport Viewport { get; }
         public Transform WorldToPageTransform { get; set; } = Transform.Identity;
-        public Transform PageToWorldTransform { get; set; } = Transform.Identity;
         public bool CommitViewportChanges() => Document != null && !IsDeleted;
         public override ObjectType ObjectType => ObjectType.Detail;
     }
@@ -56,10 +55,6 @@ namespace Rhino.DocObjects
         public int Index { get; }
         public Point3d OriginalLocation { get; }
         public Point3d CurrentLocation { get; set; }
-        public bool Moved => CurrentLocation != OriginalLocation;
-        public void Move(Vector3d delta) => CurrentLocation = CurrentLocation + delta;
-        public void Move(Point3d newLocation) => CurrentLocation = newLocation;
-        public void UndoMove() => CurrentLocation = OriginalLocation;
         public override ObjectType ObjectType => ObjectType.Grip;
     }
 }

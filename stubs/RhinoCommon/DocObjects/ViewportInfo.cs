@@ -5,8 +5,6 @@ namespace Rhino.DocObjects
 {
     public class ViewportInfo
     {
-        public ViewportInfo() { }
-
         public ViewportInfo(Rhino.Display.RhinoViewport rhinoViewport)
         {
             if (rhinoViewport == null) return;
@@ -17,28 +15,14 @@ namespace Rhino.DocObjects
         }
 
         public bool IsParallelProjection { get; private set; }
-        public bool IsPerspectiveProjection => !IsParallelProjection;
         public Point3d CameraLocation { get; private set; } = new Point3d(0, 0, 100);
         public Vector3d CameraDirection { get; private set; } = -Vector3d.ZAxis;
         public Vector3d CameraUp { get; private set; } = Vector3d.YAxis;
-        public Vector3d CameraZ { get { var z = -CameraDirection; z.Unitize(); return z; } }
-        public Vector3d CameraX { get { var x = Vector3d.CrossProduct(CameraY, CameraZ); x.Unitize(); return x; } }
-        public Vector3d CameraY
-        {
-            get
-            {
-                var z = CameraZ;
-                var y = CameraUp - (CameraUp * z) * z;
-                y.Unitize();
-                return y;
-            }
-        }
 
         public bool IsValidCamera => CameraLocation.IsValid && CameraDirection.IsValid && !CameraDirection.IsTiny()
             && !Vector3d.CrossProduct(CameraUp, CameraDirection).IsTiny();
 
         public bool ChangeToParallelProjection(bool symmetricFrustum) { IsParallelProjection = true; return true; }
-        public bool ChangeToPerspectiveProjection(double targetDistance, bool symmetricFrustum, double lensLength) { IsParallelProjection = false; return true; }
 
         public bool SetCameraLocation(Point3d location) { if (!location.IsValid) return false; CameraLocation = location; return true; }
         public bool SetCameraDirection(Vector3d direction) { if (!direction.IsValid || direction.IsTiny()) return false; CameraDirection = direction; return true; }

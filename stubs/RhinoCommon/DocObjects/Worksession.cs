@@ -5,6 +5,5 @@ namespace Rhino.DocObjects
     {
         internal Worksession(RhinoDoc doc) { }
         public string[] ModelPaths => new string[0];
-        public int ModelCount => 0;
     }
 }

@@ -24,11 +24,8 @@ namespace Rhino.Geometry
             if (points == null) return;
             foreach (var p in points) Union(p);
         }
-        public BoundingBox(IEnumerable<Point3d> points, Transform xform)
-            : this(points == null ? null : points.Select(p => xform * p)) { }
 
         public static BoundingBox Empty => new BoundingBox(new Point3d(1, 0, 0), new Point3d(-1, 0, 0));
-        public static BoundingBox Unset => new BoundingBox(Point3d.Unset, Point3d.Unset);
 
         public Point3d Min { get => m_min; set => m_min = value; }
         public Point3d Max { get => m_max; set => m_max = value; }
@@ -36,38 +33,6 @@ namespace Rhino.Geometry
         public bool IsValid => m_min.IsValid && m_max.IsValid && m_min.X <= m_max.X && m_min.Y <= m_max.Y && m_min.Z <= m_max.Z;
         public Point3d Center => new Point3d(0.5 * (m_min.X + m_max.X), 0.5 * (m_min.Y + m_max.Y), 0.5 * (m_min.Z + m_max.Z));
         public Vector3d Diagonal => m_max - m_min;
-        public double Area
-        {
-            get
-            {
-                var d = Diagonal;
-                return IsValid ? 2.0 * (d.X * d.Y + d.Y * d.Z + d.Z * d.X) : 0.0;
-            }
-        }
-        public double Volume
-        {
-            get
-            {
-                var d = Diagonal;
-                return IsValid ? d.X * d.Y * d.Z : 0.0;
-            }
-        }
-
-        /// 0 not degenerate, 1 flat in one direction, 2 a line, 3 a point, 4 invalid.
-        public int IsDegenerate(double tolerance)
-        {
-            if (!IsValid) return 4;
-            if (!(tolerance >= 0.0)) tolerance = RhinoMath.ZeroTolerance * Math.Max(1.0, Diagonal.MaximumCoordinate);
-            var d = Diagonal;
-            int n = 0;
-            if (d.X <= tolerance) n++;
-            if (d.Y <= tolerance) n++;
-            if (d.Z <= tolerance) n++;
-            return n;
-        }
-
-        public Point3d Corner(bool minX, bool minY, bool minZ) =>
-            new Point3d(minX ? m_min.X : m_max.X, minY ? m_min.Y : m_max.Y, minZ ? m_min.Z : m_max.Z);
 
         /// Eight corners: the bottom (min Z) four counter-clockwise from Min, then the top four.
         public Point3d[] GetCorners()
@@ -95,9 +60,6 @@ namespace Rhino.Geometry
             };
         }
 
-        public Point3d PointAt(double tx, double ty, double tz) => new Point3d(
-            (1 - tx) * m_min.X + tx * m_max.X, (1 - ty) * m_min.Y + ty * m_max.Y, (1 - tz) * m_min.Z + tz * m_max.Z);
-
         public Point3d ClosestPoint(Point3d point) => ClosestPoint(point, true);
         public Point3d ClosestPoint(Point3d point, bool includeInterior)
         {
@@ -117,18 +79,8 @@ namespace Rhino.Geometry
             return p;
         }
 
-        public Point3d FurthestPoint(Point3d point)
-        {
-            if (!IsValid) return Point3d.Unset;
-            return new Point3d(
-                point.X - m_min.X > m_max.X - point.X ? m_min.X : m_max.X,
-                point.Y - m_min.Y > m_max.Y - point.Y ? m_min.Y : m_max.Y,
-                point.Z - m_min.Z > m_max.Z - point.Z ? m_min.Z : m_max.Z);
-        }
-
         static double Clamp(double v, double lo, double hi) => v < lo ? lo : (v > hi ? hi : v);
 
-        public bool Contains(Point3d point) => Contains(point, false);
         public bool Contains(Point3d point, bool strict)
         {
             if (!IsValid || !point.IsValid) return false;
@@ -162,7 +114,6 @@ namespace Rhino.Geometry
         }
 
         public static BoundingBox Union(BoundingBox a, BoundingBox b) { a.Union(b); return a; }
-        public static BoundingBox Union(BoundingBox box, Point3d point) { box.Union(point); return box; }
 
         public static BoundingBox Intersection(BoundingBox a, BoundingBox b)
         {
@@ -173,27 +124,6 @@ namespace Rhino.Geometry
             return r.IsValid ? r : Empty;
         }
 
-        /// Boxes the eight transformed corners.
-        public bool Transform(Transform xform)
-        {
-            var c = GetCorners();
-            if (c == null) return false;
-            this = new BoundingBox(c, xform);
-            return IsValid;
-        }
-
-        public void MakeValid()
-        {
-            var a = m_min; var b = m_max;
-            m_min = new Point3d(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y), Math.Min(a.Z, b.Z));
-            m_max = new Point3d(Math.Max(a.X, b.X), Math.Max(a.Y, b.Y), Math.Max(a.Z, b.Z));
-        }
-
-        public Brep ToBrep() => IsValid ? new Box(this).ToBrep() : null;
-
         public bool Equals(BoundingBox other) => m_min == other.m_min && m_max == other.m_max;
-        public override bool Equals(object obj) => obj is BoundingBox b && Equals(b);
-        public override int GetHashCode() => m_min.GetHashCode() ^ (m_max.GetHashCode() * 397);
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0} - {1}", m_min, m_max);
     }
 }

@@ -36,30 +36,6 @@ namespace Rhino.Geometry
             m_dz = new Interval(boundingbox.Min.Z, boundingbox.Max.Z);
         }
 
-        /// Smallest plane-aligned box containing the points.
-        public Box(Plane basePlane, IEnumerable<Point3d> points)
-        {
-            m_plane = basePlane;
-            var bb = BoundingBox.Empty;
-            if (points != null)
-                foreach (var p in points)
-                {
-                    basePlane.RemapToPlaneSpace(p, out Point3d q);
-                    bb.Union(q);
-                }
-            if (bb.IsValid)
-            {
-                m_dx = new Interval(bb.Min.X, bb.Max.X);
-                m_dy = new Interval(bb.Min.Y, bb.Max.Y);
-                m_dz = new Interval(bb.Min.Z, bb.Max.Z);
-            }
-            else
-            {
-                m_dx = m_dy = m_dz = Interval.Unset;
-            }
-        }
-
-        public static Box Empty => new Box(Plane.WorldXY, Interval.Unset, Interval.Unset, Interval.Unset);
         public static Box Unset => new Box(Plane.Unset, Interval.Unset, Interval.Unset, Interval.Unset);
 
         public Plane Plane { get => m_plane; set => m_plane = value; }
@@ -70,22 +46,9 @@ namespace Rhino.Geometry
         public bool IsValid => m_plane.IsValid && m_dx.IsValid && m_dy.IsValid && m_dz.IsValid &&
                                m_dx.T0 <= m_dx.T1 && m_dy.T0 <= m_dy.T1 && m_dz.T0 <= m_dz.T1;
         public Point3d Center => m_plane.PointAt(m_dx.Mid, m_dy.Mid, m_dz.Mid);
-        public double Volume => Math.Abs(m_dx.Length * m_dy.Length * m_dz.Length);
-        public double Area
-        {
-            get
-            {
-                double a = Math.Abs(m_dx.Length), b = Math.Abs(m_dy.Length), c = Math.Abs(m_dz.Length);
-                return 2.0 * (a * b + b * c + c * a);
-            }
-        }
 
         /// World-axis-aligned box around the eight corners.
         public BoundingBox BoundingBox => IsValid ? new BoundingBox(GetCorners()) : BoundingBox.Empty;
-
-        /// Point at normalized parameters (0..1 along each interval).
-        public Point3d PointAt(double x, double y, double z) =>
-            m_plane.PointAt(m_dx.ParameterAt(x), m_dy.ParameterAt(y), m_dz.ParameterAt(z));
 
         /// Eight corners: the bottom four (Z.T0) counter-clockwise from (X.T0, Y.T0), then the top four.
         public Point3d[] GetCorners()
@@ -100,15 +63,6 @@ namespace Rhino.Geometry
             };
         }
 
-        public Point3d ClosestPoint(Point3d point)
-        {
-            m_plane.RemapToPlaneSpace(point, out Point3d q);
-            return m_plane.PointAt(Clamp(q.X, m_dx), Clamp(q.Y, m_dy), Clamp(q.Z, m_dz));
-        }
-
-        static double Clamp(double v, Interval i) => v < i.Min ? i.Min : (v > i.Max ? i.Max : v);
-
-        public bool Contains(Point3d point) => Contains(point, false);
         public bool Contains(Point3d point, bool strict)
         {
             if (!IsValid) return false;
@@ -116,35 +70,12 @@ namespace Rhino.Geometry
             return m_dx.IncludesParameter(q.X, strict) && m_dy.IncludesParameter(q.Y, strict) && m_dz.IncludesParameter(q.Z, strict);
         }
 
-        public bool Contains(BoundingBox box) => Contains(box, false);
         public bool Contains(BoundingBox box, bool strict)
         {
             var c = box.GetCorners();
             if (c == null) return false;
             foreach (var p in c) if (!Contains(p, strict)) return false;
             return true;
-        }
-
-        public void Inflate(double amount) => Inflate(amount, amount, amount);
-        public void Inflate(double xAmount, double yAmount, double zAmount)
-        {
-            m_dx = new Interval(m_dx.Min - xAmount, m_dx.Max + xAmount);
-            m_dy = new Interval(m_dy.Min - yAmount, m_dy.Max + yAmount);
-            m_dz = new Interval(m_dz.Min - zAmount, m_dz.Max + zAmount);
-        }
-
-        public void Union(Point3d point)
-        {
-            m_plane.RemapToPlaneSpace(point, out Point3d q);
-            m_dx = m_dx.IsValid ? Interval.FromUnion(m_dx, new Interval(q.X, q.X)) : new Interval(q.X, q.X);
-            m_dy = m_dy.IsValid ? Interval.FromUnion(m_dy, new Interval(q.Y, q.Y)) : new Interval(q.Y, q.Y);
-            m_dz = m_dz.IsValid ? Interval.FromUnion(m_dz, new Interval(q.Z, q.Z)) : new Interval(q.Z, q.Z);
-        }
-
-        public bool MakeValid()
-        {
-            m_dx.MakeIncreasing(); m_dy.MakeIncreasing(); m_dz.MakeIncreasing();
-            return IsValid;
         }
 
         /// Only similarity transforms keep a box a box: the plane and the spans are carried over.
@@ -182,12 +113,6 @@ namespace Rhino.Geometry
             return joined != null && joined.Length > 0 ? joined[0] : null;
         }
 
-        public bool EpsilonEquals(Box other, double epsilon) =>
-            m_plane.EpsilonEquals(other.m_plane, epsilon) && m_dx.EpsilonEquals(other.m_dx, epsilon) &&
-            m_dy.EpsilonEquals(other.m_dy, epsilon) && m_dz.EpsilonEquals(other.m_dz, epsilon);
         public bool Equals(Box other) => m_plane == other.m_plane && m_dx == other.m_dx && m_dy == other.m_dy && m_dz == other.m_dz;
-        public override bool Equals(object obj) => obj is Box b && Equals(b);
-        public override int GetHashCode() => m_plane.GetHashCode() ^ m_dx.GetHashCode() ^ (m_dy.GetHashCode() * 3) ^ (m_dz.GetHashCode() * 7);
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "Plane={0} X={1} Y={2} Z={3}", m_plane, m_dx, m_dy, m_dz);
     }
 }

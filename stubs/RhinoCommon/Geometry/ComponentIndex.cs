@@ -10,13 +10,8 @@ namespace Rhino.Geometry
         public int Index { get; }
 
         public static ComponentIndex Unset => new ComponentIndex(ComponentIndexType.InvalidType, -1);
-        public bool IsUnset() => ComponentIndexType == ComponentIndexType.InvalidType && Index == -1;
 
         public bool Equals(ComponentIndex other) => ComponentIndexType == other.ComponentIndexType && Index == other.Index;
-        public override bool Equals(object obj) => obj is ComponentIndex c && Equals(c);
-        public override int GetHashCode() => ((int)ComponentIndexType * 397) ^ Index;
-        public static bool operator ==(ComponentIndex a, ComponentIndex b) => a.Equals(b);
-        public static bool operator !=(ComponentIndex a, ComponentIndex b) => !a.Equals(b);
     }
 }
 namespace Rhino.Geometry

@@ -28,18 +28,6 @@ namespace Rhino.Geometry
 
         public Point3d From { get => m_from; set => m_from = value; }
         public Point3d To { get => m_to; set => m_to = value; }
-        public double FromX { get => m_from.X; set => m_from.X = value; }
-        public double FromY { get => m_from.Y; set => m_from.Y = value; }
-        public double FromZ { get => m_from.Z; set => m_from.Z = value; }
-        public double ToX { get => m_to.X; set => m_to.X = value; }
-        public double ToY { get => m_to.Y; set => m_to.Y = value; }
-        public double ToZ { get => m_to.Z; set => m_to.Z = value; }
-
-        public Point3d this[int index]
-        {
-            get { if (index == 0) return m_from; if (index == 1) return m_to; throw new IndexOutOfRangeException(); }
-            set { if (index == 0) m_from = value; else if (index == 1) m_to = value; else throw new IndexOutOfRangeException(); }
-        }
 
         public static Line Unset => new Line(Point3d.Unset, Point3d.Unset);
 
@@ -99,52 +87,6 @@ namespace Rhino.Geometry
 
         public double DistanceTo(Point3d testPoint, bool limitToFiniteSegment) =>
             ClosestPoint(testPoint, limitToFiniteSegment).DistanceTo(testPoint);
-
-        public double MinimumDistanceTo(Point3d testPoint) => DistanceTo(testPoint, true);
-
-        public double MaximumDistanceTo(Point3d testPoint) => Math.Max(m_from.DistanceTo(testPoint), m_to.DistanceTo(testPoint));
-
-        /// Smallest distance between the two finite segments.
-        public double MinimumDistanceTo(Line testLine)
-        {
-            var u = Direction; var v = testLine.Direction; var w = m_from - testLine.m_from;
-            double a = u * u, b = u * v, c = v * v, d = u * w, e = v * w;
-            double den = a * c - b * b;
-            double s, t;
-            if (a <= 0.0 && c <= 0.0) return m_from.DistanceTo(testLine.m_from);
-            if (a <= 0.0) return testLine.MinimumDistanceTo(m_from);
-            if (c <= 0.0) return MinimumDistanceTo(testLine.m_from);
-            s = den > 1e-14 * a * c ? (b * e - c * d) / den : 0.0;
-            s = Math.Max(0.0, Math.Min(1.0, s));
-            t = (b * s + e) / c;
-            if (t < 0.0) { t = 0.0; s = Math.Max(0.0, Math.Min(1.0, -d / a)); }
-            else if (t > 1.0) { t = 1.0; s = Math.Max(0.0, Math.Min(1.0, (b - d) / a)); }
-            return PointAt(s).DistanceTo(testLine.PointAt(t));
-        }
-
-        /// Lengthens the segment at each end by the given distances (negative shortens).
-        public bool Extend(double startLength, double endLength)
-        {
-            if (!IsValid) return false;
-            var d = UnitTangent;
-            var a = m_from - d * startLength;
-            var b = m_to + d * endLength;
-            m_from = a; m_to = b;
-            return true;
-        }
-
-        public void Flip() { var t = m_from; m_from = m_to; m_to = t; }
-
-        public bool Transform(Transform xform)
-        {
-            m_from = xform * m_from;
-            m_to = xform * m_to;
-            return true;
-        }
-
-        public NurbsCurve ToNurbsCurve() => new LineCurve(this).ToNurbsCurve() as NurbsCurve;
-
-        public bool EpsilonEquals(Line other, double epsilon) => m_from.EpsilonEquals(other.m_from, epsilon) && m_to.EpsilonEquals(other.m_to, epsilon);
 
         public bool Equals(Line other) => this == other;
         public override bool Equals(object obj) => obj is Line l && this == l;

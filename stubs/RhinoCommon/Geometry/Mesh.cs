@@ -52,8 +52,6 @@ namespace Rhino.Geometry
         internal bool IsValid(int vertexCount) => IsValid() && A < vertexCount && B < vertexCount && C < vertexCount && D < vertexCount;
 
         internal MeshFace Flip() => IsQuad ? new MeshFace(A, D, C, B) : new MeshFace(A, C, B);
-
-        public override string ToString() => IsQuad ? $"Q({A}, {B}, {C}, {D})" : $"T({A}, {B}, {C})";
     }
 
     /// <summary>A point on a mesh and the face it lies on.</summary>
@@ -537,40 +535,6 @@ namespace Rhino.Geometry
             double vv = vb / denom, ww = vc / denom;
             wa = 1 - vv - ww; wb = vv; wc = ww;
             return a + ab * vv + ac * ww;
-        }
-
-        /// <summary>For the Intersect helpers: parameters t where the infinite line origin + t*direction
-        /// crosses a face (Möller–Trumbore on each triangle), with the face index.</summary>
-        internal List<(double t, int face)> LineParameters(Point3d origin, Vector3d direction)
-        {
-            List<(double, int)> hits = new List<(double, int)>();
-            for (int i = 0; i < m_faces.Count; i++)
-            {
-                MeshFace f = m_faces[i];
-                if (!f.IsValid(m_vertices.Count)) continue;
-                if (LineTriangle(origin, direction, m_vertices[f.A], m_vertices[f.B], m_vertices[f.C], out double t)) hits.Add((t, i));
-                else if (f.IsQuad && LineTriangle(origin, direction, m_vertices[f.A], m_vertices[f.C], m_vertices[f.D], out t)) hits.Add((t, i));
-            }
-            hits.Sort((x, y) => x.Item1.CompareTo(y.Item1));
-            return hits;
-        }
-
-        internal static bool LineTriangle(Point3d o, Vector3d d, Point3d a, Point3d b, Point3d c, out double t)
-        {
-            t = 0;
-            Vector3d e1 = b - a, e2 = c - a;
-            Vector3d p = Vector3d.CrossProduct(d, e2);
-            double det = e1 * p;
-            if (Math.Abs(det) < 1e-14) return false;
-            double inv = 1.0 / det;
-            Vector3d s = o - a;
-            double u = (s * p) * inv;
-            if (u < -1e-12 || u > 1 + 1e-12) return false;
-            Vector3d q = Vector3d.CrossProduct(s, e1);
-            double v = (d * q) * inv;
-            if (v < -1e-12 || u + v > 1 + 1e-12) return false;
-            t = (e2 * q) * inv;
-            return true;
         }
 
         // ---- kernel work answered plainly --------------------------------------------------

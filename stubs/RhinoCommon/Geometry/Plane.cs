@@ -15,8 +15,6 @@ namespace Rhino.Geometry
         Point3d m_origin;
         Vector3d m_xaxis, m_yaxis, m_zaxis;
 
-        public Plane(Plane other) { this = other; }
-
         /// Plane through origin with the given normal; X and Y axes are chosen.
         public Plane(Point3d origin, Vector3d normal)
         {
@@ -51,19 +49,7 @@ namespace Rhino.Geometry
         /// Plane through three points: origin, a point on the X axis, a point in the Y direction.
         public Plane(Point3d origin, Point3d xPoint, Point3d yPoint) : this(origin, xPoint - origin, yPoint - origin) { }
 
-        /// Plane from the equation a*x + b*y + c*z + d = 0.
-        public Plane(double a, double b, double c, double d)
-        {
-            var n = new Vector3d(a, b, c);
-            double l2 = n.SquareLength;
-            if (!(l2 > 0.0)) { this = Unset; return; }
-            var o = new Point3d(-d * a / l2, -d * b / l2, -d * c / l2);
-            this = new Plane(o, n);
-        }
-
         public Point3d Origin { get => m_origin; set => m_origin = value; }
-        public double OriginX { get => m_origin.X; set => m_origin.X = value; }
-        public double OriginY { get => m_origin.Y; set => m_origin.Y = value; }
         public double OriginZ { get => m_origin.Z; set => m_origin.Z = value; }
         public Vector3d XAxis { get => m_xaxis; set => m_xaxis = value; }
         public Vector3d YAxis { get => m_yaxis; set => m_yaxis = value; }
@@ -114,29 +100,12 @@ namespace Rhino.Geometry
         /// Signed distance: positive on the side the normal points to.
         public double DistanceTo(Point3d testPoint) => (testPoint - m_origin) * m_zaxis;
 
-        public double ValueAt(Point3d p) => DistanceTo(p);
-
-        public double[] GetPlaneEquation()
-        {
-            var o = (Vector3d)m_origin;
-            return new[] { m_zaxis.X, m_zaxis.Y, m_zaxis.Z, -(m_zaxis * o) };
-        }
-
         /// Coordinates of ptSample in this plane's frame (x, y along the axes, z above the plane).
         public bool RemapToPlaneSpace(Point3d ptSample, out Point3d ptPlane)
         {
             var v = ptSample - m_origin;
             ptPlane = new Point3d(v * m_xaxis, v * m_yaxis, v * m_zaxis);
             return true;
-        }
-
-        /// Swaps the X and Y axes and reverses the normal.
-        public void Flip()
-        {
-            var x = m_xaxis;
-            m_xaxis = m_yaxis;
-            m_yaxis = x;
-            m_zaxis = -m_zaxis;
         }
 
         public bool Transform(Transform xform)
@@ -151,13 +120,6 @@ namespace Rhino.Geometry
             return true;
         }
 
-        public bool Translate(Vector3d delta)
-        {
-            if (!delta.IsValid) return false;
-            m_origin += delta;
-            return true;
-        }
-
         public bool Rotate(double angle, Vector3d axis) => Rotate(angle, axis, m_origin);
 
         public bool Rotate(double angle, Vector3d axis, Point3d centerOfRotation)
@@ -168,15 +130,6 @@ namespace Rhino.Geometry
             m_origin = o; m_xaxis = x; m_yaxis = y; m_zaxis = z;
             return true;
         }
-
-        public bool Rotate(double sinAngle, double cosAngle, Vector3d axis) =>
-            Rotate(Math.Atan2(sinAngle, cosAngle), axis, m_origin);
-
-        public bool EpsilonEquals(Plane other, double epsilon) =>
-            m_origin.EpsilonEquals(other.m_origin, epsilon) && m_xaxis.EpsilonEquals(other.m_xaxis, epsilon) &&
-            m_yaxis.EpsilonEquals(other.m_yaxis, epsilon) && m_zaxis.EpsilonEquals(other.m_zaxis, epsilon);
-
-        public Plane Clone() => this;
 
         public bool Equals(Plane other) => this == other;
         public override bool Equals(object obj) => obj is Plane p && this == p;

@@ -14,12 +14,6 @@ namespace Rhino.Geometry
         public Point3d(double x, double y, double z) { m_x = x; m_y = y; m_z = z; }
         public Point3d(Vector3d vector) { m_x = vector.X; m_y = vector.Y; m_z = vector.Z; }
         public Point3d(Point3f point) { m_x = point.X; m_y = point.Y; m_z = point.Z; }
-        public Point3d(Point3d point) { m_x = point.X; m_y = point.Y; m_z = point.Z; }
-        public Point3d(Point4d point)
-        {
-            double w = (point.W != 1.0 && point.W != 0.0) ? 1.0 / point.W : 1.0;
-            m_x = point.X * w; m_y = point.Y * w; m_z = point.Z * w;
-        }
 
         public double X { get => m_x; set => m_x = value; }
         public double Y { get => m_y; set => m_y = value; }
@@ -42,8 +36,6 @@ namespace Rhino.Geometry
         public static Point3d Unset => new Point3d(RhinoMath.UnsetValue, RhinoMath.UnsetValue, RhinoMath.UnsetValue);
 
         public bool IsValid => RhinoMath.IsValidDouble(m_x) && RhinoMath.IsValidDouble(m_y) && RhinoMath.IsValidDouble(m_z);
-        public double MinimumCoordinate => Math.Min(Math.Min(Math.Abs(m_x), Math.Abs(m_y)), Math.Abs(m_z));
-        public double MaximumCoordinate => Math.Max(Math.Max(Math.Abs(m_x), Math.Abs(m_y)), Math.Abs(m_z));
 
         public double DistanceTo(Point3d other) => Math.Sqrt(DistanceToSquared(other));
         public double DistanceToSquared(Point3d other)
@@ -60,13 +52,6 @@ namespace Rhino.Geometry
             double y = w * (xform.M10 * m_x + xform.M11 * m_y + xform.M12 * m_z + xform.M13);
             double z = w * (xform.M20 * m_x + xform.M21 * m_y + xform.M22 * m_z + xform.M23);
             m_x = x; m_y = y; m_z = z;
-        }
-
-        public void Interpolate(Point3d pA, Point3d pB, double t)
-        {
-            m_x = pA.m_x + t * (pB.m_x - pA.m_x);
-            m_y = pA.m_y + t * (pB.m_y - pA.m_y);
-            m_z = pA.m_z + t * (pB.m_z - pA.m_z);
         }
 
         public bool EpsilonEquals(Point3d other, double epsilon) =>
@@ -94,79 +79,15 @@ namespace Rhino.Geometry
 
         public static Point3d operator +(Point3d a, Point3d b) => new Point3d(a.m_x + b.m_x, a.m_y + b.m_y, a.m_z + b.m_z);
         public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.m_x + v.X, p.m_y + v.Y, p.m_z + v.Z);
-        public static Point3d operator +(Vector3d v, Point3d p) => new Point3d(p.m_x + v.X, p.m_y + v.Y, p.m_z + v.Z);
-        public static Point3d operator +(Point3d p, Vector3f v) => new Point3d(p.m_x + v.X, p.m_y + v.Y, p.m_z + v.Z);
         public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.m_x - v.X, p.m_y - v.Y, p.m_z - v.Z);
         public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.m_x - b.m_x, a.m_y - b.m_y, a.m_z - b.m_z);
-        public static Point3d operator -(Point3d p) => new Point3d(-p.m_x, -p.m_y, -p.m_z);
         public static Point3d operator *(Point3d p, double t) => new Point3d(p.m_x * t, p.m_y * t, p.m_z * t);
-        public static Point3d operator *(double t, Point3d p) => new Point3d(p.m_x * t, p.m_y * t, p.m_z * t);
         public static Point3d operator /(Point3d p, double t) => new Point3d(p.m_x / t, p.m_y / t, p.m_z / t);
 
         public static bool operator ==(Point3d a, Point3d b) => a.m_x == b.m_x && a.m_y == b.m_y && a.m_z == b.m_z;
         public static bool operator !=(Point3d a, Point3d b) => !(a == b);
-        public static bool operator <(Point3d a, Point3d b) => a.CompareTo(b) < 0;
-        public static bool operator <=(Point3d a, Point3d b) => a.CompareTo(b) <= 0;
-        public static bool operator >(Point3d a, Point3d b) => a.CompareTo(b) > 0;
-        public static bool operator >=(Point3d a, Point3d b) => a.CompareTo(b) >= 0;
 
         public static implicit operator Point3d(Point3f p) => new Point3d(p.X, p.Y, p.Z);
-        public static explicit operator Point3d(Vector3d v) => new Point3d(v.X, v.Y, v.Z);
         public static explicit operator Vector3d(Point3d p) => new Vector3d(p.m_x, p.m_y, p.m_z);
-        public static implicit operator Point4d(Point3d p) => new Point4d(p.m_x, p.m_y, p.m_z, 1.0);
-
-        public static Point3d Add(Point3d p, Vector3d v) => p + v;
-        public static Point3d Add(Point3d a, Point3d b) => a + b;
-        public static Point3d Add(Vector3d v, Point3d p) => p + v;
-        public static Vector3d Subtract(Point3d a, Point3d b) => a - b;
-        public static Point3d Subtract(Point3d p, Vector3d v) => p - v;
-        public static Point3d Multiply(Point3d p, double t) => p * t;
-        public static Point3d Multiply(double t, Point3d p) => p * t;
-        public static Point3d Divide(Point3d p, double t) => p / t;
-        public static Point3d Negate(Point3d p) => -p;
-
-        public static Point3d FromPoint3f(Point3f p) => new Point3d(p);
-
-        public static bool TryParse(string input, out Point3d result)
-        {
-            result = Unset;
-            if (input == null) return false;
-            string[] parts = input.Split(new[] { ',' }, StringSplitOptions.None);
-            if (parts.Length != 3) return false;
-            if (!double.TryParse(parts[0].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out double x)) return false;
-            if (!double.TryParse(parts[1].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out double y)) return false;
-            if (!double.TryParse(parts[2].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out double z)) return false;
-            result = new Point3d(x, y, z);
-            return true;
-        }
-
-        public static Point3d[] SortAndCullPointList(IEnumerable<Point3d> points, double minimumDistance)
-        {
-            if (points == null) return null;
-            var v_sorted = points.ToList();
-            v_sorted.Sort();
-            var v_out = new List<Point3d>();
-            foreach (var p in v_sorted)
-                if (!v_out.Any(q => q.DistanceTo(p) <= minimumDistance)) v_out.Add(p);
-            return v_out.ToArray();
-        }
-
-        public static Point3d[] CullDuplicates(IEnumerable<Point3d> points, double tolerance)
-        {
-            if (points == null) return null;
-            var v_out = new List<Point3d>();
-            foreach (var p in points)
-                if (!v_out.Any(q => q.DistanceTo(p) <= tolerance)) v_out.Add(p);
-            return v_out.ToArray();
-        }
-
-        public static bool ArePointsCoplanar(IEnumerable<Point3d> points, double tolerance)
-        {
-            if (points == null) return false;
-            var v_pts = points.ToList();
-            if (v_pts.Count < 4) return true;
-            if (Plane.FitPlaneToPoints(v_pts, out Plane plane, out double maxDev) != PlaneFitResult.Success) return v_pts.Count > 0;
-            return maxDev <= tolerance;
-        }
     }
 }

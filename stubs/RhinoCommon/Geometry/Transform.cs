@@ -6,7 +6,6 @@ using System.Linq;
 
 namespace Rhino.Geometry
 {
-    public enum TransformSimilarityType { OrientationReversing = -1, NotSimilarity = 0, OrientationPreserving = 1 }
     public enum TransformRigidType { RigidReversing = -1, NotRigid = 0, Rigid = 1 }
 
     /// A 4x4 matrix acting on column vectors: (A * B) applied to p is A(B(p)).
@@ -23,8 +22,6 @@ namespace Rhino.Geometry
             M00 = M11 = M22 = diagonalValue;
             M33 = 1.0;
         }
-
-        public Transform(Transform xform) : this() { this = xform; }
 
         public double this[int row, int column]
         {
@@ -54,15 +51,6 @@ namespace Rhino.Geometry
 
         public static Transform Identity => new Transform(1.0);
         public static Transform ZeroTransformation => new Transform();
-        public static Transform Unset
-        {
-            get
-            {
-                var t = new Transform();
-                for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) t[i, j] = RhinoMath.UnsetValue;
-                return t;
-            }
-        }
 
         public bool IsValid
         {
@@ -73,63 +61,13 @@ namespace Rhino.Geometry
             }
         }
         public bool IsIdentity => this == Identity;
-        public bool IsZero
-        {
-            get
-            {
-                for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) if (this[i, j] != 0.0) return false;
-                return true;
-            }
-        }
-        public bool IsZero4x4 => IsZero;
         public bool IsAffine => M30 == 0.0 && M31 == 0.0 && M32 == 0.0 && M33 == 1.0;
-        public bool IsLinear => IsAffine && M03 == 0.0 && M13 == 0.0 && M23 == 0.0;
-        public bool IsRotation
-        {
-            get
-            {
-                if (!IsLinear) return false;
-                var x = new Vector3d(M00, M10, M20); var y = new Vector3d(M01, M11, M21); var z = new Vector3d(M02, M12, M22);
-                const double tol = 1e-9;
-                return Math.Abs(x * x - 1) < tol && Math.Abs(y * y - 1) < tol && Math.Abs(z * z - 1) < tol &&
-                       Math.Abs(x * y) < tol && Math.Abs(y * z) < tol && Math.Abs(z * x) < tol && Determinant > 0;
-            }
-        }
-
-        public double Determinant
-        {
-            get
-            {
-                double[,] a = ToArray();
-                return Det(a, 4);
-            }
-        }
 
         double[,] ToArray()
         {
             var a = new double[4, 4];
             for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) a[i, j] = this[i, j];
             return a;
-        }
-
-        static double Det(double[,] src, int n)
-        {
-            var a = (double[,])src.Clone();
-            double det = 1.0;
-            for (int c = 0; c < n; c++)
-            {
-                int p = c;
-                for (int r = c + 1; r < n; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
-                if (a[p, c] == 0.0) return 0.0;
-                if (p != c) { for (int k = 0; k < n; k++) { double t = a[c, k]; a[c, k] = a[p, k]; a[p, k] = t; } det = -det; }
-                det *= a[c, c];
-                for (int r = c + 1; r < n; r++)
-                {
-                    double f = a[r, c] / a[c, c];
-                    for (int k = c; k < n; k++) a[r, k] -= f * a[c, k];
-                }
-            }
-            return det;
         }
 
         public bool TryGetInverse(out Transform inverseTransform)
@@ -168,28 +106,6 @@ namespace Rhino.Geometry
             return true;
         }
 
-        public Transform Transpose()
-        {
-            var t = new Transform();
-            for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) t[i, j] = this[j, i];
-            return t;
-        }
-
-        public TransformSimilarityType SimilarityType
-        {
-            get
-            {
-                if (!IsAffine) return TransformSimilarityType.NotSimilarity;
-                var x = new Vector3d(M00, M10, M20); var y = new Vector3d(M01, M11, M21); var z = new Vector3d(M02, M12, M22);
-                double s = x.Length;
-                if (!(s > 0.0)) return TransformSimilarityType.NotSimilarity;
-                double tol = 1e-9 * s * s;
-                if (Math.Abs(y * y - s * s) > tol || Math.Abs(z * z - s * s) > tol || Math.Abs(x * y) > tol || Math.Abs(y * z) > tol || Math.Abs(z * x) > tol)
-                    return TransformSimilarityType.NotSimilarity;
-                return Vector3d.CrossProduct(x, y) * z > 0 ? TransformSimilarityType.OrientationPreserving : TransformSimilarityType.OrientationReversing;
-            }
-        }
-
         /// Rigid: a rotation (and translation) keeping lengths within tolerance; reversing when it mirrors.
         public TransformRigidType IsRigid(double tolerance)
         {
@@ -199,13 +115,6 @@ namespace Rhino.Geometry
                 Math.Abs(x * y) > tolerance || Math.Abs(y * z) > tolerance || Math.Abs(z * x) > tolerance)
                 return TransformRigidType.NotRigid;
             return Vector3d.CrossProduct(x, y) * z > 0 ? TransformRigidType.Rigid : TransformRigidType.RigidReversing;
-        }
-
-        public Point3d[] TransformList(IEnumerable<Point3d> points)
-        {
-            if (points == null) return null;
-            var t = this;
-            return points.Select(p => t * p).ToArray();
         }
 
         public bool Equals(Transform other) => this == other;
@@ -228,13 +137,6 @@ namespace Rhino.Geometry
         }
         public object Clone() => this;
 
-        public override string ToString()
-        {
-            var ci = CultureInfo.InvariantCulture;
-            return string.Format(ci, "R0=({0},{1},{2},{3}), R1=({4},{5},{6},{7}), R2=({8},{9},{10},{11}), R3=({12},{13},{14},{15})",
-                M00, M01, M02, M03, M10, M11, M12, M13, M20, M21, M22, M23, M30, M31, M32, M33);
-        }
-
         public static bool operator ==(Transform a, Transform b)
         {
             for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) if (a[i, j] != b[i, j]) return false;
@@ -252,9 +154,6 @@ namespace Rhino.Geometry
         }
         public static Point3d operator *(Transform m, Point3d p) { p.Transform(m); return p; }
         public static Vector3d operator *(Transform m, Vector3d v) { v.Transform(m); return v; }
-        public static Point3f operator *(Transform m, Point3f p) { p.Transform(m); return p; }
-        public static Point4d operator *(Transform m, Point4d p) { p.Transform(m); return p; }
-        public static Transform Multiply(Transform a, Transform b) => a * b;
 
         // ------------------------------------------------------------ factories
 
@@ -326,21 +225,6 @@ namespace Rhino.Geometry
             return Rotation(s, c, axis, rotationCenter);
         }
 
-        /// Rotation (linear map) taking x0, y0, z0 onto x1, y1, z1.
-        public static Transform Rotation(Vector3d x0, Vector3d y0, Vector3d z0, Vector3d x1, Vector3d y1, Vector3d z1)
-        {
-            var f0 = new Transform(1.0);
-            f0.M00 = x0.X; f0.M01 = y0.X; f0.M02 = z0.X;
-            f0.M10 = x0.Y; f0.M11 = y0.Y; f0.M12 = z0.Y;
-            f0.M20 = x0.Z; f0.M21 = y0.Z; f0.M22 = z0.Z;
-            var f1 = new Transform(1.0);
-            f1.M00 = x1.X; f1.M01 = y1.X; f1.M02 = z1.X;
-            f1.M10 = x1.Y; f1.M11 = y1.Y; f1.M12 = z1.Y;
-            f1.M20 = x1.Z; f1.M21 = y1.Z; f1.M22 = z1.Z;
-            if (!f0.TryGetInverse(out Transform inv)) return ZeroTransformation;
-            return f1 * inv;
-        }
-
         // plane-local coordinates -> world
         static Transform FromFrame(Plane p)
         {
@@ -368,22 +252,6 @@ namespace Rhino.Geometry
         /// Coordinates relative to plane0 become coordinates relative to plane1 of the same world point.
         public static Transform ChangeBasis(Plane plane0, Plane plane1) => ToFrame(plane1) * FromFrame(plane0);
 
-        /// Coordinates in basis (initialBasisX, Y, Z) become coordinates in basis (finalBasisX, Y, Z).
-        public static Transform ChangeBasis(Vector3d initialBasisX, Vector3d initialBasisY, Vector3d initialBasisZ,
-                                            Vector3d finalBasisX, Vector3d finalBasisY, Vector3d finalBasisZ)
-        {
-            var f0 = new Transform(1.0);
-            f0.M00 = initialBasisX.X; f0.M01 = initialBasisY.X; f0.M02 = initialBasisZ.X;
-            f0.M10 = initialBasisX.Y; f0.M11 = initialBasisY.Y; f0.M12 = initialBasisZ.Y;
-            f0.M20 = initialBasisX.Z; f0.M21 = initialBasisY.Z; f0.M22 = initialBasisZ.Z;
-            var f1 = new Transform(1.0);
-            f1.M00 = finalBasisX.X; f1.M01 = finalBasisY.X; f1.M02 = finalBasisZ.X;
-            f1.M10 = finalBasisX.Y; f1.M11 = finalBasisY.Y; f1.M12 = finalBasisZ.Y;
-            f1.M20 = finalBasisX.Z; f1.M21 = finalBasisY.Z; f1.M22 = finalBasisZ.Z;
-            if (!f1.TryGetInverse(out Transform inv)) return ZeroTransformation;
-            return inv * f0;
-        }
-
         public static Transform Mirror(Point3d pointOnMirrorPlane, Vector3d normalToMirrorPlane)
         {
             var n = normalToMirrorPlane;
@@ -409,19 +277,6 @@ namespace Rhino.Geometry
             t.M10 = -n.Y * n.X; t.M11 = 1 - n.Y * n.Y; t.M12 = -n.Y * n.Z; t.M13 = d * n.Y;
             t.M20 = -n.Z * n.X; t.M21 = -n.Z * n.Y; t.M22 = 1 - n.Z * n.Z; t.M23 = d * n.Z;
             return t;
-        }
-
-        /// Maps the plane's X, Y, Z axes onto x, y, z about the plane's origin.
-        public static Transform Shear(Plane plane, Vector3d x, Vector3d y, Vector3d z)
-        {
-            var m = Identity;
-            // in plane-local coordinates the images of the unit axes are the local coordinates of x, y, z
-            var toLocal = ToFrame(plane);
-            Vector3d lx = toLocal * x, ly = toLocal * y, lz = toLocal * z;
-            m.M00 = lx.X; m.M01 = ly.X; m.M02 = lz.X;
-            m.M10 = lx.Y; m.M11 = ly.Y; m.M12 = lz.Y;
-            m.M20 = lx.Z; m.M21 = ly.Z; m.M22 = lz.Z;
-            return FromFrame(plane) * m * toLocal;
         }
     }
 }

@@ -14,17 +14,8 @@ namespace Rhino.Geometry
         public double X { get => m_x; set => m_x = value; }
         public double Y { get => m_y; set => m_y = value; }
 
-        public static Vector2d Zero => new Vector2d(0, 0);
-        public static Vector2d XAxis => new Vector2d(1, 0);
-        public static Vector2d YAxis => new Vector2d(0, 1);
-        public static Vector2d Unset => new Vector2d(RhinoMath.UnsetValue, RhinoMath.UnsetValue);
-
         public bool IsValid => RhinoMath.IsValidDouble(m_x) && RhinoMath.IsValidDouble(m_y);
         public double Length => Vector3d.Len(m_x, m_y, 0.0);
-        public double SquareLength => m_x * m_x + m_y * m_y;
-        public bool IsZero => m_x == 0.0 && m_y == 0.0;
-        public bool IsTiny() => IsTiny(RhinoMath.ZeroTolerance);
-        public bool IsTiny(double tolerance) => Math.Abs(m_x) <= tolerance && Math.Abs(m_y) <= tolerance;
 
         public bool Unitize()
         {
@@ -33,17 +24,7 @@ namespace Rhino.Geometry
             m_x /= d; m_y /= d;
             return true;
         }
-        public bool Reverse() { m_x = -m_x; m_y = -m_y; return true; }
-        public bool Rotate(double angleRadians)
-        {
-            double c = Math.Cos(angleRadians), s = Math.Sin(angleRadians);
-            double x = c * m_x - s * m_y, y = s * m_x + c * m_y;
-            m_x = x; m_y = y;
-            return true;
-        }
 
-        public bool EpsilonEquals(Vector2d other, double epsilon) =>
-            RhinoMath.EpsilonEquals(m_x, other.m_x, epsilon) && RhinoMath.EpsilonEquals(m_y, other.m_y, epsilon);
         public bool Equals(Vector2d other) => this == other;
         public override bool Equals(object obj) => obj is Vector2d v && this == v;
         public override int GetHashCode() => m_x.GetHashCode() ^ (m_y.GetHashCode() * 397);
@@ -56,24 +37,11 @@ namespace Rhino.Geometry
         public int CompareTo(object obj) => obj is Vector2d v ? CompareTo(v) : throw new ArgumentException("Input must be of type Vector2d", nameof(obj));
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0},{1}", m_x, m_y);
 
-        public static Vector2d operator +(Vector2d a, Vector2d b) => new Vector2d(a.m_x + b.m_x, a.m_y + b.m_y);
         public static Vector2d operator -(Vector2d a, Vector2d b) => new Vector2d(a.m_x - b.m_x, a.m_y - b.m_y);
         public static Vector2d operator -(Vector2d v) => new Vector2d(-v.m_x, -v.m_y);
         public static Vector2d operator *(Vector2d v, double t) => new Vector2d(v.m_x * t, v.m_y * t);
-        public static Vector2d operator *(double t, Vector2d v) => new Vector2d(v.m_x * t, v.m_y * t);
-        public static double operator *(Vector2d a, Vector2d b) => a.m_x * b.m_x + a.m_y * b.m_y;
         public static Vector2d operator /(Vector2d v, double t) => new Vector2d(v.m_x / t, v.m_y / t);
         public static bool operator ==(Vector2d a, Vector2d b) => a.m_x == b.m_x && a.m_y == b.m_y;
         public static bool operator !=(Vector2d a, Vector2d b) => !(a == b);
-        public static bool operator <(Vector2d a, Vector2d b) => a.CompareTo(b) < 0;
-        public static bool operator <=(Vector2d a, Vector2d b) => a.CompareTo(b) <= 0;
-        public static bool operator >(Vector2d a, Vector2d b) => a.CompareTo(b) > 0;
-        public static bool operator >=(Vector2d a, Vector2d b) => a.CompareTo(b) >= 0;
-
-        public static Vector2d Add(Vector2d a, Vector2d b) => a + b;
-        public static Vector2d Subtract(Vector2d a, Vector2d b) => a - b;
-        public static Vector2d Multiply(Vector2d v, double t) => v * t;
-        public static double Multiply(Vector2d a, Vector2d b) => a * b;
-        public static Vector2d Negate(Vector2d v) => -v;
     }
 }

@@ -11,8 +11,6 @@ namespace Rhino.Geometry
 
         public Vector3d(double x, double y, double z) { m_x = x; m_y = y; m_z = z; }
         public Vector3d(Point3d point) { m_x = point.X; m_y = point.Y; m_z = point.Z; }
-        public Vector3d(Vector3d vector) { m_x = vector.m_x; m_y = vector.m_y; m_z = vector.m_z; }
-        public Vector3d(Vector3f vector) { m_x = vector.X; m_y = vector.Y; m_z = vector.Z; }
 
         public double X { get => m_x; set => m_x = value; }
         public double Y { get => m_y; set => m_y = value; }
@@ -41,9 +39,6 @@ namespace Rhino.Geometry
         public double Length => Len(m_x, m_y, m_z);
         public double SquareLength => m_x * m_x + m_y * m_y + m_z * m_z;
         public bool IsZero => m_x == 0.0 && m_y == 0.0 && m_z == 0.0;
-        public bool IsUnitVector => IsValid && Math.Abs(Length - 1.0) <= RhinoMath.SqrtEpsilon;
-        public double MinimumCoordinate => Math.Min(Math.Min(Math.Abs(m_x), Math.Abs(m_y)), Math.Abs(m_z));
-        public double MaximumCoordinate => Math.Max(Math.Max(Math.Abs(m_x), Math.Abs(m_y)), Math.Abs(m_z));
 
         public bool IsTiny() => IsTiny(RhinoMath.ZeroTolerance);
         public bool IsTiny(double tolerance) => Math.Abs(m_x) <= tolerance && Math.Abs(m_y) <= tolerance && Math.Abs(m_z) <= tolerance;
@@ -104,28 +99,6 @@ namespace Rhino.Geometry
             return true;
         }
 
-        /// +1 parallel, -1 antiparallel, 0 neither (or a zero vector).
-        public int IsParallelTo(Vector3d other) => IsParallelTo(other, RhinoMath.DefaultAngleTolerance);
-        public int IsParallelTo(Vector3d other, double angleTolerance)
-        {
-            double la = Length, lb = other.Length;
-            if (la <= 0.0 || lb <= 0.0) return 0;
-            double cos = (m_x * other.m_x + m_y * other.m_y + m_z * other.m_z) / (la * lb);
-            double cosTol = Math.Cos(angleTolerance);
-            if (cos >= cosTol) return 1;
-            if (cos <= -cosTol) return -1;
-            return 0;
-        }
-
-        public bool IsPerpendicularTo(Vector3d other) => IsPerpendicularTo(other, RhinoMath.DefaultAngleTolerance);
-        public bool IsPerpendicularTo(Vector3d other, double angleTolerance)
-        {
-            double la = Length, lb = other.Length;
-            if (la <= 0.0 || lb <= 0.0) return false;
-            double cos = (m_x * other.m_x + m_y * other.m_y + m_z * other.m_z) / (la * lb);
-            return Math.Abs(cos) <= Math.Sin(angleTolerance);
-        }
-
         public bool EpsilonEquals(Vector3d other, double epsilon) =>
             RhinoMath.EpsilonEquals(m_x, other.m_x, epsilon) && RhinoMath.EpsilonEquals(m_y, other.m_y, epsilon) && RhinoMath.EpsilonEquals(m_z, other.m_z, epsilon);
 
@@ -174,25 +147,7 @@ namespace Rhino.Geometry
             return r;
         }
 
-        /// Angle in [0, 2pi) from a to b measured counter-clockwise about vNormal.
-        public static double VectorAngle(Vector3d v1, Vector3d v2, Vector3d vNormal)
-        {
-            double angle = VectorAngle(v1, v2);
-            if (angle == RhinoMath.UnsetValue) return angle;
-            if (CrossProduct(v1, v2) * vNormal < 0.0) angle = 2.0 * Math.PI - angle;
-            return angle;
-        }
-
-        public static Vector3d Add(Vector3d a, Vector3d b) => a + b;
-        public static Vector3d Subtract(Vector3d a, Vector3d b) => a - b;
-        public static Vector3d Multiply(Vector3d v, double t) => v * t;
-        public static Vector3d Multiply(double t, Vector3d v) => v * t;
         public static double Multiply(Vector3d a, Vector3d b) => a * b;
-        public static Vector3d Divide(Vector3d v, double t) => v / t;
-        public static Vector3d Negate(Vector3d v) => -v;
-        public static bool AreOrthogonal(Vector3d x, Vector3d y, Vector3d z) => x.IsPerpendicularTo(y) && y.IsPerpendicularTo(z) && z.IsPerpendicularTo(x);
-        public static bool AreOrthonormal(Vector3d x, Vector3d y, Vector3d z) => AreOrthogonal(x, y, z) && x.IsUnitVector && y.IsUnitVector && z.IsUnitVector;
-        public static bool AreRighthanded(Vector3d x, Vector3d y, Vector3d z) => AreOrthogonal(x, y, z) && CrossProduct(x, y) * z > 0.0;
 
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.m_x + b.m_x, a.m_y + b.m_y, a.m_z + b.m_z);
         public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.m_x - b.m_x, a.m_y - b.m_y, a.m_z - b.m_z);
@@ -204,10 +159,6 @@ namespace Rhino.Geometry
 
         public static bool operator ==(Vector3d a, Vector3d b) => a.m_x == b.m_x && a.m_y == b.m_y && a.m_z == b.m_z;
         public static bool operator !=(Vector3d a, Vector3d b) => !(a == b);
-        public static bool operator <(Vector3d a, Vector3d b) => a.CompareTo(b) < 0;
-        public static bool operator <=(Vector3d a, Vector3d b) => a.CompareTo(b) <= 0;
-        public static bool operator >(Vector3d a, Vector3d b) => a.CompareTo(b) > 0;
-        public static bool operator >=(Vector3d a, Vector3d b) => a.CompareTo(b) >= 0;
 
         public static implicit operator Vector3d(Vector3f v) => new Vector3d(v.X, v.Y, v.Z);
     }

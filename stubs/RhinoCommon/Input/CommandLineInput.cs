@@ -184,18 +184,6 @@ namespace Rhino.Input
             return ok;
         }
 
-        internal static Result RunOne(RhinoDoc doc, string commandName, bool scripted)
-        {
-            string name = StripPrefixes(commandName ?? string.Empty, out bool dash);
-            var cmd = Command.Find(name);
-            if (cmd == null)
-            {
-                RhinoApp.WriteLine("Unknown command: " + name + " (the stand-in host does not hold this command)");
-                return Result.UnknownCommand;
-            }
-            return Run(doc, cmd, scripted || dash ? RunMode.Scripted : RunMode.Interactive);
-        }
-
         static Result Run(RhinoDoc doc, Command cmd, RunMode mode)
         {
             try { return cmd.Run(doc ?? RhinoDoc.ActiveDoc ?? RhinoDoc.Create(), mode); }

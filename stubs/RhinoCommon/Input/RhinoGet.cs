@@ -38,21 +38,6 @@ namespace Rhino.Input
             return gn.CommandResult();
         }
 
-        public static Result GetInteger(string prompt, bool acceptNothing, ref int outputNumber)
-            => GetInteger(prompt, acceptNothing, ref outputNumber, int.MinValue, int.MaxValue);
-
-        public static Result GetInteger(string prompt, bool acceptNothing, ref int outputNumber, int lowerLimit, int upperLimit)
-        {
-            var gi = new GetInteger();
-            gi.SetCommandPrompt(prompt);
-            gi.AcceptNothing(acceptNothing);
-            gi.SetDefaultInteger(outputNumber);
-            gi.SetLowerLimit(lowerLimit, false);
-            gi.SetUpperLimit(upperLimit, false);
-            if (gi.Get() == GetResult.Number) outputNumber = gi.Number();
-            return gi.CommandResult();
-        }
-
         public static Result GetString(string prompt, bool acceptNothing, ref string outputString)
         {
             var gs = new GetString();
@@ -92,17 +77,6 @@ namespace Rhino.Input
             return go.CommandResult();
         }
 
-        public static Result GetOneObject(string prompt, bool acceptNothing, GetObjectGeometryFilter filter, out ObjRef rhObject)
-        {
-            rhObject = null;
-            var go = new GetObject();
-            go.SetCommandPrompt(prompt);
-            go.AcceptNothing(acceptNothing);
-            go.SetCustomGeometryFilter(filter);
-            if (go.Get() == GetResult.Object) rhObject = go.Object(0);
-            return go.CommandResult();
-        }
-
         public static Result GetMultipleObjects(string prompt, bool acceptNothing, ObjectType filter, out ObjRef[] rhObjects)
         {
             rhObjects = null;
@@ -110,17 +84,6 @@ namespace Rhino.Input
             go.SetCommandPrompt(prompt);
             go.AcceptNothing(acceptNothing);
             go.GeometryFilter = filter;
-            if (go.GetMultiple(1, 0) == GetResult.Object) rhObjects = go.Objects();
-            return go.CommandResult();
-        }
-
-        public static Result GetMultipleObjects(string prompt, bool acceptNothing, GetObjectGeometryFilter filter, out ObjRef[] rhObjects)
-        {
-            rhObjects = null;
-            var go = new GetObject();
-            go.SetCommandPrompt(prompt);
-            go.AcceptNothing(acceptNothing);
-            go.SetCustomGeometryFilter(filter);
             if (go.GetMultiple(1, 0) == GetResult.Object) rhObjects = go.Objects();
             return go.CommandResult();
         }

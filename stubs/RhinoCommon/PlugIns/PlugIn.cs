@@ -30,10 +30,8 @@ namespace Rhino.PlugIns
 
         public Guid Id { get; private set; }
         public virtual string Name => Assembly.GetName().Name;
-        public virtual string Version => Assembly.GetName().Version?.ToString() ?? "0.0.0.0";
         public Assembly Assembly => m_assembly ?? GetType().Assembly;
         Assembly m_assembly;
-        public string Description => Name;
 
         public PersistentSettings Settings => m_settings ?? (m_settings = new PersistentSettings());
         PersistentSettings m_settings;
@@ -41,26 +39,16 @@ namespace Rhino.PlugIns
         public virtual PlugInLoadTime LoadTime => PlugInLoadTime.WhenNeeded;
 
         protected virtual LoadReturnCode OnLoad(ref string errorMessage) => LoadReturnCode.Success;
-        protected virtual void OnShutdown() { }
-
-        /// <summary>The commands this plug-in registered when it was loaded.</summary>
-        public Command[] GetCommands()
-            => s_records.FirstOrDefault(r => r.Instance == this)?.Commands.ToArray() ?? new Command[0];
 
         // ---- statics the callers use ----
 
         public static string PathFromId(Guid pluginId)
             => s_records.FirstOrDefault(r => r.Id == pluginId)?.Path;
 
-        public static Guid IdFromPath(string pluginPath)
-            => s_records.FirstOrDefault(r => SamePath(r.Path, pluginPath))?.Id ?? Guid.Empty;
-
         public static Guid IdFromName(string pluginName)
             => s_records.FirstOrDefault(r => r.Instance != null && string.Equals(r.Instance.Name, pluginName, StringComparison.OrdinalIgnoreCase))?.Id ?? Guid.Empty;
 
         public static PlugIn Find(Guid plugInId) => s_records.FirstOrDefault(r => r.Id == plugInId)?.Instance;
-
-        public static PlugIn Find(Assembly pluginAssembly) => s_records.FirstOrDefault(r => r.Assembly == pluginAssembly)?.Instance;
 
         public static bool PlugInExists(Guid id, out bool loaded, out bool loadProtected)
         {
@@ -72,18 +60,6 @@ namespace Rhino.PlugIns
 
         public static string[] GetEnglishCommandNames(Guid pluginId)
             => s_records.FirstOrDefault(r => r.Id == pluginId)?.Commands.Select(c => c.EnglishName).ToArray() ?? new string[0];
-
-        public static string[] GetInstalledPlugInNames() => s_records.Where(r => r.Instance != null).Select(r => r.Instance.Name).ToArray();
-
-        public static bool LoadPlugIn(Guid pluginId)
-        {
-            var r = s_records.FirstOrDefault(x => x.Id == pluginId);
-            if (r == null) return false;
-            if (r.Loaded) return true;
-            return r.Path != null && LoadPlugIn(r.Path, out _);
-        }
-
-        public static bool LoadPlugIn(string path) => LoadPlugIn(path, out _);
 
         /// <summary>
         /// The host's loader: loads the assembly at <paramref name="path"/>, takes its Guid attribute as the plug-in id,

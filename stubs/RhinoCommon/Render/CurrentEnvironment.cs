@@ -5,8 +5,6 @@ namespace Rhino.Render
 {
     public interface ICurrentEnvironment
     {
-        RenderEnvironment ForBackground { get; set; }
-        RenderEnvironment ForReflectionAndRefraction { get; set; }
         RenderEnvironment ForLighting { get; set; }
     }
 
@@ -41,16 +39,6 @@ namespace Rhino.Render
             if (usage != RenderSettings.EnvironmentUsage.Background) rs.SetRenderEnvironmentOverride(usage, env != null);
         }
 
-        public RenderEnvironment ForBackground
-        {
-            get => Get(RenderSettings.EnvironmentUsage.Background);
-            set => Set(RenderSettings.EnvironmentUsage.Background, value);
-        }
-        public RenderEnvironment ForReflectionAndRefraction
-        {
-            get => Get(RenderSettings.EnvironmentUsage.Reflection);
-            set => Set(RenderSettings.EnvironmentUsage.Reflection, value);
-        }
         public RenderEnvironment ForLighting
         {
             get => Get(RenderSettings.EnvironmentUsage.Skylight);

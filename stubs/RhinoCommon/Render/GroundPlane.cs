@@ -11,8 +11,5 @@ namespace Rhino.Render
         public bool Enabled { get; set; }
         public bool ShadowOnly { get; set; } = true;
         public Guid MaterialInstanceId { get; set; }
-        public double Altitude { get; set; }
-        public bool AutoAltitude { get; set; } = true;
-        public bool ShowUnderside { get; set; }
     }
 }

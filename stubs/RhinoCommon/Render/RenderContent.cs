@@ -29,19 +29,12 @@ namespace Rhino.Render
         public Guid Id { get; private set; }
         public virtual Guid TypeId { get; internal set; }
         public virtual string TypeName { get; internal set; }
-        public virtual string TypeDescription => TypeName;
-        public string InternalName => TypeName;
         public Fields.FieldDictionary Fields { get; }
         public RhinoDoc Document { get; internal set; }
         internal IRenderContentTable Table { get; set; }
         public RhinoDoc DocumentAssoc => Document ?? Parent?.DocumentAssoc;
         public RenderContent Parent { get; private set; }
-        public RenderContent TopLevelParent => Parent == null ? this : Parent.TopLevelParent;
-        public bool TopLevel => Parent == null;
         public string ChildSlotName { get; set; }
-        public string Notes { get; set; }
-        public string Tags { get; set; }
-        public bool Hidden { get; set; }
 
         public string Name
         {
@@ -75,18 +68,12 @@ namespace Rhino.Render
                 return i >= 0 && i + 1 < list.Count ? list[i + 1].Value : null;
             }
         }
-        public IEnumerable<RenderContent> Children
-        {
-            get { foreach (var kv in m_children.ToArray()) yield return kv.Value; }
-        }
 
         public RenderContent FindChild(string childSlotName)
         {
             foreach (var kv in m_children) if (kv.Key == childSlotName) return kv.Value;
             return null;
         }
-
-        public RenderContent GetChildContent(string childSlotName) => FindChild(childSlotName);
 
         /// <summary>Puts a child in a slot (null empties the slot).</summary>
         public bool SetChild(RenderContent renderContent, string childSlotName)
@@ -117,8 +104,6 @@ namespace Rhino.Render
             child.Parent = null;
         }
 
-        public bool ChildSlotOn(string childSlotName) => FindChild(childSlotName) != null;
-
         // ---- parameters -------------------------------------------------------------------------
         public bool SetParameter(string parameterName, object value)
         {
@@ -127,8 +112,6 @@ namespace Rhino.Render
             Changed();
             return true;
         }
-
-        public object GetParameter(string parameterName) => Fields.GetField(parameterName)?.ValueAsObject();
 
         // ---- changes ----------------------------------------------------------------------------
         public void BeginChange(ChangeContexts changeContext)
@@ -181,8 +164,6 @@ namespace Rhino.Render
 
         internal static void RaiseAdded(RenderContent c) => ContentAdded?.Invoke(c, new RenderContentEventArgs(c, RenderContentEventArgs.Kind.Added));
         internal static void RaiseDeleted(RenderContent c) => ContentDeleted?.Invoke(c, new RenderContentEventArgs(c, RenderContentEventArgs.Kind.Deleted));
-
-        public override string ToString() => DisplayName;
     }
 
     public abstract class RenderMaterial : RenderContent
@@ -198,8 +179,6 @@ namespace Rhino.Render
             }
             return m;
         }
-
-        public static RenderMaterial CreateBasicMaterial(DocObjects.Material material) => CreateBasicMaterial(material, null);
     }
 
     public abstract class RenderEnvironment : RenderContent { }

@@ -14,8 +14,6 @@ namespace Rhino.Render
         internal RenderContentTable(RhinoDoc doc) { Document = doc; }
 
         public RhinoDoc Document { get; }
-        public int Count => m_items.Count;
-        public T this[int index] => m_items[index];
 
         public bool Add(T content)
         {

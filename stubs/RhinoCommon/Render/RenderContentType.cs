@@ -30,7 +30,6 @@ namespace Rhino.Render
         public Guid Id { get; }
         public string InternalName { get; }
         public string EnglishName { get; }
-        public string LocalName => EnglishName;
 
         public static RenderContentType[] GetAllAvailableTypes() => (RenderContentType[])s_types.Clone();
 
@@ -44,7 +43,5 @@ namespace Rhino.Render
             c.TypeName = t.EnglishName;
             return c;
         }
-
-        public static RenderContent NewContentFromTypeId(Guid typeId, RhinoDoc doc) => NewContentFromTypeId(typeId);
     }
 }

@@ -16,8 +16,6 @@ namespace Rhino.Render
         readonly Dictionary<EnvironmentUsage, Guid> m_envIds = new Dictionary<EnvironmentUsage, Guid>();
         readonly Dictionary<EnvironmentUsage, bool> m_overrides = new Dictionary<EnvironmentUsage, bool>();
 
-        public RenderSettings() : this(null) { }
-
         public RenderSettings(RhinoDoc doc)
         {
             Document = doc;
@@ -31,19 +29,7 @@ namespace Rhino.Render
         public BackgroundStyle BackgroundStyle { get; set; } = BackgroundStyle.SolidColor;
         public Color BackgroundColorTop { get; set; } = Color.White;
         public Color BackgroundColorBottom { get; set; } = Color.FromArgb(160, 160, 160);
-        public Color AmbientLight { get; set; } = Color.Black;
-        public bool UseHiddenLights { get; set; }
-        public bool RenderBackfaces { get; set; } = true;
-        public bool FlatShade { get; set; }
-        public bool DepthCue { get; set; }
-        public bool ScaleBackgroundToFit { get; set; }
-        public bool TransparentBackground { get; set; }
-        public bool UseViewportSize { get; set; } = true;
-        public Size ImageSize { get; set; } = new Size(640, 480);
-        public int ImageDpi { get; set; } = 72;
         public AntialiasLevel AntialiasLevel { get; set; } = AntialiasLevel.Draft;
-        public string NamedView { get; set; } = "";
-        public string Snapshot { get; set; } = "";
         public Sun Sun { get; private set; }
         public LinearWorkflow LinearWorkflow { get; private set; }
         public Collections.ArchivableDictionary UserDictionary { get; private set; }
@@ -62,33 +48,6 @@ namespace Rhino.Render
         public void SetRenderEnvironmentOverride(EnvironmentUsage usage, bool on)
         {
             if (usage != EnvironmentUsage.Background) m_overrides[usage] = on;
-        }
-
-        /// <summary>The settings' values written into this one (the document's own keeps its identity).</summary>
-        public void CopyFrom(RenderSettings other)
-        {
-            if (other == null || ReferenceEquals(other, this)) return;
-            BackgroundStyle = other.BackgroundStyle;
-            BackgroundColorTop = other.BackgroundColorTop;
-            BackgroundColorBottom = other.BackgroundColorBottom;
-            AmbientLight = other.AmbientLight;
-            UseHiddenLights = other.UseHiddenLights;
-            RenderBackfaces = other.RenderBackfaces;
-            FlatShade = other.FlatShade;
-            DepthCue = other.DepthCue;
-            ScaleBackgroundToFit = other.ScaleBackgroundToFit;
-            TransparentBackground = other.TransparentBackground;
-            UseViewportSize = other.UseViewportSize;
-            ImageSize = other.ImageSize;
-            ImageDpi = other.ImageDpi;
-            AntialiasLevel = other.AntialiasLevel;
-            NamedView = other.NamedView;
-            Snapshot = other.Snapshot;
-            Sun.CopyFrom(other.Sun);
-            LinearWorkflow.CopyFrom(other.LinearWorkflow);
-            if (!ReferenceEquals(UserDictionary, other.UserDictionary)) UserDictionary = other.UserDictionary;
-            m_envIds.Clear(); foreach (var kv in other.m_envIds) m_envIds[kv.Key] = kv.Value;
-            m_overrides.Clear(); foreach (var kv in other.m_overrides) m_overrides[kv.Key] = kv.Value;
         }
     }
 }

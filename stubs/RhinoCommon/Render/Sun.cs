@@ -8,17 +8,6 @@ namespace Rhino.Render
         public double Intensity { get; set; } = 1.0;
         public double Azimuth { get; set; } = 135.0;
         public double Altitude { get; set; } = 45.0;
-        public double North { get; set; } = 90.0;
         public bool SkylightOn { get; set; }
-        public bool DaylightSaving { get; set; }
-        public double TimeZone { get; set; }
-
-        internal void CopyFrom(Sun other)
-        {
-            if (other == null || ReferenceEquals(other, this)) return;
-            Enabled = other.Enabled; ManualControlOn = other.ManualControlOn; Intensity = other.Intensity;
-            Azimuth = other.Azimuth; Altitude = other.Altitude; North = other.North; SkylightOn = other.SkylightOn;
-            DaylightSaving = other.DaylightSaving; TimeZone = other.TimeZone;
-        }
     }
 }

@@ -8,13 +8,7 @@ namespace Rhino.Runtime
     {
         public static bool RunningOnOSX => false;
         public static bool RunningOnWindows => RuntimeInformation.IsOSPlatform(OSPlatform.Windows);
-        public static bool RunningInMono => Type.GetType("Mono.Runtime") != null;
         public static bool RunningInDarkMode => false;
-        public static bool RunningInRhino => false;
-        public static bool RunningAsRhinoInside => false;
-        public static bool RunningOnServer => false;
-        public static bool IsRunningHeadless => true;
-        public static bool IsRunningOnNetCore => !RunningInMono && !RuntimeInformation.FrameworkDescription.StartsWith(".NET Framework", StringComparison.Ordinal);
 
         public static event EventHandler<ExceptionReportEventArgs> OnExceptionReport;
 
@@ -27,8 +21,6 @@ namespace Rhino.Runtime
             RhinoApp.WriteLine((string.IsNullOrEmpty(source) ? "" : source + ": ") + ex.GetType().Name + ": " + ex.Message);
             OnExceptionReport?.Invoke(null, new ExceptionReportEventArgs(source, ex));
         }
-
-        public static void DebugString(string msg) => System.Diagnostics.Debug.WriteLine(msg);
     }
 
     public class ExceptionReportEventArgs : EventArgs

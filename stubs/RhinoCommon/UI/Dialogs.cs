@@ -8,8 +8,6 @@ namespace Rhino.UI
     public enum ShowMessageResult { None = 0, OK = 1, Cancel = 2, Abort = 3, Retry = 4, Ignore = 5, Yes = 6, No = 7 }
     public enum ShowMessageButton { OK = 0, OKCancel = 1, AbortRetryIgnore = 2, YesNoCancel = 3, YesNo = 4, RetryCancel = 5 }
     public enum ShowMessageIcon { None = 0, Error = 16, Hand = 16, Stop = 16, Question = 32, Exclamation = 48, Warning = 48, Information = 64, Asterisk = 64 }
-    public enum ShowMessageDefaultButton { Button1 = 0, Button2 = 256, Button3 = 512 }
-    public enum ShowMessageOptions { None = 0, DefaultDesktopOnly = 0x20000, RightAlign = 0x80000, RtlReading = 0x100000, ServiceNotification = 0x200000 }
 
     public static class Dialogs
     {
@@ -20,11 +18,6 @@ namespace Rhino.UI
         }
         public static ShowMessageResult ShowMessage(string message, string title, ShowMessageButton buttons, ShowMessageIcon icon)
             => ShowMessage(message, title);
-        public static ShowMessageResult ShowMessage(object parent, string message, string title, ShowMessageButton buttons, ShowMessageIcon icon)
-            => ShowMessage(message, title);
-        public static ShowMessageResult ShowMessage(string message, string title, ShowMessageButton buttons, ShowMessageIcon icon,
-            ShowMessageDefaultButton defaultButton, ShowMessageOptions options, ShowMessageMode mode)
-            => ShowMessage(message, title);
 
         public static void ShowTextDialog(string message, string title) => ShowMessage(message, title);
 
@@ -34,19 +27,11 @@ namespace Rhino.UI
             return false;
         }
 
-        public static bool ShowNumberBox(string title, string message, ref double number) => false;
-        public static bool ShowNumberBox(string title, string message, ref double number, double minimum, double maximum) => false;
-
-        public static object ShowListBox(string title, string message, IList items) => null;
         public static object ShowListBox(string title, string message, IList items, object selectedItem) => null;
-        public static object[] ShowMultiListBox(IList<string> items, string message, string title) => null;
 
         public static bool[] ShowCheckListBox(string title, string message, IList items, IList<bool> checkState) => null;
 
-        public static object ShowComboListBox(string title, string message, IList items) => null;
-
         public static bool ShowColorDialog(ref System.Drawing.Color color) => false;
-        public static bool ShowColorDialog(ref System.Drawing.Color color, bool includeButtonColors, string dialogTitle) => false;
 
         public static bool ShowSunDialog(Rhino.Render.Sun sun) => false;
 
@@ -58,9 +43,5 @@ namespace Rhino.UI
             layerIndices = null;
             return false;
         }
-
-        public static string ShowLineTypes(string title, string message, RhinoDoc doc) => null;
     }
-
-    public enum ShowMessageMode { ApplicationModal = 0, SystemModal = 4096, TaskModal = 8192 }
 }

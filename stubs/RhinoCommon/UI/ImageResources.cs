@@ -9,24 +9,12 @@ namespace Rhino.UI
     {
         public static Eto.Drawing.Bitmap CreateEtoBitmap(string resourceName, Assembly assembly, int width, int height, bool darkMode)
             => Blank(width, height);
-        public static Eto.Drawing.Bitmap CreateEtoBitmap(string resourceName, int width, int height, bool darkMode)
-            => Blank(width, height);
-        public static Eto.Drawing.Bitmap CreateEtoBitmap(string svg, int width, int height)
-            => Blank(width, height);
 
         public static Eto.Drawing.Icon CreateEtoIcon(string svg, int width, int height, bool adjustForDarkMode)
         {
             var bitmap = Blank(width, height);
             if (bitmap == null) return null;
             try { return new Eto.Drawing.Icon(1f, bitmap); }
-            catch (Exception) { return null; }
-        }
-        public static Eto.Drawing.Icon CreateEtoIcon(string resourceName, Assembly assembly, int width, int height, bool adjustForDarkMode)
-            => CreateEtoIcon(resourceName, width, height, adjustForDarkMode);
-
-        public static System.Drawing.Bitmap CreateBitmap(string svg, int width, int height, bool adjustForDarkMode)
-        {
-            try { return new System.Drawing.Bitmap(Math.Max(1, width), Math.Max(1, height)); }
             catch (Exception) { return null; }
         }
 

@@ -10,6 +10,5 @@ namespace Rhino.UI
         }
         public string English { get; }
         public string Local { get; }
-        public override string ToString() => Local;
     }
 }

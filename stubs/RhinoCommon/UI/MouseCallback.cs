@@ -28,18 +28,10 @@ namespace Rhino.UI
         protected virtual void OnMouseDown(MouseCallbackEventArgs e) { }
         protected virtual void OnMouseMove(MouseCallbackEventArgs e) { }
         protected virtual void OnMouseUp(MouseCallbackEventArgs e) { }
-        protected virtual void OnMouseDoubleClick(MouseCallbackEventArgs e) { }
-        protected virtual void OnEndMouseDown(MouseCallbackEventArgs e) { }
-        protected virtual void OnEndMouseMove(MouseCallbackEventArgs e) { }
-        protected virtual void OnEndMouseUp(MouseCallbackEventArgs e) { }
-        protected virtual void OnMouseEnter(MouseCallbackEventArgs e) { }
-        protected virtual void OnMouseLeave(MouseCallbackEventArgs e) { }
-        protected virtual void OnMouseHover(MouseCallbackEventArgs e) { }
 
         public static void RaiseMouseDown(MouseCallbackEventArgs e) { foreach (var c in s_enabled.ToList()) c.OnMouseDown(e); }
         public static void RaiseMouseMove(MouseCallbackEventArgs e) { foreach (var c in s_enabled.ToList()) c.OnMouseMove(e); }
         public static void RaiseMouseUp(MouseCallbackEventArgs e) { foreach (var c in s_enabled.ToList()) c.OnMouseUp(e); }
-        public static void RaiseMouseDoubleClick(MouseCallbackEventArgs e) { foreach (var c in s_enabled.ToList()) c.OnMouseDoubleClick(e); }
     }
 
     public class MouseCallbackEventArgs : EventArgs
@@ -54,7 +46,5 @@ namespace Rhino.UI
         public MouseButton MouseButton { get; }
         public System.Drawing.Point ViewportPoint { get; }
         public bool Cancel { get; set; }
-        public bool ShiftKeyDown { get; set; }
-        public bool CtrlKeyDown { get; set; }
     }
 }

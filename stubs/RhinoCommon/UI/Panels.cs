@@ -29,24 +29,12 @@ namespace Rhino.UI
 
         public static void RegisterPanel(PlugIn plugin, Type panelType, string caption, System.Drawing.Icon icon)
             => Register(plugin, panelType, caption, icon, PanelType.PerDoc);
-        public static void RegisterPanel(PlugIn plugin, Type panelType, string caption, System.Drawing.Icon icon, PanelType panelType2)
-            => Register(plugin, panelType, caption, icon, panelType2);
-        public static void RegisterPanel(PlugIn plugin, Type panelType, string caption, Eto.Drawing.Icon icon)
-            => Register(plugin, panelType, caption, icon, PanelType.PerDoc);
-        public static void RegisterPanel(PlugIn plugin, Type panelType, string caption, Eto.Drawing.Icon icon, PanelType panelType2)
-            => Register(plugin, panelType, caption, icon, panelType2);
-        public static void RegisterPanel(PlugIn plugin, Type panelType, string caption, Assembly iconAssembly, string iconResourceId, PanelType panelType2)
-            => Register(plugin, panelType, caption, null, panelType2);
 
         static void Register(PlugIn plugin, Type type, string caption, object icon, PanelType kind)
         {
             if (type == null) return;
             s_registered[type.GUID] = new Registration { PlugIn = plugin, Type = type, Caption = caption, Icon = icon, PanelType = kind };
         }
-
-        public static bool IsPanelRegistered(Guid panelId) => s_registered.ContainsKey(panelId);
-        public static string PanelCaption(Guid panelId) => s_registered.TryGetValue(panelId, out var r) ? r.Caption : null;
-        public static Guid[] RegisteredPanelIds => s_registered.Keys.ToArray();
 
         /// <summary>Shows a registered panel, creating its instance the first time (constructor (uint documentSerialNumber) or ()).</summary>
         public static void OpenPanel(Guid panelId)
@@ -63,10 +51,6 @@ namespace Rhino.UI
                 Show?.Invoke(null, new ShowPanelEventArgs(panelId, RhinoDoc.ActiveDoc?.RuntimeSerialNumber ?? 0, true));
         }
 
-        public static void OpenPanel(Guid panelId, bool makeSelectedPanel) => OpenPanel(panelId);
-        public static Guid OpenPanel(Guid dockBarId, Guid panelId) { OpenPanel(panelId); return dockBarId; }
-        public static Guid OpenPanel(Guid dockBarId, Guid panelId, bool makeSelectedPanel) { OpenPanel(panelId); return dockBarId; }
-
         public static void ClosePanel(Guid panelId)
         {
             if (s_visible.Remove(panelId))
@@ -77,15 +61,8 @@ namespace Rhino.UI
         }
 
         public static bool IsPanelVisible(Guid panelId) => s_visible.Contains(panelId);
-        public static bool IsPanelVisible(Guid panelId, bool isSelectedTab) => s_visible.Contains(panelId);
 
         public static object GetPanel(Guid panelId) => s_instances.TryGetValue(panelId, out var p) ? p : null;
-        public static object GetPanel(Guid panelId, uint documentSerialNumber) => GetPanel(panelId);
-        public static object GetPanel(Guid panelId, RhinoDoc rhinoDoc) => GetPanel(panelId);
-        public static T GetPanel<T>() where T : class => GetPanel(typeof(T).GUID) as T;
-        public static T GetPanel<T>(uint documentSerialNumber) where T : class => GetPanel(typeof(T).GUID) as T;
-        public static T GetPanel<T>(RhinoDoc rhinoDoc) where T : class => GetPanel(typeof(T).GUID) as T;
-        public static object[] GetPanels(Guid panelId, RhinoDoc doc) { var p = GetPanel(panelId); return p == null ? new object[0] : new[] { p }; }
 
         static object Create(Type type)
         {
@@ -111,7 +88,6 @@ namespace Rhino.UI
         public PanelEventArgs(Guid panelId, uint documentSerialNumber) { PanelId = panelId; DocumentSerialNumber = documentSerialNumber; }
         public Guid PanelId { get; }
         public uint DocumentSerialNumber { get; }
-        public RhinoDoc Document => RhinoDoc.FromRuntimeSerialNumber(DocumentSerialNumber);
     }
 
     public class ShowPanelEventArgs : PanelEventArgs
@@ -123,19 +99,6 @@ namespace Rhino.UI
     /// <summary>Ids of Rhino's own panels (the stand-in host holds none of them, so opening one does nothing).</summary>
     public static class PanelIds
     {
-        public static Guid Layers => new Guid("3610bf83-047d-4f7f-93fd-163ea305b493");
-        public static Guid ObjectProperties => new Guid("34ffb674-c504-49d9-9fcd-99cc811dcda2");
-        public static Guid Materials => new Guid("6df2a057-f16a-4a2e-9a7e-9fd8e7a56f07");
-        public static Guid Environment => new Guid("0a8c4e9b-9e63-4c35-a1e5-7e2ba5b4c2a7");
-        public static Guid Texture => new Guid("1c4e6f3a-7d2b-4a56-8e0f-2b3c4d5e6f70");
         public static Guid LightManager => new Guid("86777b3d-3d68-4965-84f8-9e01ef51c472");
-        public static Guid Sun => new Guid("1012681e-d276-49d3-9cd9-7de92dc2404a");
-        public static Guid GroundPlane => new Guid("987b1930-ecde-4e62-8282-97ab4ad32e3e");
-        public static Guid Rendering => new Guid("d9ac0269-811b-47d1-aa33-77a4e3c6b3c8");
-        public static Guid Display => new Guid("b68e9e9f-c79c-473c-a7ef-843ab2f4b5a8");
-        public static Guid Help => new Guid("f8fb4f9c-2b7b-4a74-9e2c-6d3c7f5e1a20");
-        public static Guid Notes => new Guid("1d3d1785-2332-428b-a838-b2fe39ec50f4");
-        public static Guid NamedViews => new Guid("e1b8b6e8-3f1d-4b8a-9f0e-3a1c5b7d9e21");
-        public static Guid NamedPositions => new Guid("2a9c5d4e-6f7a-4b8c-9d0e-1f2a3b4c5d62");
     }
 }

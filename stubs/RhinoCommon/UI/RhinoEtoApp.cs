@@ -26,7 +26,6 @@ namespace Rhino.UI
     public static class EtoExtensions
     {
         public static void UseRhinoStyle(this Window window) { }
-        public static void UseRhinoStyle(this Control control) { }
 
         /// <summary>Shows a modeless form over the main window.</summary>
         public static void Show(this Form form, RhinoDoc doc)
@@ -37,22 +36,9 @@ namespace Rhino.UI
             form.Show();
         }
 
-        public static void Show(this Form form, RhinoDoc doc, Window parent)
-        {
-            if (form == null) return;
-            if (parent != null) form.Owner = parent;
-            form.Show();
-        }
-
         /// <summary>Semi-modal is modal here: the dialog is shown modally and its result returned.</summary>
         public static T ShowSemiModal<T>(this Dialog<T> dialog, RhinoDoc doc, Window parent)
             => dialog == null ? default(T) : (parent != null ? dialog.ShowModal(parent) : dialog.ShowModal());
-
-        public static void ShowSemiModal(this Dialog dialog, RhinoDoc doc, Window parent)
-        {
-            if (dialog == null) return;
-            if (parent != null) dialog.ShowModal(parent); else dialog.ShowModal();
-        }
 
         static readonly System.Collections.Generic.Dictionary<string, Eto.Drawing.Rectangle> s_positions
             = new System.Collections.Generic.Dictionary<string, Eto.Drawing.Rectangle>();
@@ -79,7 +65,6 @@ namespace Rhino.UI
         }
 
         public static Eto.Drawing.Bitmap ToEto(this System.Drawing.Bitmap bitmap) => null;
-        public static Eto.Drawing.Icon ToEto(this System.Drawing.Icon icon) => null;
         public static Eto.Drawing.Color ToEto(this System.Drawing.Color color) => Eto.Drawing.Color.FromArgb(color.R, color.G, color.B, color.A);
         public static System.Drawing.Color ToSystemDrawing(this Eto.Drawing.Color color) => System.Drawing.Color.FromArgb(color.Ab, color.Rb, color.Gb, color.Bb);
     }

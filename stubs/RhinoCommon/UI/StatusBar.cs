@@ -13,28 +13,20 @@ namespace Rhino.UI
             ProgressPosition = lowerLimit;
             return 1;
         }
-        public static int ShowProgressMeter(uint docSerialNumber, int lowerLimit, int upperLimit, string label, bool embedLabel, bool showPercentComplete)
-            => ShowProgressMeter(lowerLimit, upperLimit, label, embedLabel, showPercentComplete);
         public static int UpdateProgressMeter(int position, bool absolute)
         {
             ProgressPosition = absolute ? position : ProgressPosition + position;
             return 1;
         }
         public static int UpdateProgressMeter(string label, int position, bool absolute) => UpdateProgressMeter(position, absolute);
-        public static int UpdateProgressMeter(uint docSerialNumber, int position, bool absolute) => UpdateProgressMeter(position, absolute);
         public static void HideProgressMeter() => ProgressMeterVisible = false;
-        public static void HideProgressMeter(uint docSerialNumber) => ProgressMeterVisible = false;
         public static void SetMessagePane(string message) => MessagePane = message ?? string.Empty;
         public static void ClearMessagePane() => MessagePane = string.Empty;
-        public static void SetDistancePane(double distance) { }
-        public static void SetNumberPane(double number) { }
-        public static void SetPointPane(Rhino.Geometry.Point3d point) { }
     }
 
     public static class Toolbar
     {
         /// <summary>Size of toolbar button images (Rhino's default, 24 x 24).</summary>
         public static System.Drawing.Size BitmapSize => new System.Drawing.Size(24, 24);
-        public static System.Drawing.Size TabSize => new System.Drawing.Size(16, 16);
     }
 }

@@ -18,7 +18,6 @@ namespace GH_IO.Serialization
 
         public string Name { get; }
 
-        public int ItemCount => _items.Count;
 
         public void Clear() => _items.Clear();
 

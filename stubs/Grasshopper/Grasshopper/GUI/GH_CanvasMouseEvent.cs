@@ -15,8 +15,6 @@ namespace Grasshopper.GUI
 
         public MouseButtons Button { get; }
         public PointF CanvasLocation { get; }
-        public float CanvasX => CanvasLocation.X;
-        public float CanvasY => CanvasLocation.Y;
         public int Clicks { get; }
     }
 }

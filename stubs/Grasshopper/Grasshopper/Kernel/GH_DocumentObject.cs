@@ -38,9 +38,6 @@ namespace Grasshopper.Kernel
 
         protected virtual Bitmap Icon => null;
 
-        /// <summary>The icon as a host shows it.</summary>
-        public Bitmap Icon_24x24 => Icon;
-
         /// <summary>Made on first use by CreateAttributes.</summary>
         public IGH_Attributes Attributes
         {

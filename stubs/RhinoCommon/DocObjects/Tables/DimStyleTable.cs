@@ -18,10 +18,7 @@ namespace Rhino.DocObjects.Tables
         }
 
         public RhinoDoc Document { get; }
-        public int Count => m_styles.Count;
-        public DimensionStyle this[int index] => index >= 0 && index < m_styles.Count ? m_styles[index] : null;
         public DimensionStyle Current => m_styles[m_current];
-        public int CurrentIndex => m_current;
 
         public IEnumerator<DimensionStyle> GetEnumerator() => ((IEnumerable<DimensionStyle>)m_styles.ToArray()).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

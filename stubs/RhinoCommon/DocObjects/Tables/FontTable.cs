@@ -11,7 +11,6 @@ namespace Rhino.DocObjects.Tables
         internal FontTable(RhinoDoc doc) { Document = doc; }
 
         public RhinoDoc Document { get; }
-        public int Count => m_fonts.Count;
         public Font this[int index] => index >= 0 && index < m_fonts.Count ? m_fonts[index] : null;
 
         /// <summary>The index of the font with the face and style, added when missing.</summary>

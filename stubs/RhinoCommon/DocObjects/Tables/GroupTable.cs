@@ -15,13 +15,9 @@ namespace Rhino.DocObjects.Tables
 
         public RhinoDoc Document { get; }
         public int Count => m_groups.Count;
-        public int ActiveCount => m_groups.Count(g => !g.IsDeleted);
 
-        public Group this[int index] => FindIndex(index);
         public Group FindIndex(int groupIndex) => groupIndex >= 0 && groupIndex < m_groups.Count ? m_groups[groupIndex] : null;
         public Group FindName(string groupName) => m_groups.FirstOrDefault(g => !g.IsDeleted && string.Equals(g.Name, groupName, StringComparison.OrdinalIgnoreCase));
-        public Group FindId(Guid id) => m_groups.FirstOrDefault(g => g.Id == id);
-        public string GroupName(int groupIndex) => FindIndex(groupIndex)?.Name;
 
         /// <summary>Adds an empty group with a new unique name ("Group01", "Group02"...); returns its index.</summary>
         public int Add()

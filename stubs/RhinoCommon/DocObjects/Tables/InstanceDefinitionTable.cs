@@ -14,17 +14,11 @@ namespace Rhino.DocObjects.Tables
         internal InstanceDefinitionTable(RhinoDoc doc) { Document = doc; }
 
         public RhinoDoc Document { get; }
-        public int Count => m_defs.Count;
-        public int ActiveCount => m_defs.Count(d => !d.IsDeleted);
 
-        public InstanceDefinition this[int index] => FindIndex(index);
         public InstanceDefinition FindIndex(int index) => index >= 0 && index < m_defs.Count ? m_defs[index] : null;
         public InstanceDefinition FindId(Guid id) => m_defs.FirstOrDefault(d => !d.IsDeleted && d.Id == id);
         public InstanceDefinition Find(string instanceDefinitionName)
             => m_defs.FirstOrDefault(d => !d.IsDeleted && string.Equals(d.Name, instanceDefinitionName, StringComparison.OrdinalIgnoreCase));
-        public InstanceDefinition Find(string instanceDefinitionName, bool ignoreDeletedInstanceDefinitions)
-            => ignoreDeletedInstanceDefinitions ? Find(instanceDefinitionName)
-             : m_defs.FirstOrDefault(d => string.Equals(d.Name, instanceDefinitionName, StringComparison.OrdinalIgnoreCase));
 
         /// <summary>
         /// Adds a definition from copies of the geometry, moved so the base point lands on the origin.
@@ -51,23 +45,8 @@ namespace Rhino.DocObjects.Tables
             return idef.Index;
         }
 
-        public int Add(string name, string description, Point3d basePoint, IEnumerable<GeometryBase> geometry)
-            => Add(name, description, basePoint, geometry, null);
-
         public int Add(string name, string description, Point3d basePoint, GeometryBase geometry, ObjectAttributes attributes)
             => Add(name, description, basePoint, new[] { geometry }, new[] { attributes });
-
-        /// <summary>Deletes a definition that has no instances (or, when deleteReferences, deletes them too).</summary>
-        public bool Delete(int idefIndex, bool deleteReferences, bool quiet)
-        {
-            var idef = FindIndex(idefIndex);
-            if (idef == null || idef.IsDeleted) return false;
-            var refs = idef.GetReferences(0);
-            if (refs.Length > 0 && !deleteReferences) return false;
-            foreach (var r in refs) Document.Objects.Delete(r, true, true);
-            idef.IsDeleted = true;
-            return true;
-        }
 
         public IEnumerator<InstanceDefinition> GetEnumerator() => ((IEnumerable<InstanceDefinition>)m_defs.ToArray()).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

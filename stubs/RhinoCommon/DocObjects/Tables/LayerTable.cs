@@ -28,7 +28,6 @@ namespace Rhino.DocObjects.Tables
 
         public Layer FindIndex(int index) => this[index];
         public Layer FindId(Guid id) => m_layers.FirstOrDefault(l => l.Id == id && id != Guid.Empty)?.Copy();
-        public Layer FindName(string layerName) => m_layers.FirstOrDefault(l => !l.IsDeleted && string.Equals(l.Name, layerName, StringComparison.OrdinalIgnoreCase))?.Copy();
 
         public int FindByFullPath(string layerPath, int notFoundReturnValue)
         {
@@ -60,8 +59,6 @@ namespace Rhino.DocObjects.Tables
             m_layers.Add(entry);
             return entry.Index;
         }
-
-        public int Add(string layerName, System.Drawing.Color layerColor) => Add(new Layer { Name = layerName, Color = layerColor });
 
         /// <summary>Writes the layer's settings into the entry at the index.</summary>
         public bool Modify(Layer newSettings, int layerIndex, bool quiet)

@@ -12,7 +12,6 @@ namespace Rhino.DocObjects.Tables
         internal NamedPositionTable(RhinoDoc doc) { Document = doc; }
 
         public RhinoDoc Document { get; }
-        public int Count => m_positions.Count;
         public string[] Names => m_positions.Select(p => p.Key).ToArray();
 
         /// <summary>Saves (or replaces) the named position of the objects; returns an id for it, empty on failure.</summary>
@@ -23,7 +22,5 @@ namespace Rhino.DocObjects.Tables
             m_positions.Add(new KeyValuePair<string, Guid[]>(name, objectIds.ToArray()));
             return Guid.NewGuid();
         }
-
-        public Guid[] ObjectIds(string name) => m_positions.FirstOrDefault(p => p.Key == name).Value;
     }
 }

@@ -24,24 +24,6 @@ namespace Rhino.DocObjects.Tables
 
         public int FindByName(string name) => m_views.FindIndex(v => string.Equals(v.Name, name, StringComparison.OrdinalIgnoreCase));
 
-        /// <summary>Saves the camera of the viewport with the id under the name; returns its index.</summary>
-        public int Add(string name, Guid viewportId)
-        {
-            if (string.IsNullOrEmpty(name)) return -1;
-            Rhino.Display.RhinoViewport vp = null;
-            foreach (var view in Document.Views)
-            {
-                if (view.MainViewport.Id == viewportId) vp = view.MainViewport;
-                else if (view.ActiveViewport.Id == viewportId) vp = view.ActiveViewport;
-            }
-            if (vp == null) return -1;
-            var saved = new Saved { Name = name, Parallel = vp.IsParallelProjection, Location = vp.CameraLocation, Target = vp.CameraTarget, Up = vp.CameraUp };
-            int at = FindByName(name);
-            if (at >= 0) { m_views[at] = saved; return at; }
-            m_views.Add(saved);
-            return m_views.Count - 1;
-        }
-
         /// <summary>Puts the saved camera on the viewport, which takes the view's name.</summary>
         public bool Restore(int index, Rhino.Display.RhinoViewport viewport)
         {

@@ -27,16 +27,8 @@ namespace Rhino.DocObjects.Tables
         public RhinoObject MostRecentObject() => m_mostRecent != null && !m_mostRecent.IsDeleted ? m_mostRecent : m_list.LastOrDefault();
 
         public RhinoObject[] FindByLayer(Layer layer) => layer == null ? new RhinoObject[0] : m_list.Where(o => o.Attributes.LayerIndex == layer.Index).ToArray();
-        public RhinoObject[] FindByLayer(string layerName)
-        {
-            int index = Document.Layers.FindByFullPath(layerName, -1);
-            if (index < 0) index = Document.Layers.FindName(layerName)?.Index ?? -1;
-            return index < 0 ? new RhinoObject[0] : m_list.Where(o => o.Attributes.LayerIndex == index).ToArray();
-        }
         public IEnumerable<RhinoObject> GetObjectList(ObjectType typeFilter)
             => GetObjectList(new ObjectEnumeratorSettings { ObjectTypeFilter = typeFilter });
-        public IEnumerable<RhinoObject> GetObjectList(Type typeFilter)
-            => GetObjectList(new ObjectEnumeratorSettings { ClassTypeFilter = typeFilter });
 
         public IEnumerable<RhinoObject> GetObjectList(ObjectEnumeratorSettings settings)
         {
@@ -103,7 +95,6 @@ namespace Rhino.DocObjects.Tables
 
         public Guid AddPoint(Point3d point) => AddPoint(point, null);
         public Guid AddPoint(Point3d point, ObjectAttributes attributes) => point.IsValid ? AddOwned(new Point(point), attributes)?.Id ?? Guid.Empty : Guid.Empty;
-        public Guid AddPoint(Point3f point) => AddPoint(new Point3d(point.X, point.Y, point.Z));
 
         public Guid AddLine(Point3d from, Point3d to) => AddLine(new Line(from, to), null);
         public Guid AddLine(Point3d from, Point3d to, ObjectAttributes attributes) => AddLine(new Line(from, to), attributes);
@@ -137,11 +128,9 @@ namespace Rhino.DocObjects.Tables
 
         public Guid AddTextDot(string text, Point3d location) => AddTextDot(text, location, null);
         public Guid AddTextDot(string text, Point3d location, ObjectAttributes attributes) => AddOwned(new TextDot(text, location), attributes)?.Id ?? Guid.Empty;
-        public Guid AddTextDot(TextDot dot) => AddCopy(dot, null);
         public Guid AddTextDot(TextDot dot, ObjectAttributes attributes) => AddCopy(dot, attributes);
 
         public Guid AddText(TextEntity text) => AddCopy(text, null);
-        public Guid AddText(TextEntity text, ObjectAttributes attributes) => AddCopy(text, attributes);
 
         public Guid AddLinearDimension(LinearDimension dimension) => AddCopy(dimension, null);
         public Guid AddLinearDimension(LinearDimension dimension, ObjectAttributes attributes) => AddCopy(dimension, attributes);
@@ -230,12 +219,6 @@ namespace Rhino.DocObjects.Tables
         }
         public bool Delete(Guid objectId, bool quiet) => Delete(Find(objectId), quiet, false);
         public bool Delete(ObjRef objref, bool quiet) => objref != null && Delete(objref.Object(), quiet, false);
-        public int Delete(IEnumerable<Guid> objectIds, bool quiet)
-        {
-            int n = 0;
-            if (objectIds != null) foreach (Guid id in objectIds.ToArray()) if (Delete(id, quiet)) n++;
-            return n;
-        }
 
         void Remove(RhinoObject obj)
         {
@@ -266,32 +249,16 @@ namespace Rhino.DocObjects.Tables
         }
 
         public bool Replace(Guid objectId, GeometryBase geometry, bool ignoreModes) => ReplaceGeometry(objectId, geometry, ignoreModes, true);
-        public bool Replace(ObjRef objref, GeometryBase geometry, bool ignoreModes) => objref != null && Replace(objref.ObjectId, geometry, ignoreModes);
         public bool Replace(Guid objectId, Curve curve) => ReplaceGeometry(objectId, curve, false, true);
         public bool Replace(ObjRef objref, Curve curve) => objref != null && Replace(objref.ObjectId, curve);
         public bool Replace(Guid objectId, Surface surface) => ReplaceGeometry(objectId, surface, false, true);
         public bool Replace(ObjRef objref, Surface surface) => objref != null && Replace(objref.ObjectId, surface);
         public bool Replace(Guid objectId, Brep brep) => ReplaceGeometry(objectId, brep, false, true);
-        public bool Replace(ObjRef objref, Brep brep) => objref != null && Replace(objref.ObjectId, brep);
-        public bool Replace(Guid objectId, Brep brep, bool splitKinkySurfaces) => Replace(objectId, brep);
         public bool Replace(Guid objectId, Extrusion extrusion) => ReplaceGeometry(objectId, extrusion, false, true);
         public bool Replace(ObjRef objref, Extrusion extrusion) => objref != null && Replace(objref.ObjectId, extrusion);
-        public bool Replace(Guid objectId, Mesh mesh) => ReplaceGeometry(objectId, mesh, false, true);
-        public bool Replace(ObjRef objref, Mesh mesh) => objref != null && Replace(objref.ObjectId, mesh);
-        public bool Replace(Guid objectId, SubD subD) => ReplaceGeometry(objectId, subD, false, true);
-        public bool Replace(ObjRef objref, SubD subD) => objref != null && Replace(objref.ObjectId, subD);
         public bool Replace(Guid objectId, TextDot dot) => ReplaceGeometry(objectId, dot, false, true);
-        public bool Replace(ObjRef objref, TextDot dot) => objref != null && Replace(objref.ObjectId, dot);
         public bool Replace(Guid objectId, TextEntity text) => ReplaceGeometry(objectId, text, false, true);
-        public bool Replace(ObjRef objref, TextEntity text) => objref != null && Replace(objref.ObjectId, text);
         public bool Replace(Guid objectId, Point3d point) => ReplaceGeometry(objectId, new Point(point), false, false);
-        public bool Replace(ObjRef objref, Point3d point) => objref != null && Replace(objref.ObjectId, point);
-        public bool Replace(Guid objectId, Line line) => ReplaceGeometry(objectId, new LineCurve(line), false, false);
-        public bool Replace(ObjRef objref, Line line) => objref != null && Replace(objref.ObjectId, line);
-        public bool Replace(Guid objectId, Circle circle) => ReplaceGeometry(objectId, new ArcCurve(circle), false, false);
-        public bool Replace(ObjRef objref, Circle circle) => objref != null && Replace(objref.ObjectId, circle);
-        public bool Replace(Guid objectId, Arc arc) => ReplaceGeometry(objectId, new ArcCurve(arc), false, false);
-        public bool Replace(Guid objectId, Polyline polyline) => ReplaceGeometry(objectId, new PolylineCurve(polyline), false, false);
 
         /// <summary>Replaces the object with itself after its attributes or geometry changed in place.</summary>
         internal void CommitObject(RhinoObject obj)
@@ -325,8 +292,6 @@ namespace Rhino.DocObjects.Tables
 
         // ---------------------------------------------------------------- attributes and modes
 
-        public bool ModifyAttributes(Guid objectId, ObjectAttributes newAttributes, bool quiet) => ModifyAttributes(Find(objectId), newAttributes, quiet);
-        public bool ModifyAttributes(ObjRef objref, ObjectAttributes newAttributes, bool quiet) => objref != null && ModifyAttributes(objref.Object(), newAttributes, quiet);
         public bool ModifyAttributes(RhinoObject obj, ObjectAttributes newAttributes, bool quiet)
         {
             if (obj == null || newAttributes == null || obj.IsDeleted) return false;
@@ -351,17 +316,8 @@ namespace Rhino.DocObjects.Tables
         }
 
         public bool Lock(Guid objectId, bool ignoreLayerMode) => SetMode(Find(objectId), ObjectMode.Locked, ignoreLayerMode);
-        public bool Lock(RhinoObject obj, bool ignoreLayerMode) => SetMode(obj, ObjectMode.Locked, ignoreLayerMode);
-        public bool Lock(ObjRef objref, bool ignoreLayerMode) => objref != null && Lock(objref.ObjectId, ignoreLayerMode);
         public bool Unlock(Guid objectId, bool ignoreLayerMode) { var o = Find(objectId); return o != null && o.IsLocked && SetMode(o, ObjectMode.Normal, ignoreLayerMode); }
-        public bool Unlock(RhinoObject obj, bool ignoreLayerMode) => obj != null && Unlock(obj.Id, ignoreLayerMode);
-        public bool Unlock(ObjRef objref, bool ignoreLayerMode) => objref != null && Unlock(objref.ObjectId, ignoreLayerMode);
-        public bool Hide(Guid objectId, bool ignoreLayerMode) => SetMode(Find(objectId), ObjectMode.Hidden, ignoreLayerMode);
         public bool Hide(RhinoObject obj, bool ignoreLayerMode) => SetMode(obj, ObjectMode.Hidden, ignoreLayerMode);
-        public bool Hide(ObjRef objref, bool ignoreLayerMode) => objref != null && Hide(objref.ObjectId, ignoreLayerMode);
-        public bool Show(Guid objectId, bool ignoreLayerMode) { var o = Find(objectId); return o != null && o.m_attributes.Mode == ObjectMode.Hidden && SetMode(o, ObjectMode.Normal, ignoreLayerMode); }
-        public bool Show(RhinoObject obj, bool ignoreLayerMode) => obj != null && Show(obj.Id, ignoreLayerMode);
-        public bool Show(ObjRef objref, bool ignoreLayerMode) => objref != null && Show(objref.ObjectId, ignoreLayerMode);
 
         // ---------------------------------------------------------------- selection
 
@@ -375,16 +331,6 @@ namespace Rhino.DocObjects.Tables
             if (!select) return o.Select(false, syncHighlight) >= 0 && o.m_selected == 0;
             return o.Select(true, syncHighlight, persistentSelect, false, false, false) != 0;
         }
-        public bool Select(Guid objectId, bool select, bool syncHighlight, bool persistentSelect, bool ignoreGripsState, bool ignoreLayerLocking, bool ignoreLayerVisibility)
-        {
-            var o = Find(objectId);
-            if (o == null) return false;
-            if (!select) { o.Select(false); return true; }
-            return o.Select(true, syncHighlight, persistentSelect, ignoreGripsState, ignoreLayerLocking, ignoreLayerVisibility) != 0;
-        }
-        public bool Select(ObjRef objref) => objref != null && Select(objref.ObjectId);
-        public bool Select(ObjRef objref, bool select) => objref != null && Select(objref.ObjectId, select);
-        public bool Select(ObjRef objref, bool select, bool syncHighlight) => objref != null && Select(objref.ObjectId, select, syncHighlight);
         public int Select(IEnumerable<Guid> objectIds) => Select(objectIds, true);
         public int Select(IEnumerable<Guid> objectIds, bool select)
         {
@@ -392,15 +338,6 @@ namespace Rhino.DocObjects.Tables
             if (objectIds != null) foreach (Guid id in objectIds) if (Select(id, select)) n++;
             return n;
         }
-        public int Select(IEnumerable<ObjRef> objRefs) => Select(objRefs, true);
-        public int Select(IEnumerable<ObjRef> objRefs, bool select)
-        {
-            int n = 0;
-            if (objRefs != null) foreach (ObjRef r in objRefs) if (Select(r, select)) n++;
-            return n;
-        }
-
-        public bool Unselect(Guid objectId) => Select(objectId, false);
 
         void Unselect(RhinoObject o)
         {

@@ -11,7 +11,6 @@ namespace Rhino.DocObjects.Tables
         internal StringTable(RhinoDoc doc) { Document = doc; }
 
         public RhinoDoc Document { get; }
-        public int Count => m_values.Count;
 
         static string Key(string section, string entry) => section + "\\" + entry;
 
@@ -36,8 +35,5 @@ namespace Rhino.DocObjects.Tables
                 foreach (var k in m_values.Keys.Where(k => k.StartsWith(section + "\\")).ToArray()) m_values.Remove(k);
             else Delete(Key(section, entry));
         }
-
-        public string[] GetSectionNames() => m_values.Keys.Where(k => k.Contains("\\")).Select(k => k.Substring(0, k.IndexOf('\\'))).Distinct().ToArray();
-        public string[] GetEntryNames(string section) => m_values.Keys.Where(k => k.StartsWith(section + "\\")).Select(k => k.Substring(section.Length + 1)).ToArray();
     }
 }

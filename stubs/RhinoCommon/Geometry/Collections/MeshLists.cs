@@ -92,12 +92,6 @@ namespace Rhino.Geometry.Collections
 
         public int Count => m_mesh.m_normals.Count;
 
-        public Vector3f this[int index]
-        {
-            get => m_mesh.m_normals[index];
-            set => m_mesh.m_normals[index] = value;
-        }
-
         /// <summary>Each vertex normal is the unit sum of the normals of the faces around it.</summary>
         public bool ComputeNormals() => m_mesh.ComputeVertexNormalsCore();
 

@@ -14,7 +14,6 @@ namespace Rhino.Input.Custom
         readonly List<CommandLineOption> m_options = new List<CommandLineOption>();
         string m_prompt = string.Empty;
         string m_promptDefault;
-        string m_promptMessage;
 
         bool m_acceptNothing, m_acceptNumber, m_acceptPoint, m_acceptString, m_acceptUndo, m_acceptColor;
 
@@ -30,9 +29,6 @@ namespace Rhino.Input.Custom
         // ---- prompt ----
         public void SetCommandPrompt(string prompt) => m_prompt = prompt ?? string.Empty;
         public void SetCommandPromptDefault(string defaultValue) => m_promptDefault = defaultValue;
-        public void SetCommandPromptMessage(string message) => m_promptMessage = message;
-        public string CommandPrompt => m_prompt;
-        public object Tag { get; set; }
 
         // ---- what may be typed ----
         public void AcceptNothing(bool enable) => m_acceptNothing = enable;
@@ -40,12 +36,7 @@ namespace Rhino.Input.Custom
         public void AcceptNumber(bool enable) => m_acceptNumber = enable;
         public void AcceptPoint(bool enable) => m_acceptPoint = enable;
         public void AcceptString(bool enable) => m_acceptString = enable;
-        public void AcceptUndo(bool enable) => m_acceptUndo = enable;
-        public void AcceptColor(bool enable) => m_acceptColor = enable;
         public void AcceptEnterWhenDone(bool enable) { }
-        public void AcceptCustomMessage(bool enable) { }
-        public void EnableTransparentCommands(bool enable) { }
-        public void SetWaitDuration(int milliseconds) { }
 
         internal bool AcceptsNothing => m_acceptNothing;
         internal bool AcceptsNumber => m_acceptNumber;
@@ -67,8 +58,6 @@ namespace Rhino.Input.Custom
             if (englishOptionValue != null) { o.OptionKind = CommandLineOption.Kind.Value; o.StringOptionValue = englishOptionValue; }
             return o.Index;
         }
-        public int AddOption(string englishOption, string englishOptionValue, bool hiddenOptionValue) => AddOption(englishOption, englishOptionValue);
-        public int AddOption(Rhino.UI.LocalizeStringPair optionName) => NewOption(optionName?.English, optionName?.Local).Index;
 
         public int AddOptionToggle(string englishName, ref OptionToggle toggleValue)
         {
@@ -98,14 +87,6 @@ namespace Rhino.Input.Custom
             return o.Index;
         }
 
-        public int AddOptionColor(string englishName, ref OptionColor colorValue)
-        {
-            var o = NewOption(englishName, null);
-            o.OptionKind = CommandLineOption.Kind.Color;
-            o.ColorOption = colorValue;
-            return o.Index;
-        }
-
         public int AddOptionList(string englishOptionName, IEnumerable<string> listValues, int listCurrentIndex)
         {
             var o = NewOption(englishOptionName, null);
@@ -115,16 +96,9 @@ namespace Rhino.Input.Custom
             return o.Index;
         }
 
-        public int AddOptionEnumList<T>(string englishOptionName, T defaultValue) where T : struct
-        {
-            var names = Enum.GetNames(typeof(T));
-            return AddOptionList(englishOptionName, names, Array.IndexOf(names, defaultValue.ToString()));
-        }
-
         public void ClearCommandOptions() => m_options.Clear();
 
         // ---- results ----
-        public GetResult Result() => m_result;
         public Result CommandResult()
         {
             switch (m_result)
@@ -139,7 +113,6 @@ namespace Rhino.Input.Custom
         public double Number() => m_number;
         public Point3d Point() => m_point;
         public string StringResult() => m_string;
-        public bool GotDefault() => m_gotDefault;
         public Display.RhinoView View() => RhinoDoc.ActiveDoc?.Views?.ActiveView;
         public System.Drawing.Point Point2d() => System.Drawing.Point.Empty;
 
@@ -153,22 +126,10 @@ namespace Rhino.Input.Custom
             SetCommandPromptDefault(defaultNumber.ToString(CultureInfo.InvariantCulture));
         }
         public void SetDefaultInteger(int defaultValue) => SetDefaultNumber(defaultValue);
-        public void SetDefaultPoint(Point3d point)
-        {
-            m_defaultPoint = point;
-            SetCommandPromptDefault(point.X.ToString(CultureInfo.InvariantCulture) + "," + point.Y.ToString(CultureInfo.InvariantCulture) + "," + point.Z.ToString(CultureInfo.InvariantCulture));
-        }
         public void SetDefaultString(string defaultValue)
         {
             m_defaultString = defaultValue;
             SetCommandPromptDefault(defaultValue);
-        }
-        public void ClearDefault()
-        {
-            m_defaultNumber = null;
-            m_defaultPoint = null;
-            m_defaultString = null;
-            m_promptDefault = null;
         }
 
         // ---- setting results (derived classes) ----

@@ -28,13 +28,8 @@ namespace Rhino.Input.Custom
         public string MidPointPrompt { get; set; } = "Middle of line";
         public string SecondPointPrompt { get; set; } = "End of line";
         public bool AcceptZeroLengthLine { get; set; }
-        public bool HaveFeedbackColor { get; set; }
-        public System.Drawing.Color FeedbackColor { get; set; }
-        public bool FixedLength { get; set; }
 
         public void EnableAllVariations(bool on) { }
-        public void EnableFromBothSidesOption(bool on) { }
-        public void EnableFromMidPointOption(bool on) { }
         public void SetFirstPoint(Point3d point) => m_first = point;
         public void Dispose() { }
 

@@ -12,7 +12,6 @@ namespace Rhino.Input.Custom
 
         public void SetLowerLimit(double lowerLimit, bool strictlyGreaterThan) { m_lower = lowerLimit; m_strictLower = strictlyGreaterThan; }
         public void SetUpperLimit(double upperLimit, bool strictlyLessThan) { m_upper = upperLimit; m_strictUpper = strictlyLessThan; }
-        public void AcceptZero(bool enable) { }
 
         public GetResult Get() => ReadInput();
 
@@ -69,7 +68,6 @@ namespace Rhino.Input.Custom
     public class GetString : GetBaseClass
     {
         public GetResult Get() => ReadInput();
-        public GetResult GetLiteralString() => ReadInput();
 
         internal override bool TryValue(string word, out GetResult result)
         {

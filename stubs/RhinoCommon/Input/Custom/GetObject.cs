@@ -10,51 +10,23 @@ namespace Rhino.Input.Custom
 {
     public delegate bool GetObjectGeometryFilter(RhinoObject rhObject, GeometryBase geometry, ComponentIndex componentIndex);
 
-    [Flags]
-    public enum GeometryAttributeFilter : uint
-    {
-        WireCurve = 1, EdgeCurve = 2, ClosedCurve = 4, OpenCurve = 8, SeamEdge = 16, ManifoldEdge = 32,
-        NonManifoldEdge = 64, MatedEdge = 112, SurfaceBoundaryEdge = 128, TrimmingBoundaryEdge = 256,
-        BoundaryEdge = 384, ClosedSurface = 512, OpenSurface = 1024, TrimmedSurface = 2048, UntrimmedSurface = 4096,
-        SubSurface = 8192, TopSurface = 16384, ManifoldPolysrf = 32768, NonManifoldPolysrf = 65536,
-        ClosedPolysrf = 131072, OpenPolysrf = 262144, ClosedMesh = 524288, OpenMesh = 1048576,
-        BoundaryInnerLoop = 2097152, MateInnerLoop = 4194304, InnerLoop = 6291456, BoundaryOuterLoop = 8388608,
-        MateOuterLoop = 16777216, OuterLoop = 25165824, BoundaryUnknownLoop = 33554432, MateUnknownLoop = 67108864,
-        UnknownLoop = 100663296, BoundaryLoop = 44040192, MateLoop = 88080384, AcceptAllAttributes = 0xFFFFFFFF,
-    }
-
     public class GetObject : GetBaseClass
     {
         readonly List<ObjRef> m_objects = new List<ObjRef>();
         GetObjectGeometryFilter m_customFilter;
 
         public ObjectType GeometryFilter { get; set; } = ObjectType.AnyObject;
-        public GeometryAttributeFilter GeometryAttributeFilter { get; set; } = GeometryAttributeFilter.AcceptAllAttributes;
         public bool SubObjectSelect { get; set; } = true;
         public bool GroupSelect { get; set; }
         public bool DeselectAllBeforePostSelect { get; set; } = true;
-        public bool OneByOnePostSelect { get; set; }
-        public bool AlreadySelectedObjectSelect { get; set; }
-        public bool BottomObjectPreference { get; set; }
-        public bool ChooseOneQuestion { get; set; }
         public bool InactiveDetailPickEnabled { get; set; }
-        public bool ReferenceObjectSelect { get; set; } = true;
         public bool ProxyBrepFromSubD { get; set; } = true;
         public bool ObjectsWerePreselected { get; private set; }
         public int ObjectCount => m_objects.Count;
 
         public void EnablePreSelect(bool enable, bool ignoreUnacceptablePreselectedObjects) { }
-        public void EnablePostSelect(bool enable) { }
         public void DisablePreSelect() { }
-        public void EnableClearObjectsOnEntry(bool enable) { }
-        public void EnableUnselectObjectsOnExit(bool enable) { }
-        public void EnableHighlight(bool enable) { }
-        public void EnableSelPrevious(bool enable) { }
-        public void EnableIgnoreGrips(bool enable) { }
-        public void EnablePressEnterWhenDonePrompt(bool enable) { }
-        public void SetPressEnterWhenDonePrompt(string prompt) { }
         public void SetCustomGeometryFilter(GetObjectGeometryFilter filter) => m_customFilter = filter;
-        public void ClearObjects() => m_objects.Clear();
 
         public virtual bool CustomGeometryFilter(RhinoObject rhObject, GeometryBase geometry, ComponentIndex componentIndex)
             => m_customFilter == null || m_customFilter(rhObject, geometry, componentIndex);
@@ -105,9 +77,6 @@ namespace Rhino.Input.Custom
             if (eq > 0) text = text.Substring(0, eq);
             return FindOption(text) != null;
         }
-
-        /// <summary>Whether an object passes GeometryFilter and the custom filter.</summary>
-        public bool PassesFilter(RhinoObject obj) => Passes(obj);
 
         bool Passes(RhinoObject obj)
         {

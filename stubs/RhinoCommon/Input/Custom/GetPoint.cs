@@ -15,56 +15,29 @@ namespace Rhino.Input.Custom
         public event EventHandler<GetPointDrawEventArgs> DynamicDraw;
         public event EventHandler<GetPointMouseEventArgs> MouseMove;
         public event EventHandler<GetPointMouseEventArgs> MouseDown;
-        public event EventHandler<DrawEventArgs> PostDrawObjects;
 
         protected virtual void OnDynamicDraw(GetPointDrawEventArgs e) => DynamicDraw?.Invoke(this, e);
         protected virtual void OnMouseMove(GetPointMouseEventArgs e) => MouseMove?.Invoke(this, e);
         protected virtual void OnMouseDown(GetPointMouseEventArgs e) => MouseDown?.Invoke(this, e);
-        protected virtual void OnPostDrawObjects(DrawEventArgs e) => PostDrawObjects?.Invoke(this, e);
 
         public Point3d BasePoint { get; private set; } = Point3d.Unset;
         public void SetBasePoint(Point3d basePoint, bool showDistanceInStatusBar) => BasePoint = basePoint;
         public void DrawLineFromPoint(Point3d startPoint, bool showDistanceInStatusBar) { }
         public void EnableDrawLineFromPoint(bool enable) { }
-        public void EnableSnapToCurves(bool enable) { }
-        public void EnableObjectSnapCursors(bool enable) { }
-        public void EnableCurveSnapArrow(bool drawDirectionArrowAtSnapPoint, bool reverseArrow) { }
-        public void EnableCurveSnapTangentBar(bool drawTangentBarAtSnapPoint, bool drawEndPoints) { }
-        public void EnableCurveSnapPerpBar(bool drawPerpBarAtSnapPoint, bool drawEndPoints) { }
         public void PermitObjectSnap(bool permit) { }
         public void PermitOrthoSnap(bool permit) { }
         public void PermitConstraintOptions(bool permit) { }
-        public void PermitElevatorMode(int permitMode) { }
-        public void PermitFromOption(bool permit) { }
-        public void PermitTabMode(bool permit) { }
-        public int DynamicDrawColor { get; set; }
 
         // Typed points are pulled onto a plane or line constraint; other constraints need the kernel and are taken as given.
         public bool Constrain(Plane plane, bool allowElevator) { ClearConstraints(); m_constrainPlane = plane; return true; }
         public bool Constrain(Line line) { ClearConstraints(); m_constrainLine = line; return true; }
-        public bool Constrain(Point3d from, Point3d to) => Constrain(new Line(from, to));
         public bool Constrain(Curve curve, bool allowPickingPointOffObject) { ClearConstraints(); return curve != null; }
         public bool Constrain(Surface surface, bool allowPickingPointOffObject) { ClearConstraints(); return surface != null; }
-        public bool Constrain(Brep brep, int wireDensity, int faceIndex, bool allowPickingPointOffObject) { ClearConstraints(); return brep != null; }
-        public bool Constrain(Mesh mesh, bool allowPickingPointOffObject) { ClearConstraints(); return mesh != null; }
-        public bool Constrain(Circle circle) { ClearConstraints(); return true; }
-        public bool Constrain(Arc arc) { ClearConstraints(); return true; }
-        public bool Constrain(Sphere sphere) { ClearConstraints(); return true; }
-        public bool Constrain(Cylinder cylinder) { ClearConstraints(); return true; }
         public bool ConstrainToConstructionPlane(bool throughBasePoint) { ClearConstraints(); return true; }
-        public void ConstrainToTargetPlane() { }
-        public bool ConstrainToVirtualCPlaneIntersection(Plane plane) => true;
-        public void ConstrainDistanceFromBasePoint(double distance) { }
         public void ClearConstraints() { m_constrainPlane = null; m_constrainLine = null; }
-
-        public Curve PointOnCurve(out double t) { t = RhinoMath.UnsetValue; return null; }
-        public BrepFace PointOnBrep(out double u, out double v) { u = v = RhinoMath.UnsetValue; return null; }
-        public Surface PointOnSurface(out double u, out double v) { u = v = RhinoMath.UnsetValue; return null; }
-        public DocObjects.ObjRef PointOnObject() => null;
 
         public GetResult Get() => ReadInput();
         public GetResult Get(bool onMouseUp) => ReadInput();
-        public GetResult Get(bool onMouseUp, bool get2DPoint) => ReadInput();
 
         internal override bool TryValue(string word, out GetResult result)
         {
@@ -108,10 +81,5 @@ namespace Rhino.Input.Custom
         public System.Drawing.Point WindowPoint { get; }
         public Point3d Point { get; }
         public bool LeftButtonDown { get; set; }
-        public bool RightButtonDown { get; set; }
-        public bool MiddleButtonDown { get; set; }
-        public bool ShiftKeyDown { get; set; }
-        public bool ControlKeyDown { get; set; }
-        public bool Interrupt { get; set; }
     }
 }

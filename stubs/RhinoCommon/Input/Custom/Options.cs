@@ -55,13 +55,6 @@ namespace Rhino.Input.Custom
         internal bool Accepts(int v) => (LowerLimit == null || v >= LowerLimit) && (UpperLimit == null || v <= UpperLimit);
     }
 
-    public class OptionColor
-    {
-        public OptionColor(System.Drawing.Color initialValue) { InitialValue = CurrentValue = initialValue; }
-        public System.Drawing.Color InitialValue { get; }
-        public System.Drawing.Color CurrentValue { get; set; }
-    }
-
     /// <summary>An option added to a Get call; Option() returns the one picked.</summary>
     public class CommandLineOption
     {
@@ -71,7 +64,6 @@ namespace Rhino.Input.Custom
         internal OptionToggle Toggle;
         internal OptionDouble Double;
         internal OptionInteger Integer;
-        internal OptionColor ColorOption;
         internal string[] ListValues;
         internal string ValuePrompt;
 

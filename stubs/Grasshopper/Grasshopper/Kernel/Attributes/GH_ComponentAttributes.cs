@@ -19,7 +19,6 @@ namespace Grasshopper.Kernel.Attributes
         {
         }
 
-        public RectangleF InnerBounds => m_innerBounds;
 
         protected override void Layout()
         {

@@ -23,8 +23,6 @@ namespace Grasshopper.Kernel.Data
 
         public int this[int index] => _indices[index];
 
-        public GH_Path AppendElement(int element) => new GH_Path(_indices.Concat(new[] { element }).ToArray());
-
         public GH_Path PrependElement(int element) => new GH_Path(new[] { element }.Concat(_indices).ToArray());
 
         public bool Equals(GH_Path other) => other != null && _indices.SequenceEqual(other._indices);
