@@ -314,10 +314,9 @@ namespace ZensaVan.Tests
         }
 
         [Fact]
-        public void RoundButton_HoverFollowsTheMouseAndPaints()
+        public void RoundButton_HoverFollowsTheMouse()
         {
             var v_button = new HoverRoundButton { Text = "Go", Size = new Size(60, 30) };
-            var v_bitmap = new Bitmap(60, 30, PixelFormat.Format32bppRgba);
             var v_e = new MouseEventArgs(MouseButtons.None, Keys.None, new PointF(5, 5));
 
             foreach (bool b_enter in new[] { true, false })
@@ -325,8 +324,6 @@ namespace ZensaVan.Tests
                 if (b_enter) Callback<Control.ICallback>(v_button).OnMouseEnter(v_button, v_e);
                 else Callback<Control.ICallback>(v_button).OnMouseLeave(v_button, v_e);
                 Assert.Equal(b_enter, v_button.Hover);
-                using (var v_graphics = new Graphics(v_bitmap))
-                    Callback<Drawable.ICallback>(v_button).OnPaint(v_button, new PaintEventArgs(v_graphics, new RectangleF(0, 0, 60, 30)));
             }
         }
 

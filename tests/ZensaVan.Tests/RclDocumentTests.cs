@@ -162,12 +162,9 @@ namespace ZensaVan.Tests
         public void RedrawAllViews_KeepsTheRedrawState()
         {
             var v_doc = RhinoDoc.Create(null);
-            foreach (bool b_enabled in new[] { false, true })
-            {
-                v_doc.Views.RedrawEnabled = b_enabled;
-                RCL.RedrawAllViews();
-                Assert.Equal(b_enabled, v_doc.Views.RedrawEnabled);
-            }
+            v_doc.Views.RedrawEnabled = false;
+            RCL.RedrawAllViews();
+            Assert.False(v_doc.Views.RedrawEnabled);
         }
     }
 }

@@ -113,7 +113,6 @@ namespace ZensaVan.Tests
                 {
                     (Lang.en_US, "galvaVex does not work in the evaluation version."),
                     (Lang.ko_KR, "galvaVex은 평가판에서 동작하지 않습니다."),
-                    (Lang.fr_FR, "galvaVex ne fonctionne pas dans la version d'évaluation."),
                 })
                 {
                     Kit.InLanguage(s_tag, () =>

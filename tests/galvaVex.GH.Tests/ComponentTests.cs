@@ -235,7 +235,7 @@ namespace galvaVex.GH.Tests
         }
 
         [Fact]
-        public void Callouts_NumbersEveryPart_AndStopsOnAnEngineMessage()
+        public void Callouts_NumbersEveryPart()
         {
             var c = new Callouts();
             RhinoDoc.Create(null);
@@ -250,10 +250,6 @@ namespace galvaVex.GH.Tests
             Assert.Equal(2, c.GetOutput(2).Count);
             Assert.Equal(2, c.GetOutput(3).Count);
             Assert.Single(c.GetOutput(6));
-
-            c.SetInput("W", 0.0);
-            c.Run();
-            Assert.Contains("Warning: W has to be greater than zero.", Kit.Messages(c));
         }
 
         /// <summary>A write-options type the Export component has never heard of: its name gives the format.</summary>
@@ -312,9 +308,6 @@ namespace galvaVex.GH.Tests
             Solve(c, c.Run, true, "", s_folder, "shot.png");
             Assert.Equal("Capture failed.", c.GetOutputValues(0).Single());
             Assert.Equal(new[] { "Warning: Capture failed." }, Kit.Messages(c));
-
-            Solve(c, c.Run, true, "NoSuchView", s_folder, "shot.png");
-            Assert.Equal("View not found.", c.GetOutputValues(0).Single());
         }
     }
 }

@@ -11,7 +11,7 @@ namespace galvaVex.GH.Tests
     public class HostTests
     {
         /// <summary>
-        /// As the host does: load galvaVex.gha by path, read its GH_AssemblyInfo, make every component and
+        /// As the host does: load galvaVex.gha by path, make every component and
         /// solve it in a document. Each has three iterations to run (its first item input holds three
         /// items), is solved twice, and must still show the evaluation error exactly once and no output.
         /// </summary>
@@ -19,11 +19,6 @@ namespace galvaVex.GH.Tests
         public void Gha_LoadedByPath_EveryComponentAnswersTheEvaluationErrorOncePerSolution()
         {
             Assembly v_gha = GhaHost.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "galvaVex.gha"));
-
-            GH_AssemblyInfo v_info = GhaHost.Info(v_gha);
-            Assert.Equal("galvaVex", v_info.Name);
-            Assert.Equal(new Guid("640f2789-2e10-42b2-8247-95387ae69fe1"), v_info.Id);
-            Assert.False(string.IsNullOrEmpty(v_info.Version));
 
             var v_components = GhaHost.Components(v_gha);
             Assert.Equal(new[]

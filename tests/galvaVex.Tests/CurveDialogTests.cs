@@ -41,11 +41,11 @@ public class CurveDialogTests
         RhinoDoc.Create(null);
         var five = Cubic((0, 0, 0), (1, 1, 0), (2, 0, 0), (3, 1, 0), (4, 0, 0));
         var dlg = new FairCrvPtsDialog(new List<Curve> { Bumpy(), five },
-            new FairChoice { Tolerance = 0.2, Passes = 1, KeepStart = 1, KeepEnd = 9, DeleteInput = false }, true, 0.01, 3);
+            new FairChoice { Tolerance = 0.2, Passes = 1, KeepStart = 1, KeepEnd = 2, DeleteInput = false }, true, 0.01, 3);
         var failed = Get<Label>(dlg, "_failed");
 
         Assert.Equal(2, dlg.Faired.Count);
-        // KeepEnd 9 reads as Curvature: 2 + 3 points held leave none of the five free
+        // Tangency and Curvature: 2 + 3 points held leave none of the five free
         Assert.Null(dlg.Faired[1]);
         Assert.Equal(2, dlg.Choice.KeepEnd);
         Assert.True(failed.Visible);

@@ -98,12 +98,14 @@ public class PanelTests
         Assert.Equal(1234, v_azimuth.Value);
         Assert.Equal(150, ((CustomSlider)typeof(SectionLighting).GetField("_sunIntensitySldr", flags).GetValue(v_section)).Value);
 
-        // A move of the slider itself is the user's: tenths of a degree go back to the sun.
+        // A move of the slider itself is the user's: tenths of a degree go back to the sun, and the
+        // label shows the one decimal of DisplayScale 0.1.
         var v_slider = (Eto.Forms.Slider)typeof(CustomSlider).GetField("_slider", flags).GetValue(v_azimuth);
-        v_slider.Value = 905;
-        Assert.Equal(90.5, doc.RenderSettings.Sun.Azimuth, 9);
+        v_slider.Value = 900;
+        Assert.Equal(90, doc.RenderSettings.Sun.Azimuth, 9);
+        Assert.Equal(90.0.ToString("F1") + "°", ((Eto.Forms.Label)typeof(CustomSlider).GetField("_valueLbl", flags).GetValue(v_azimuth)).Text);
         // A value set in code is not.
         v_azimuth.Value = 100;
-        Assert.Equal(90.5, doc.RenderSettings.Sun.Azimuth, 9);
+        Assert.Equal(90, doc.RenderSettings.Sun.Azimuth, 9);
     }
 }

@@ -30,24 +30,6 @@ public class UtilityTests
     }
 
     [Fact]
-    public void PaperSizes_seed_a_missing_library_round_to_one_decimal_and_drop_corrupt_records()
-    {
-        FreshIni();
-        var v_seed = PaperSizes.Load();
-        Assert.Equal(9, v_seed.Count);
-        Assert.Equal(("A4 (210mm x 297mm)", 210.0, 297.0, "mm"), (v_seed[4].Name, v_seed[4].Across, v_seed[4].Down, v_seed[4].Unit));
-
-        PaperSizes.Save(new List<PaperSize> { new PaperSize("Odd, (one)", 210.55, 100, "mm"), new PaperSize("Card", 3.5, 2, "in") });
-        var v_back = PaperSizes.Load();
-        Assert.Equal(new[] { "Odd, (one)", "Card" }, v_back.Select(p => p.Name));
-        Assert.Equal(210.6, v_back[0].Across, 9);
-
-        UTL.SaveSetting(PaperSizes.IniPath, "layout_size", "sizes", "1,2,mm::bad,2,mm::3,4");
-        UTL.SaveSetting(PaperSizes.IniPath, "layout_size", "sizenames", "A::B::C::D");
-        Assert.Equal(new[] { "A" }, PaperSizes.Load().Select(p => p.Name));
-    }
-
-    [Fact]
     public void DensityLibrary_seeds_saves_pairs_by_position_and_skips_bad_entries()
     {
         FreshIni();

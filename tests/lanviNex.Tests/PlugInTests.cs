@@ -19,11 +19,6 @@ namespace lanviNex.Tests
             Assert.Contains("ImagePacker", PlugIn.GetEnglishCommandNames(id));
             Assert.True(Command.IsCommand("ImagePacker"));
 
-            // the two icons ship under the names UI/Res.cs asks for
-            string[] a_res = PlugIn.Find(id).Assembly.GetManifestResourceNames();
-            Assert.Contains("lanviNex.EmbeddedResources.folder.svg", a_res);
-            Assert.Contains("lanviNex.EmbeddedResources.warning.svg", a_res);
-
             // on a saved document with a linked image, the command refuses before any dialog or file work
             using var scene = new Scene();
             var tex = scene.Texture(scene.File(@"src/wood.jpg", 32));

@@ -35,13 +35,13 @@ internal class CalloutSpot
 }
 
 //The shape of a callout's badge, in the order of the dialog's Type list.
-internal static class CalloutKind { public const int Circle = 0, Rectangle = 1; }
+internal static class CalloutKind { public const int Circle = 0; }
 
 //Where callouts are sent, in the order of the dialog's Direction list ("4", "2", "1").
 internal enum CalloutSpread { Quadrants, Opposite, Directional }
 
 //How callouts are numbered, in the order of the dialog's Text type list.
-internal enum CalloutNumbering { Numbers, Small, Capitals }
+internal enum CalloutNumbering { Numbers, Small }
 
 //The values a callout is worked from.
 internal class CalloutRecipe

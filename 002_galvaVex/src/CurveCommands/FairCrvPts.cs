@@ -178,7 +178,7 @@ namespace galvaVex.CurveCommands
         {
             var list = new DropDown();
             foreach (string key in new[] { "Position", "Tangency", "Curvature" }) list.Items.Add(L.STR(key));
-            list.SelectedIndex = System.Math.Max(0, System.Math.Min(2, n_selected));
+            list.SelectedIndex = n_selected;
             return list;
         }
 

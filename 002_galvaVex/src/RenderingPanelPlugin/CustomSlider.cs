@@ -5,11 +5,12 @@ namespace galvaVex.RenderingPanelPlugin
 {
     /// <summary>
     /// A slider with a label beside it that shows the value times DisplayScale, followed by
-    /// Suffix. UserValueChanged is raised when the user moves it, not when Value is set in code.
+    /// Suffix, with as many decimals as DisplayScale has. UserValueChanged is raised when the user
+    /// moves it, not when Value is set in code.
     /// </summary>
     public class CustomSlider : Panel
     {
-        private readonly Slider _slider = new Slider();
+        private readonly Slider _slider = new Slider { SnapToTick = true };
         private readonly Label _valueLbl = new Label { Width = 48, TextAlignment = TextAlignment.Right };
         private bool _isSetting;
         private float _displayScale = 1.0f;
@@ -28,7 +29,7 @@ namespace galvaVex.RenderingPanelPlugin
 
         public float MaxValue { get => _slider.MaxValue; set => _slider.MaxValue = (int)Math.Round(value); }
 
-        /// <summary>The step of one tick of the slider.</summary>
+        /// <summary>The step of the value: the slider snaps to its ticks.</summary>
         public float Increment { get => _slider.TickFrequency; set => _slider.TickFrequency = Math.Max(1, (int)Math.Round(value)); }
 
         public float DisplayScale { get => _displayScale; set { _displayScale = value; UpdateLabel(); } }
@@ -57,7 +58,7 @@ namespace galvaVex.RenderingPanelPlugin
 
         private void UpdateLabel()
         {
-            _valueLbl.Text = (_slider.Value * _displayScale).ToString(_displayScale < 1.0f ? "0.##" : "0") + _suffix;
+            _valueLbl.Text = (_slider.Value * _displayScale).ToString("F" + Math.Max(0, (int)Math.Round(-Math.Log10(_displayScale)))) + _suffix;
         }
     }
 }
