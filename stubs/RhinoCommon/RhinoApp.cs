@@ -56,9 +56,6 @@ namespace Rhino
 
         // ---- running commands ----
 
-        public static bool RunScript(string script, bool echo) => RunScript(script, null, echo);
-
-        public static bool RunScript(string script, string mruDisplayString, bool echo)
-            => CommandLineInput.RunScript(script, echo);
+        public static bool RunScript(string script, bool echo) => CommandLineInput.RunScript(script, echo);
     }
 }

@@ -40,11 +40,7 @@ namespace Grasshopper
             return branch;
         }
 
-        public void Add(T data) => Add(data, new GH_Path(0));
-
         public void Add(T data, GH_Path path) => EnsurePath(path).Add(data);
-
-        public List<T> AllData() => _paths.SelectMany(p => _branches[p]).ToList();
 
         public override string ToString() => string.Format("Tree ({0} branches, {1} items)", BranchCount, DataCount);
     }

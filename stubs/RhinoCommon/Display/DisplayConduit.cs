@@ -46,15 +46,11 @@ namespace Rhino.Display
 
     public class DrawEventArgs : System.EventArgs
     {
-        readonly RhinoView m_view;
         readonly RhinoViewport m_viewport;
 
-        public DrawEventArgs(RhinoView view) : this(view, view?.ActiveViewport) { }
-
-        public DrawEventArgs(RhinoView view, RhinoViewport viewport)
+        public DrawEventArgs(RhinoView view)
         {
-            m_view = view;
-            m_viewport = viewport ?? new RhinoViewport();
+            m_viewport = view?.ActiveViewport ?? new RhinoViewport();
             Display = new DisplayPipeline(m_viewport);
         }
 

@@ -271,11 +271,9 @@ namespace Rhino.Geometry
         }
 
         // ---- closest point --------------------------------------------------------------------------------------
-        public bool ClosestPoint(Point3d testPoint, out double t) => ClosestPoint(testPoint, out t, 0.0);
-        public virtual bool ClosestPoint(Point3d testPoint, out double t, double maximumDistance)
+        public bool ClosestPoint(Point3d testPoint, out double t)
         {
             t = ClosestParam(testPoint);
-            if (maximumDistance > 0 && K.Dist(Eval(t), testPoint) > maximumDistance) return false;
             return true;
         }
 
@@ -348,7 +346,6 @@ namespace Rhino.Geometry
             if (lean < 0) plane = new Plane(plane.Origin, plane.XAxis, -plane.YAxis);
             return true;
         }
-        public bool IsInPlane(Plane testPlane) => IsInPlane(testPlane, RhinoMath.ZeroTolerance);
         public bool IsInPlane(Plane testPlane, double tolerance)
         {
             double tol = Math.Max(tolerance, 1e-12);

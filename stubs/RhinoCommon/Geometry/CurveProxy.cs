@@ -9,7 +9,6 @@ namespace Rhino.Geometry
         internal Curve m_inner;
 
         protected CurveProxy() { }
-        internal CurveProxy(Curve inner) { m_inner = inner; }
 
         public override Interval Domain { get => m_inner?.Domain ?? new Interval(0, 0); set { if (m_inner != null) m_inner.Domain = value; } }
         public override int Degree => m_inner?.Degree ?? 1;

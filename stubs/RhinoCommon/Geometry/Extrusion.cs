@@ -13,21 +13,9 @@ namespace Rhino.Geometry
         Vector3d m_up;
         bool m_capped;
 
-        Extrusion() { }
         Extrusion(Extrusion other)
         {
             m_profile = other.m_profile?.DuplicateCurve(); m_start = other.m_start; m_end = other.m_end; m_up = other.m_up; m_capped = other.m_capped;
-        }
-
-        /// <summary>Extrudes a planar curve along its plane's normal by height (negative goes the other way).</summary>
-        internal static Extrusion Create(Curve planarCurve, double height, bool cap)
-        {
-            if (planarCurve == null || height == 0 || !planarCurve.TryGetPlane(out Plane plane)) return null;
-            var e = new Extrusion { m_start = plane.Origin, m_end = K.Add(plane.Origin, K.Scale(plane.ZAxis, height)), m_up = plane.YAxis, m_capped = cap && planarCurve.IsClosed };
-            var prof = planarCurve.DuplicateCurve();
-            prof.Transform(Rhino.Geometry.Transform.PlaneToPlane(e.GetProfilePlane(0.0), Plane.WorldXY));
-            e.m_profile = prof;
-            return e;
         }
 
         public override Rhino.DocObjects.ObjectType ObjectType => Rhino.DocObjects.ObjectType.Extrusion;

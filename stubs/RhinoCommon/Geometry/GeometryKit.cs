@@ -178,27 +178,6 @@ namespace Rhino.Geometry
             return mid;
         }
 
-        /// <summary>de Boor evaluation of homogeneous control points (x*w, y*w, z*w, w).</summary>
-        public static double[] DeBoor(double[] U, int p, double[][] cv, double t)
-        {
-            int n = cv.Length;
-            int k = FindSpan(U, p, n, t);
-            int dim = cv[0].Length;
-            var d = new double[p + 1][];
-            for (int j = 0; j <= p; j++) d[j] = (double[])cv[j + k - p].Clone();
-            for (int r = 1; r <= p; r++)
-            {
-                for (int j = p; j >= r; j--)
-                {
-                    int i = j + k - p;
-                    double den = U[i + p - r + 1] - U[i];
-                    double a = den == 0 ? 0 : (t - U[i]) / den;
-                    for (int c = 0; c < dim; c++) d[j][c] = (1 - a) * d[j - 1][c] + a * d[j][c];
-                }
-            }
-            return d[p];
-        }
-
         /// <summary>Boehm knot insertion on a full knot vector; returns new (U, cv).</summary>
         public static void InsertKnot(ref double[] U, ref double[][] cv, int p, double t)
         {

@@ -48,8 +48,8 @@ namespace Rhino.Geometry
 
         public bool IsTriangle => C == D;
         public bool IsQuad => C != D;
-        internal bool IsValid() => A >= 0 && B >= 0 && C >= 0 && D >= 0 && A != B && B != C && C != A && (IsTriangle || (D != A && D != B));
-        internal bool IsValid(int vertexCount) => IsValid() && A < vertexCount && B < vertexCount && C < vertexCount && D < vertexCount;
+        internal bool IsValid(int vertexCount) => A >= 0 && B >= 0 && C >= 0 && D >= 0 && A != B && B != C && C != A && (IsTriangle || (D != A && D != B))
+            && A < vertexCount && B < vertexCount && C < vertexCount && D < vertexCount;
 
         internal MeshFace Flip() => IsQuad ? new MeshFace(A, D, C, B) : new MeshFace(A, C, B);
     }

@@ -120,11 +120,9 @@ namespace Rhino.Geometry
             return true;
         }
 
-        public bool Rotate(double angle, Vector3d axis) => Rotate(angle, axis, m_origin);
-
-        public bool Rotate(double angle, Vector3d axis, Point3d centerOfRotation)
+        public bool Rotate(double angle, Vector3d axis)
         {
-            var t = Geometry.Transform.Rotation(angle, axis, centerOfRotation);
+            var t = Geometry.Transform.Rotation(angle, axis, m_origin);
             var o = t * m_origin;
             var x = t * m_xaxis; var y = t * m_yaxis; var z = t * m_zaxis;
             m_origin = o; m_xaxis = x; m_yaxis = y; m_zaxis = z;
@@ -141,15 +139,11 @@ namespace Rhino.Geometry
             a.m_origin == b.m_origin && a.m_xaxis == b.m_xaxis && a.m_yaxis == b.m_yaxis && a.m_zaxis == b.m_zaxis;
         public static bool operator !=(Plane a, Plane b) => !(a == b);
 
-        public static PlaneFitResult FitPlaneToPoints(IEnumerable<Point3d> points, out Plane plane) =>
-            FitPlaneToPoints(points, out plane, out _);
-
         /// Least-squares plane through the points: origin at their centroid, normal along the
         /// direction of least spread, X along the direction of most spread.
-        public static PlaneFitResult FitPlaneToPoints(IEnumerable<Point3d> points, out Plane plane, out double maximumDeviation)
+        public static PlaneFitResult FitPlaneToPoints(IEnumerable<Point3d> points, out Plane plane)
         {
             plane = Unset;
-            maximumDeviation = 0.0;
             if (points == null) return PlaneFitResult.Failure;
             var pts = points.Where(p => p.IsValid).ToList();
             if (pts.Count < 2) return PlaneFitResult.Failure;
@@ -173,7 +167,6 @@ namespace Rhino.Geometry
             var y = Vector3d.CrossProduct(z, x); y.Unitize();
             z = Vector3d.CrossProduct(x, y); z.Unitize();
             plane = Make(c, x, y, z);
-            foreach (var p in pts) maximumDeviation = Math.Max(maximumDeviation, Math.Abs(plane.DistanceTo(p)));
             bool collinear = values[idx[1]] <= scale * 1e-20 || pts.Count < 3;
             return collinear ? PlaneFitResult.Inconclusive : PlaneFitResult.Success;
         }

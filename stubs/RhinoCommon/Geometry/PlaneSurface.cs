@@ -15,9 +15,7 @@ namespace Rhino.Geometry
             m_plane = plane; m_x = xExtents; m_y = yExtents; m_u = xExtents; m_v = yExtents;
         }
         protected PlaneSurface() : this(Plane.WorldXY, new Interval(0, 1), new Interval(0, 1)) { }
-        internal PlaneSurface(PlaneSurface other) { m_plane = other.m_plane; m_x = other.m_x; m_y = other.m_y; m_u = other.m_u; m_v = other.m_v; }
 
-        internal Plane Plane => m_plane;
         public override GeometryBase Duplicate() => base.Duplicate();
         public override Interval Domain(int direction) => direction == 0 ? m_u : m_v;
         public override bool SetDomain(int direction, Interval domain) { if (direction == 0) m_u = domain; else m_v = domain; return true; }

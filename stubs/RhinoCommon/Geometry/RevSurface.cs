@@ -16,11 +16,10 @@ namespace Rhino.Geometry
         RevSurface() { }
         RevSurface(RevSurface other) { m_curve = other.m_curve.DuplicateCurve(); m_axis = other.m_axis; m_a0 = other.m_a0; m_a1 = other.m_a1; }
 
-        public static RevSurface Create(Curve revoluteCurve, Line axisOfRevolution) => Create(revoluteCurve, axisOfRevolution, 0, 2 * Math.PI);
-        static RevSurface Create(Curve revoluteCurve, Line axisOfRevolution, double startAngleRadians, double endAngleRadians)
+        public static RevSurface Create(Curve revoluteCurve, Line axisOfRevolution)
         {
-            if (revoluteCurve == null || axisOfRevolution.Length <= 0 || endAngleRadians <= startAngleRadians) return null;
-            return new RevSurface { m_curve = revoluteCurve.DuplicateCurve(), m_axis = axisOfRevolution, m_a0 = startAngleRadians, m_a1 = endAngleRadians };
+            if (revoluteCurve == null || axisOfRevolution.Length <= 0) return null;
+            return new RevSurface { m_curve = revoluteCurve.DuplicateCurve(), m_axis = axisOfRevolution, m_a0 = 0, m_a1 = 2 * Math.PI };
         }
 
         public override GeometryBase Duplicate() => CopyBaseTo(new RevSurface(this));

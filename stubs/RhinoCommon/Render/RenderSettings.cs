@@ -34,9 +34,6 @@ namespace Rhino.Render
         public LinearWorkflow LinearWorkflow { get; private set; }
         public Collections.ArchivableDictionary UserDictionary { get; private set; }
 
-        public bool CustomReflectionEnvironmentOn => RenderEnvironmentOverride(EnvironmentUsage.Reflection);
-        public bool CustomSkylightEnvironmentOn => RenderEnvironmentOverride(EnvironmentUsage.Skylight);
-
         public Guid RenderEnvironmentId(EnvironmentUsage usage, EnvironmentPurpose purpose)
             => m_envIds.TryGetValue(usage, out var id) ? id : Guid.Empty;
 

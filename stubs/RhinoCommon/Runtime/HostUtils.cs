@@ -10,23 +10,11 @@ namespace Rhino.Runtime
         public static bool RunningOnWindows => RuntimeInformation.IsOSPlatform(OSPlatform.Windows);
         public static bool RunningInDarkMode => false;
 
-        public static event EventHandler<ExceptionReportEventArgs> OnExceptionReport;
-
-        /// <summary>Writes the exception to the command line (standard output) and tells subscribers.</summary>
-        public static void ExceptionReport(Exception ex) => ExceptionReport(null, ex);
-
-        public static void ExceptionReport(string source, Exception ex)
+        /// <summary>Writes the exception to the command line (standard output).</summary>
+        public static void ExceptionReport(Exception ex)
         {
             if (ex == null) return;
-            RhinoApp.WriteLine((string.IsNullOrEmpty(source) ? "" : source + ": ") + ex.GetType().Name + ": " + ex.Message);
-            OnExceptionReport?.Invoke(null, new ExceptionReportEventArgs(source, ex));
+            RhinoApp.WriteLine(ex.GetType().Name + ": " + ex.Message);
         }
-    }
-
-    public class ExceptionReportEventArgs : EventArgs
-    {
-        public ExceptionReportEventArgs(string source, Exception ex) { Source = source; Exception = ex; }
-        public string Source { get; }
-        public Exception Exception { get; }
     }
 }

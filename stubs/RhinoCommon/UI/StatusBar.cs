@@ -13,12 +13,11 @@ namespace Rhino.UI
             ProgressPosition = lowerLimit;
             return 1;
         }
-        public static int UpdateProgressMeter(int position, bool absolute)
+        public static int UpdateProgressMeter(string label, int position, bool absolute)
         {
             ProgressPosition = absolute ? position : ProgressPosition + position;
             return 1;
         }
-        public static int UpdateProgressMeter(string label, int position, bool absolute) => UpdateProgressMeter(position, absolute);
         public static void HideProgressMeter() => ProgressMeterVisible = false;
         public static void SetMessagePane(string message) => MessagePane = message ?? string.Empty;
         public static void ClearMessagePane() => MessagePane = string.Empty;

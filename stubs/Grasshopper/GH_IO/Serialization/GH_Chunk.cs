@@ -9,17 +9,7 @@ namespace GH_IO.Serialization
         // Values are keyed by name and index; an item set without an index has index -1.
         private readonly Dictionary<(string, int), object> _items = new Dictionary<(string, int), object>();
 
-        public GH_Chunk() : this("Chunk") { }
-
-        public GH_Chunk(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; }
-
-
-        public void Clear() => _items.Clear();
+        public string Name { get; } = "Chunk";
 
         private static (string, int) Key(string name, int index) => ((name ?? string.Empty).ToLowerInvariant(), index);
 
@@ -36,28 +26,17 @@ namespace GH_IO.Serialization
             return false;
         }
 
-        public bool ItemExists(string item_name) => _items.ContainsKey(Key(item_name, -1));
-        public bool ItemExists(string item_name, int item_index) => _items.ContainsKey(Key(item_name, item_index));
-
         public void SetInt32(string item_name, int item_value) => Set(item_name, -1, item_value);
-        public void SetInt32(string item_name, int item_index, int item_value) => Set(item_name, item_index, item_value);
-        public void SetDouble(string item_name, double item_value) => Set(item_name, -1, item_value);
         public void SetDouble(string item_name, int item_index, double item_value) => Set(item_name, item_index, item_value);
         public void SetBoolean(string item_name, bool item_value) => Set(item_name, -1, item_value);
-        public void SetBoolean(string item_name, int item_index, bool item_value) => Set(item_name, item_index, item_value);
         public void SetString(string item_name, string item_value) => Set(item_name, -1, item_value);
-        public void SetString(string item_name, int item_index, string item_value) => Set(item_name, item_index, item_value);
         public void SetGuid(string item_name, Guid item_value) => Set(item_name, -1, item_value);
         public void SetGuid(string item_name, int item_index, Guid item_value) => Set(item_name, item_index, item_value);
 
         public bool TryGetInt32(string item_name, ref int value) => TryGet(item_name, -1, ref value);
-        public bool TryGetInt32(string item_name, int item_index, ref int value) => TryGet(item_name, item_index, ref value);
-        public bool TryGetDouble(string item_name, ref double value) => TryGet(item_name, -1, ref value);
         public bool TryGetDouble(string item_name, int item_index, ref double value) => TryGet(item_name, item_index, ref value);
         public bool TryGetBoolean(string item_name, ref bool value) => TryGet(item_name, -1, ref value);
-        public bool TryGetBoolean(string item_name, int item_index, ref bool value) => TryGet(item_name, item_index, ref value);
         public bool TryGetString(string item_name, ref string value) => TryGet(item_name, -1, ref value);
-        public bool TryGetString(string item_name, int item_index, ref string value) => TryGet(item_name, item_index, ref value);
         public bool TryGetGuid(string item_name, ref Guid value) => TryGet(item_name, -1, ref value);
         public bool TryGetGuid(string item_name, int item_index, ref Guid value) => TryGet(item_name, item_index, ref value);
     }

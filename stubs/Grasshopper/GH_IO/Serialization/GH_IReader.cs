@@ -7,17 +7,10 @@ namespace GH_IO.Serialization
     {
         string Name { get; }
 
-        bool ItemExists(string item_name);
-        bool ItemExists(string item_name, int item_index);
-
         bool TryGetInt32(string item_name, ref int value);
-        bool TryGetInt32(string item_name, int item_index, ref int value);
-        bool TryGetDouble(string item_name, ref double value);
         bool TryGetDouble(string item_name, int item_index, ref double value);
         bool TryGetBoolean(string item_name, ref bool value);
-        bool TryGetBoolean(string item_name, int item_index, ref bool value);
         bool TryGetString(string item_name, ref string value);
-        bool TryGetString(string item_name, int item_index, ref string value);
         bool TryGetGuid(string item_name, ref Guid value);
         bool TryGetGuid(string item_name, int item_index, ref Guid value);
     }

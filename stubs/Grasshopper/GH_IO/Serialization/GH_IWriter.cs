@@ -8,13 +8,9 @@ namespace GH_IO.Serialization
         string Name { get; }
 
         void SetInt32(string item_name, int item_value);
-        void SetInt32(string item_name, int item_index, int item_value);
-        void SetDouble(string item_name, double item_value);
         void SetDouble(string item_name, int item_index, double item_value);
         void SetBoolean(string item_name, bool item_value);
-        void SetBoolean(string item_name, int item_index, bool item_value);
         void SetString(string item_name, string item_value);
-        void SetString(string item_name, int item_index, string item_value);
         void SetGuid(string item_name, Guid item_value);
         void SetGuid(string item_name, int item_index, Guid item_value);
     }

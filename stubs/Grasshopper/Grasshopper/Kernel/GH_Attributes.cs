@@ -19,8 +19,6 @@ namespace Grasshopper.Kernel
 
         public T Owner { get; }
 
-        public IGH_DocumentObject DocObject => Owner;
-
         public RectangleF Bounds { get; set; }
 
         public PointF Pivot { get; set; }

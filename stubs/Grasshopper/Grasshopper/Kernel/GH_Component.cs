@@ -135,8 +135,6 @@ namespace Grasshopper.Kernel
             param.AddVolatileDataList(new GH_Path(0), values);
         }
 
-        public void SetInputList(string name, IEnumerable values) => SetInputList(InputIndex(name), values);
-
         /// <summary>Forgets all data a host set, so the inputs collect again.</summary>
         public void ClearInputs()
         {
@@ -149,12 +147,8 @@ namespace Grasshopper.Kernel
         /// <summary>The output's data of the last solution, flattened, nulls kept.</summary>
         public IList<IGH_Goo> GetOutput(int index) => Params.Output[index].VolatileData.AllData(false).ToList();
 
-        public IList<IGH_Goo> GetOutput(string name) => GetOutput(OutputIndex(name));
-
         /// <summary>The output's plain values (each goo's ScriptVariable), flattened, nulls kept.</summary>
         public IList<object> GetOutputValues(int index) => GetOutput(index).Select(g => g?.ScriptVariable()).ToList();
-
-        public IList<object> GetOutputValues(string name) => GetOutputValues(OutputIndex(name));
 
         public int InputIndex(string name) => IndexOf(Params.Input, name);
 

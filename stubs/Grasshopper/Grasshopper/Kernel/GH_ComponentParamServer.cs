@@ -19,33 +19,27 @@ namespace Grasshopper.Kernel
         /// <summary>Raised by OnParametersChanged.</summary>
         public event EventHandler ParameterChanged;
 
-        public bool RegisterInputParam(IGH_Param new_param) => RegisterInputParam(new_param, Input.Count);
-
-        public bool RegisterInputParam(IGH_Param new_param, int index)
+        public bool RegisterInputParam(IGH_Param new_param)
         {
             if (new_param == null || Input.Contains(new_param))
             {
                 return false;
             }
 
-            Input.Insert(Math.Max(0, Math.Min(index, Input.Count)), new_param);
+            Input.Add(new_param);
             return true;
         }
 
-        public bool RegisterOutputParam(IGH_Param new_param) => RegisterOutputParam(new_param, Output.Count);
-
-        public bool RegisterOutputParam(IGH_Param new_param, int index)
+        public bool RegisterOutputParam(IGH_Param new_param)
         {
             if (new_param == null || Output.Contains(new_param))
             {
                 return false;
             }
 
-            Output.Insert(Math.Max(0, Math.Min(index, Output.Count)), new_param);
+            Output.Add(new_param);
             return true;
         }
-
-        public bool UnregisterInputParameter(IGH_Param param) => UnregisterInputParameter(param, true);
 
         /// <summary>Removes the input; with isolate its wires go too.</summary>
         public bool UnregisterInputParameter(IGH_Param param, bool isolate)
@@ -62,8 +56,6 @@ namespace Grasshopper.Kernel
 
             return true;
         }
-
-        public bool UnregisterOutputParameter(IGH_Param param) => UnregisterOutputParameter(param, true);
 
         public bool UnregisterOutputParameter(IGH_Param param, bool isolate)
         {

@@ -19,8 +19,6 @@ namespace Grasshopper.Kernel
 
         public IList<IGH_DocumentObject> Objects => _objects.AsReadOnly();
 
-        public int ObjectCount => _objects.Count;
-
         /// <summary>Adds the object at the index (clamped); with update the document solves again.</summary>
         public bool AddObject(IGH_DocumentObject obj, bool update, int index = -1)
         {

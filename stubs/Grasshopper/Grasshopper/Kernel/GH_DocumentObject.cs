@@ -120,9 +120,6 @@ namespace Grasshopper.Kernel
             return separator;
         }
 
-        public static ToolStripMenuItem Menu_AppendItem(ToolStrip menu, string text)
-            => Menu_AppendItem(menu, text, null, true, false);
-
         public static ToolStripMenuItem Menu_AppendItem(ToolStrip menu, string text, EventHandler click)
             => Menu_AppendItem(menu, text, click, true, false);
 

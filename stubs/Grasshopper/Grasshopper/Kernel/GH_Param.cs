@@ -27,16 +27,9 @@ namespace Grasshopper.Kernel
         {
         }
 
-        protected GH_Param(string name, string nickname, string description, string category, string subCategory, GH_ParamAccess access)
-            : base(name, nickname, description, category, subCategory)
-        {
-            Access = access;
-        }
-
         public GH_ParamAccess Access { get; set; } = GH_ParamAccess.item;
         public bool Optional { get; set; }
         public Type Type => typeof(T);
-        public virtual string TypeName => typeof(T).Name.StartsWith("GH_", StringComparison.Ordinal) ? typeof(T).Name.Substring(3) : typeof(T).Name;
 
         public override void CreateAttributes()
         {
@@ -106,7 +99,6 @@ namespace Grasshopper.Kernel
 
         protected GH_Structure<T> m_data = new GH_Structure<T>();
 
-        public GH_Structure<T> VolatileData => m_data;
         IGH_Structure IGH_Param.VolatileData => m_data;
         public int VolatileDataCount => m_data.DataCount;
 

@@ -27,7 +27,6 @@ namespace Grasshopper.Kernel
 
     public interface IGH_Attributes
     {
-        IGH_DocumentObject DocObject { get; }
         RectangleF Bounds { get; set; }
         PointF Pivot { get; set; }
 
@@ -46,7 +45,6 @@ namespace Grasshopper.Kernel
         GH_ParamAccess Access { get; set; }
         bool Optional { get; set; }
         Type Type { get; }
-        string TypeName { get; }
 
         int SourceCount { get; }
         IList<IGH_Param> Sources { get; }

@@ -96,17 +96,19 @@ namespace Rhino.DocObjects.Tables
         public Guid AddPoint(Point3d point) => AddPoint(point, null);
         public Guid AddPoint(Point3d point, ObjectAttributes attributes) => point.IsValid ? AddOwned(new Point(point), attributes)?.Id ?? Guid.Empty : Guid.Empty;
 
-        public Guid AddLine(Point3d from, Point3d to) => AddLine(new Line(from, to), null);
-        public Guid AddLine(Point3d from, Point3d to, ObjectAttributes attributes) => AddLine(new Line(from, to), attributes);
-        public Guid AddLine(Line line) => AddLine(line, null);
-        public Guid AddLine(Line line, ObjectAttributes attributes) => line.IsValid ? AddOwned(new LineCurve(line), attributes)?.Id ?? Guid.Empty : Guid.Empty;
+        public Guid AddLine(Point3d from, Point3d to) => AddLine(from, to, null);
+        public Guid AddLine(Point3d from, Point3d to, ObjectAttributes attributes)
+        {
+            var line = new Line(from, to);
+            return line.IsValid ? AddOwned(new LineCurve(line), attributes)?.Id ?? Guid.Empty : Guid.Empty;
+        }
+        public Guid AddLine(Line line) => AddLine(line.From, line.To, null);
 
-        public Guid AddPolyline(IEnumerable<Point3d> points) => AddPolyline(points, null);
-        public Guid AddPolyline(IEnumerable<Point3d> points, ObjectAttributes attributes)
+        public Guid AddPolyline(IEnumerable<Point3d> points)
         {
             if (points == null) return Guid.Empty;
             var pl = new Polyline(points);
-            return pl.Count >= 2 ? AddOwned(new PolylineCurve(pl), attributes)?.Id ?? Guid.Empty : Guid.Empty;
+            return pl.Count >= 2 ? AddOwned(new PolylineCurve(pl), null)?.Id ?? Guid.Empty : Guid.Empty;
         }
 
         public Guid AddCircle(Circle circle) => AddCircle(circle, null);
@@ -136,17 +138,15 @@ namespace Rhino.DocObjects.Tables
         public Guid AddLinearDimension(LinearDimension dimension, ObjectAttributes attributes) => AddCopy(dimension, attributes);
 
         public Guid AddClippingPlane(Plane plane, double uMagnitude, double vMagnitude, Guid clippedViewportId)
-            => AddClippingPlane(plane, uMagnitude, vMagnitude, new[] { clippedViewportId }, null);
+            => AddClippingPlane(plane, uMagnitude, vMagnitude, new[] { clippedViewportId });
         public Guid AddClippingPlane(Plane plane, double uMagnitude, double vMagnitude, IEnumerable<Guid> clippedViewportIds)
-            => AddClippingPlane(plane, uMagnitude, vMagnitude, clippedViewportIds, null);
-        public Guid AddClippingPlane(Plane plane, double uMagnitude, double vMagnitude, IEnumerable<Guid> clippedViewportIds, ObjectAttributes attributes)
         {
             if (!plane.IsValid || uMagnitude <= 0.0 || vMagnitude <= 0.0 || clippedViewportIds == null) return Guid.Empty;
             var clip = new ClippingPlaneSurface(plane);
             clip.SetDomain(0, new Interval(-uMagnitude, uMagnitude));
             clip.SetDomain(1, new Interval(-vMagnitude, vMagnitude));
             foreach (Guid id in clippedViewportIds) clip.AddClipViewportId(id);
-            return AddOwned(clip, attributes)?.Id ?? Guid.Empty;
+            return AddOwned(clip, null)?.Id ?? Guid.Empty;
         }
 
         /// <summary>A picture frame is a plane surface of the given size here (no image material is made).</summary>
@@ -254,8 +254,7 @@ namespace Rhino.DocObjects.Tables
         public bool Replace(Guid objectId, Surface surface) => ReplaceGeometry(objectId, surface, false, true);
         public bool Replace(ObjRef objref, Surface surface) => objref != null && Replace(objref.ObjectId, surface);
         public bool Replace(Guid objectId, Brep brep) => ReplaceGeometry(objectId, brep, false, true);
-        public bool Replace(Guid objectId, Extrusion extrusion) => ReplaceGeometry(objectId, extrusion, false, true);
-        public bool Replace(ObjRef objref, Extrusion extrusion) => objref != null && Replace(objref.ObjectId, extrusion);
+        public bool Replace(ObjRef objref, Extrusion extrusion) => objref != null && ReplaceGeometry(objref.ObjectId, extrusion, false, true);
         public bool Replace(Guid objectId, TextDot dot) => ReplaceGeometry(objectId, dot, false, true);
         public bool Replace(Guid objectId, TextEntity text) => ReplaceGeometry(objectId, text, false, true);
         public bool Replace(Guid objectId, Point3d point) => ReplaceGeometry(objectId, new Point(point), false, false);
@@ -321,21 +320,19 @@ namespace Rhino.DocObjects.Tables
 
         // ---------------------------------------------------------------- selection
 
-        public bool Select(Guid objectId) => Select(objectId, true, true, true);
-        public bool Select(Guid objectId, bool select) => Select(objectId, select, true, true);
-        public bool Select(Guid objectId, bool select, bool syncHighlight) => Select(objectId, select, syncHighlight, true);
-        public bool Select(Guid objectId, bool select, bool syncHighlight, bool persistentSelect)
+        public bool Select(Guid objectId) => Select(objectId, true, true);
+        public bool Select(Guid objectId, bool select) => Select(objectId, select, true);
+        public bool Select(Guid objectId, bool select, bool syncHighlight)
         {
             var o = Find(objectId);
             if (o == null) return false;
             if (!select) return o.Select(false, syncHighlight) >= 0 && o.m_selected == 0;
-            return o.Select(true, syncHighlight, persistentSelect, false, false, false) != 0;
+            return o.Select(true, syncHighlight, true, false, false, false) != 0;
         }
-        public int Select(IEnumerable<Guid> objectIds) => Select(objectIds, true);
-        public int Select(IEnumerable<Guid> objectIds, bool select)
+        public int Select(IEnumerable<Guid> objectIds)
         {
             int n = 0;
-            if (objectIds != null) foreach (Guid id in objectIds) if (Select(id, select)) n++;
+            if (objectIds != null) foreach (Guid id in objectIds) if (Select(id, true)) n++;
             return n;
         }
 
@@ -347,14 +344,12 @@ namespace Rhino.DocObjects.Tables
         }
 
         /// <summary>Unselects everything; raises DeselectAllObjects when something was selected.</summary>
-        public int UnselectAll() => UnselectAll(false);
-        public int UnselectAll(bool ignorePersistentSelections)
+        public int UnselectAll()
         {
             int n = 0;
             foreach (var o in m_list)
             {
                 if (o.m_selected == 0) continue;
-                if (ignorePersistentSelections && o.m_selected == 2) continue;
                 o.m_selected = 0;
                 n++;
             }

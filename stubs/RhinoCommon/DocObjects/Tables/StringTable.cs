@@ -18,22 +18,20 @@ namespace Rhino.DocObjects.Tables
         public string GetValue(string section, string entry) => GetValue(Key(section, entry));
 
         /// <summary>Stores the value; returns the one it replaced (null when there was none).</summary>
-        public string SetString(string key, string value)
+        public string SetString(string section, string entry, string value)
         {
+            string key = Key(section, entry);
             string old = GetValue(key);
-            if (key == null) return null;
             if (value == null) m_values.Remove(key); else m_values[key] = value;
             Document.Modified = true;
             return old;
         }
-        public string SetString(string section, string entry, string value) => SetString(Key(section, entry), value);
 
-        public void Delete(string key) { if (key != null && m_values.Remove(key)) Document.Modified = true; }
         public void Delete(string section, string entry)
         {
             if (entry == null)
                 foreach (var k in m_values.Keys.Where(k => k.StartsWith(section + "\\")).ToArray()) m_values.Remove(k);
-            else Delete(Key(section, entry));
+            else if (m_values.Remove(Key(section, entry))) Document.Modified = true;
         }
     }
 }

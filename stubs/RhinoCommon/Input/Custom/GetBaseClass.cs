@@ -15,7 +15,7 @@ namespace Rhino.Input.Custom
         string m_prompt = string.Empty;
         string m_promptDefault;
 
-        bool m_acceptNothing, m_acceptNumber, m_acceptPoint, m_acceptString, m_acceptUndo, m_acceptColor;
+        bool m_acceptNothing, m_acceptNumber, m_acceptPoint, m_acceptString, m_acceptUndo;
 
         GetResult m_result = GetResult.NoResult;
         CommandLineOption m_option;
@@ -67,23 +67,19 @@ namespace Rhino.Input.Custom
             return o.Index;
         }
 
-        public int AddOptionDouble(string englishName, ref OptionDouble numberValue) => AddOptionDouble(englishName, ref numberValue, null);
-        public int AddOptionDouble(string englishName, ref OptionDouble numberValue, string prompt)
+        public int AddOptionDouble(string englishName, ref OptionDouble numberValue)
         {
             var o = NewOption(englishName, null);
             o.OptionKind = CommandLineOption.Kind.Double;
             o.Double = numberValue;
-            o.ValuePrompt = prompt;
             return o.Index;
         }
 
-        public int AddOptionInteger(string englishName, ref OptionInteger intValue) => AddOptionInteger(englishName, ref intValue, null);
-        public int AddOptionInteger(string englishName, ref OptionInteger intValue, string prompt)
+        public int AddOptionInteger(string englishName, ref OptionInteger intValue)
         {
             var o = NewOption(englishName, null);
             o.OptionKind = CommandLineOption.Kind.Integer;
             o.Integer = intValue;
-            o.ValuePrompt = prompt;
             return o.Index;
         }
 

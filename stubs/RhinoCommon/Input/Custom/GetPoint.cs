@@ -57,26 +57,22 @@ namespace Rhino.Input.Custom
 
     public class GetPointDrawEventArgs : DrawEventArgs
     {
-        public GetPointDrawEventArgs(RhinoView view, GetPoint source, Point3d currentPoint)
+        public GetPointDrawEventArgs(RhinoView view, Point3d currentPoint)
             : base(view)
         {
-            Source = source;
             CurrentPoint = currentPoint;
         }
-        public GetPoint Source { get; }
         public Point3d CurrentPoint { get; }
     }
 
     public class GetPointMouseEventArgs : EventArgs
     {
-        public GetPointMouseEventArgs(RhinoViewport viewport, System.Drawing.Point windowPoint, Point3d point, GetPoint source)
+        public GetPointMouseEventArgs(RhinoViewport viewport, System.Drawing.Point windowPoint, Point3d point)
         {
             Viewport = viewport;
             WindowPoint = windowPoint;
             Point = point;
-            Source = source;
         }
-        public GetPoint Source { get; }
         public RhinoViewport Viewport { get; }
         public System.Drawing.Point WindowPoint { get; }
         public Point3d Point { get; }

@@ -65,7 +65,6 @@ namespace Rhino.Input.Custom
         internal OptionDouble Double;
         internal OptionInteger Integer;
         internal string[] ListValues;
-        internal string ValuePrompt;
 
         internal CommandLineOption(int index, string englishName, string localName)
         {

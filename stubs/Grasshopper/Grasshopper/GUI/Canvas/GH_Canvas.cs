@@ -11,7 +11,6 @@ namespace Grasshopper.GUI.Canvas
         /// <summary>The Graphics attributes draw on; a host or a test sets it, e.g. from a Bitmap.</summary>
         public Graphics Graphics { get; set; }
 
-        public GH_Document Document { get; set; }
     }
 
     public class GH_Viewport

@@ -8,20 +8,10 @@ namespace Grasshopper.Kernel.Data
     {
         private readonly int[] _indices;
 
-        public GH_Path() : this(0)
-        {
-        }
-
         public GH_Path(params int[] indices)
         {
             _indices = indices == null || indices.Length == 0 ? new[] { 0 } : (int[])indices.Clone();
         }
-
-        public int[] Indices => (int[])_indices.Clone();
-
-        public int Length => _indices.Length;
-
-        public int this[int index] => _indices[index];
 
         public GH_Path PrependElement(int element) => new GH_Path(new[] { element }.Concat(_indices).ToArray());
 

@@ -11,7 +11,6 @@ namespace Grasshopper.Kernel.Data
         IList<GH_Path> Paths { get; }
         int PathCount { get; }
         int DataCount { get; }
-        bool IsEmpty { get; }
         IList get_Branch(GH_Path path);
         IEnumerable<IGH_Goo> AllData(bool skipNulls);
         void Clear();
@@ -25,7 +24,6 @@ namespace Grasshopper.Kernel.Data
         public IList<GH_Path> Paths => _paths.AsReadOnly();
         public int PathCount => _paths.Count;
         public int DataCount => _branches.Values.Sum(b => b.Count);
-        public bool IsEmpty => DataCount == 0;
 
         public List<T> this[GH_Path path] => _branches.TryGetValue(path, out List<T> branch) ? branch : null;
 
@@ -44,9 +42,7 @@ namespace Grasshopper.Kernel.Data
         }
 
         /// <summary>Appends to the path {0}.</summary>
-        public void Append(T data) => Append(data, new GH_Path(0));
-
-        public void Append(T data, GH_Path path) => EnsurePath(path).Add(data);
+        public void Append(T data) => EnsurePath(new GH_Path(0)).Add(data);
 
         public void AppendRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
 

@@ -10,8 +10,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Point(Point3d value) : base(value) { }
 
         public override string TypeName => "Point";
-        public override string TypeDescription => "A 3D point";
-        public override IGH_Goo Duplicate() => new GH_Point(m_value) { ReferenceID = ReferenceID };
     }
 
     public class GH_Vector : GH_GeometricGoo<Vector3d>
@@ -20,8 +18,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Vector(Vector3d value) : base(value) { }
 
         public override string TypeName => "Vector";
-        public override string TypeDescription => "A 3D vector";
-        public override IGH_Goo Duplicate() => new GH_Vector(m_value);
     }
 
     public class GH_Plane : GH_GeometricGoo<Plane>
@@ -30,8 +26,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Plane(Plane value) : base(value) { }
 
         public override string TypeName => "Plane";
-        public override string TypeDescription => "A plane";
-        public override IGH_Goo Duplicate() => new GH_Plane(m_value);
     }
 
     public class GH_Line : GH_GeometricGoo<Line>
@@ -40,8 +34,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Line(Line value) : base(value) { }
 
         public override string TypeName => "Line";
-        public override string TypeDescription => "A line segment";
-        public override IGH_Goo Duplicate() => new GH_Line(m_value);
     }
 
     public class GH_Curve : GH_GeometricGoo<Curve>
@@ -50,8 +42,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Curve(Curve value) : base(value) { }
 
         public override string TypeName => "Curve";
-        public override string TypeDescription => "A curve";
-        public override IGH_Goo Duplicate() => new GH_Curve(m_value) { ReferenceID = ReferenceID };
 
         /// <summary>Also takes a line or a polyline, as a curve.</summary>
         public override bool CastFrom(object source)
@@ -77,8 +67,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Surface(Surface value) : base(value) { }
 
         public override string TypeName => "Surface";
-        public override string TypeDescription => "A surface";
-        public override IGH_Goo Duplicate() => new GH_Surface(m_value) { ReferenceID = ReferenceID };
     }
 
     public class GH_Brep : GH_GeometricGoo<Brep>
@@ -87,8 +75,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Brep(Brep value) : base(value) { }
 
         public override string TypeName => "Brep";
-        public override string TypeDescription => "A boundary representation";
-        public override IGH_Goo Duplicate() => new GH_Brep(m_value) { ReferenceID = ReferenceID };
 
         /// <summary>Also takes a surface, as its brep.</summary>
         public override bool CastFrom(object source)
@@ -110,8 +96,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Mesh(Mesh value) : base(value) { }
 
         public override string TypeName => "Mesh";
-        public override string TypeDescription => "A polygon mesh";
-        public override IGH_Goo Duplicate() => new GH_Mesh(m_value) { ReferenceID = ReferenceID };
     }
 
     public class GH_TextEntity : GH_GeometricGoo<TextEntity>
@@ -120,8 +104,6 @@ namespace Grasshopper.Kernel.Types
         public GH_TextEntity(TextEntity value) : base(value) { }
 
         public override string TypeName => "Text Entity";
-        public override string TypeDescription => "A text annotation";
-        public override IGH_Goo Duplicate() => new GH_TextEntity(m_value) { ReferenceID = ReferenceID };
     }
 
     /// <summary>Any other geometry handed to a geometry parameter (a SubD, an extrusion, a block instance...).</summary>
@@ -131,7 +113,5 @@ namespace Grasshopper.Kernel.Types
         public GH_GeometryWrapper(GeometryBase value) : base(value) { }
 
         public override string TypeName => m_value == null ? "Geometry" : m_value.GetType().Name;
-        public override string TypeDescription => "A geometry";
-        public override IGH_Goo Duplicate() => new GH_GeometryWrapper(m_value) { ReferenceID = ReferenceID };
     }
 }

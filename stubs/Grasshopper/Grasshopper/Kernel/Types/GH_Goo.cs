@@ -8,11 +8,8 @@ namespace Grasshopper.Kernel.Types
 {
     public interface IGH_Goo
     {
-        bool IsValid { get; }
         string TypeName { get; }
-        string TypeDescription { get; }
 
-        IGH_Goo Duplicate();
         bool CastFrom(object source);
         bool CastTo<Q>(ref Q target);
         object ScriptVariable();
@@ -38,10 +35,7 @@ namespace Grasshopper.Kernel.Types
             set => m_value = value;
         }
 
-        public virtual bool IsValid => m_value != null;
         public abstract string TypeName { get; }
-        public abstract string TypeDescription { get; }
-        public abstract IGH_Goo Duplicate();
 
         /// <summary>Takes a value of T as it is, or the value inside other goo.</summary>
         public virtual bool CastFrom(object source)
@@ -79,7 +73,6 @@ namespace Grasshopper.Kernel.Types
     public interface IGH_GeometricGoo : IGH_Goo
     {
         Guid ReferenceID { get; set; }
-        bool IsReferencedGeometry { get; }
     }
 
     public abstract class GH_GeometricGoo<T> : GH_Goo<T>, IGH_GeometricGoo, IGH_BakeAwareData
@@ -94,8 +87,6 @@ namespace Grasshopper.Kernel.Types
 
         /// <summary>Id of the Rhino object this geometry was referenced from; empty for geometry made here.</summary>
         public Guid ReferenceID { get; set; }
-
-        public bool IsReferencedGeometry => ReferenceID != Guid.Empty;
 
         /// <summary>Adds the geometry to the document's object table.</summary>
         public virtual bool BakeGeometry(RhinoDoc doc, ObjectAttributes att, out Guid obj_guid)

@@ -11,8 +11,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Number(double value) : base(value) { }
 
         public override string TypeName => "Number";
-        public override string TypeDescription => "A double precision number";
-        public override IGH_Goo Duplicate() => new GH_Number(m_value);
 
         public override bool CastFrom(object source)
         {
@@ -35,8 +33,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Integer(int value) : base(value) { }
 
         public override string TypeName => "Integer";
-        public override string TypeDescription => "A 32-bit integer";
-        public override IGH_Goo Duplicate() => new GH_Integer(m_value);
 
         /// <summary>Numbers are rounded to the nearest integer, as Grasshopper does.</summary>
         public override bool CastFrom(object source)
@@ -58,8 +54,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Boolean(bool value) : base(value) { }
 
         public override string TypeName => "Boolean";
-        public override string TypeDescription => "A true or false value";
-        public override IGH_Goo Duplicate() => new GH_Boolean(m_value);
 
         /// <summary>Also takes numbers (zero is false) and the texts "true" and "false".</summary>
         public override bool CastFrom(object source)
@@ -81,8 +75,6 @@ namespace Grasshopper.Kernel.Types
         public GH_String(string value) : base(value) { }
 
         public override string TypeName => "Text";
-        public override string TypeDescription => "A text";
-        public override IGH_Goo Duplicate() => new GH_String(m_value);
 
         /// <summary>Takes any value as its text.</summary>
         public override bool CastFrom(object source)
@@ -102,8 +94,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Colour(Color value) : base(value) { }
 
         public override string TypeName => "Colour";
-        public override string TypeDescription => "An ARGB colour";
-        public override IGH_Goo Duplicate() => new GH_Colour(m_value);
     }
 
     public class GH_ObjectWrapper : GH_Goo<object>
@@ -112,8 +102,6 @@ namespace Grasshopper.Kernel.Types
         public GH_ObjectWrapper(object value) : base(value) { }
 
         public override string TypeName => "Object";
-        public override string TypeDescription => "Any object";
-        public override IGH_Goo Duplicate() => new GH_ObjectWrapper(m_value);
 
         public override bool CastFrom(object source)
         {
