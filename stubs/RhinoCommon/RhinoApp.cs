@@ -38,10 +38,8 @@ namespace Rhino
         }
 
         // ---- prompt ----
-        public static string CommandPrompt { get; set; } = string.Empty;
-        public static string CommandPromptMessage { get; private set; } = string.Empty;
-        public static void SetCommandPrompt(string prompt) => CommandPrompt = prompt ?? string.Empty;
-        public static void SetCommandPromptMessage(string prompt) => CommandPromptMessage = prompt ?? string.Empty;
+        public static void SetCommandPrompt(string prompt) { }
+        public static void SetCommandPromptMessage(string prompt) { }
 
         // ---- window and message loop: nothing to do headless ----
         public static void Wait() { }

@@ -18,14 +18,14 @@ namespace Rhino
 
         public RenderSettings RenderSettings
         {
-            get => m_renderSettings ?? (m_renderSettings = new RenderSettings(this));
+            get => m_renderSettings ?? (m_renderSettings = new RenderSettings());
             set { if (value != null) m_renderSettings = value; }
         }
 
         public RenderMaterialTable RenderMaterials => m_renderMaterials ?? (m_renderMaterials = new RenderMaterialTable(this));
         public RenderEnvironmentTable RenderEnvironments => m_renderEnvironments ?? (m_renderEnvironments = new RenderEnvironmentTable(this));
         public RenderTextureTable RenderTextures => m_renderTextures ?? (m_renderTextures = new RenderTextureTable(this));
-        public GroundPlane GroundPlane => m_groundPlane ?? (m_groundPlane = new GroundPlane(this));
+        public GroundPlane GroundPlane => m_groundPlane ?? (m_groundPlane = new GroundPlane());
         public ICurrentEnvironment CurrentEnvironment
             => m_currentEnvironment ?? (m_currentEnvironment = new Rhino.Render.CurrentEnvironment(() => RenderSettings, () => RenderEnvironments));
 

@@ -19,14 +19,12 @@ namespace Rhino
         {
             if (ReferenceEquals(s_active, doc)) return;
             s_active = doc;
-            ActiveDocumentChanged?.Invoke(null, new DocumentEventArgs(doc));
         }
 
         /// <summary>Makes a new empty document and makes it the active one (tests and hosts use this).</summary>
         public static RhinoDoc Create(string modelTemplateFileName = null)
         {
             var doc = new RhinoDoc(false);
-            NewDocument?.Invoke(null, new DocumentEventArgs(doc));
             SetActive(doc);
             return doc;
         }
@@ -44,11 +42,11 @@ namespace Rhino
             Groups = new GroupTable(this);
             Materials = new MaterialTable(this);
             InstanceDefinitions = new InstanceDefinitionTable(this);
-            DimStyles = new DimStyleTable(this);
-            Fonts = new FontTable(this);
-            NamedViews = new NamedViewTable(this);
-            NamedPositions = new NamedPositionTable(this);
-            Bitmaps = new BitmapTable(this);
+            DimStyles = new DimStyleTable();
+            Fonts = new FontTable();
+            NamedViews = new NamedViewTable();
+            NamedPositions = new NamedPositionTable();
+            Bitmaps = new BitmapTable();
             Strings = new StringTable(this);
             Worksession = new Worksession(this);
         }
@@ -143,9 +141,7 @@ namespace Rhino
         }
 
         // ---- static events raised by the tables ----
-        public static event EventHandler<DocumentEventArgs> NewDocument;
         public static event EventHandler<DocumentEventArgs> CloseDocument;
-        public static event EventHandler<DocumentEventArgs> ActiveDocumentChanged;
         public static event EventHandler<RhinoObjectEventArgs> AddRhinoObject;
         public static event EventHandler<RhinoObjectEventArgs> DeleteRhinoObject;
         public static event EventHandler<RhinoObjectEventArgs> UndeleteRhinoObject;
@@ -157,14 +153,14 @@ namespace Rhino
 
         internal void OnAdd(RhinoObject o) { Modified = true; AddRhinoObject?.Invoke(this, new RhinoObjectEventArgs(o)); }
         internal void OnDelete(RhinoObject o) { Modified = true; DeleteRhinoObject?.Invoke(this, new RhinoObjectEventArgs(o)); }
-        internal void OnReplace(RhinoObject oldObject, RhinoObject newObject) { Modified = true; ReplaceRhinoObject?.Invoke(this, new RhinoReplaceObjectEventArgs(this, oldObject, newObject)); }
-        internal void OnModifyAttributes(RhinoObject o, ObjectAttributes oldAttributes, ObjectAttributes newAttributes) { Modified = true; ModifyObjectAttributes?.Invoke(this, new RhinoModifyObjectAttributesEventArgs(this, o, oldAttributes, newAttributes)); }
-        internal void OnSelect(RhinoObject[] objects, bool selected)
+        internal void OnReplace(RhinoObject oldObject, RhinoObject newObject) { Modified = true; ReplaceRhinoObject?.Invoke(this, new RhinoReplaceObjectEventArgs(oldObject, newObject)); }
+        internal void OnModifyAttributes(RhinoObject o) { Modified = true; ModifyObjectAttributes?.Invoke(this, new RhinoModifyObjectAttributesEventArgs(o)); }
+        internal void OnSelect(bool selected)
         {
-            var args = new RhinoObjectSelectionEventArgs(this, objects, selected);
+            var args = new RhinoObjectSelectionEventArgs();
             if (selected) SelectObjects?.Invoke(this, args); else DeselectObjects?.Invoke(this, args);
         }
-        internal void OnDeselectAll(int count) => DeselectAllObjects?.Invoke(this, new RhinoDeselectAllObjectsEventArgs(this, count));
+        internal void OnDeselectAll() => DeselectAllObjects?.Invoke(this, new RhinoDeselectAllObjectsEventArgs());
     }
 
     /// <summary>English unit names, as the document's GetUnitSystemName gives them.</summary>

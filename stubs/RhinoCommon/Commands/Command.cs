@@ -14,15 +14,12 @@ namespace Rhino.Commands
 
         protected Command()
         {
-            var guid = GetType().GetCustomAttributes(typeof(GuidAttribute), false).OfType<GuidAttribute>().FirstOrDefault();
-            Id = guid != null ? new Guid(guid.Value) : DeterministicId(GetType().FullName);
             // As in Rhino, a command made while its plug-in loads knows its plug-in from the start.
             PlugIn = PlugIn.Loading;
         }
 
         public abstract string EnglishName { get; }
         public virtual string LocalName => EnglishName;
-        public Guid Id { get; }
         public PlugIn PlugIn { get; internal set; }
 
         protected abstract Result RunCommand(RhinoDoc doc, RunMode mode);

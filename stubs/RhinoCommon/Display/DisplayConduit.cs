@@ -51,7 +51,7 @@ namespace Rhino.Display
         public DrawEventArgs(RhinoView view)
         {
             m_viewport = view?.ActiveViewport ?? new RhinoViewport();
-            Display = new DisplayPipeline(m_viewport);
+            Display = new DisplayPipeline();
         }
 
         public RhinoViewport Viewport => m_viewport;

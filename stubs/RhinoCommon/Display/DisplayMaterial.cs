@@ -6,11 +6,9 @@ namespace Rhino.Display
     public class DisplayMaterial : System.IDisposable
     {
         public DisplayMaterial(Color diffuse) { Diffuse = diffuse; }
-        public DisplayMaterial(Color diffuse, double transparency) { Diffuse = diffuse; Transparency = transparency; }
+        public DisplayMaterial(Color diffuse, double transparency) { Diffuse = diffuse; }
 
         public Color Diffuse { get; set; } = Color.White;
-        public double Transparency { get; set; }
-        public bool IsDisposed { get; private set; }
-        public void Dispose() { IsDisposed = true; }
+        public void Dispose() { }
     }
 }

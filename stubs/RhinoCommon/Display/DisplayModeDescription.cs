@@ -38,7 +38,7 @@ namespace Rhino.Display
             Id = id;
             EnglishName = name;
             LocalName = name;
-            DisplayAttributes = new DisplayPipelineAttributes(name);
+            DisplayAttributes = new DisplayPipelineAttributes();
         }
 
         DisplayModeDescription(DisplayModeDescription other)
@@ -88,9 +88,6 @@ namespace Rhino.Display
         Color m_fillTopRight = Color.FromArgb(190, 190, 190);
         Color m_fillBottomRight = Color.FromArgb(190, 190, 190);
 
-        internal DisplayPipelineAttributes(string name) { EnglishName = name; }
-
-        public string EnglishName { get; set; }
         public FrameBufferFillMode FillMode { get; set; } = FrameBufferFillMode.DefaultColor;
 
         public void SetFill(Color singleColor) { m_fillTop = m_fillBottom = m_fillTopRight = m_fillBottomRight = singleColor; }

@@ -10,24 +10,20 @@ namespace Rhino.Display
     public class RhinoView
     {
         readonly ViewTable m_table;
-        static uint s_nextSerial = 1;
 
         internal RhinoView(ViewTable table, DefinedViewportProjection projection)
         {
             m_table = table;
-            RuntimeSerialNumber = s_nextSerial++;
-            MainViewport = new RhinoViewport(this, projection);
+            MainViewport = new RhinoViewport(projection);
         }
 
         internal RhinoView(ViewTable table, RhinoViewport mainViewport)
         {
             m_table = table;
-            RuntimeSerialNumber = s_nextSerial++;
             MainViewport = mainViewport;
         }
 
         public RhinoDoc Document => m_table?.Document;
-        public uint RuntimeSerialNumber { get; }
         public RhinoViewport MainViewport { get; }
         public virtual RhinoViewport ActiveViewport => MainViewport;
         public Guid ActiveViewportID => ActiveViewport.Id;
@@ -40,9 +36,6 @@ namespace Rhino.Display
             set => MainViewport.Size = value;
         }
 
-        /// <summary>Number of times this view was drawn.</summary>
-        public int RedrawCount { get; private set; }
-
         public void Redraw()
         {
             if (m_table != null && !m_table.RedrawEnabled) return;
@@ -51,8 +44,6 @@ namespace Rhino.Display
 
         internal void DrawNow()
         {
-            RedrawCount++;
-            m_table?.Redrawn();
             DisplayConduit.RunAll(this);
         }
     }
@@ -68,14 +59,8 @@ namespace Rhino.Display
         {
             PageWidth = width;
             PageHeight = height;
-            PageName = name;
         }
 
-        public string PageName
-        {
-            get => MainViewport.Name;
-            set => MainViewport.Name = value;
-        }
         public double PageWidth { get; set; }
         public double PageHeight { get; set; }
         public override RhinoViewport ActiveViewport => m_active ?? MainViewport;
@@ -90,7 +75,7 @@ namespace Rhino.Display
             var doc = Document;
             double w = System.Math.Abs(corner1.X - corner0.X), h = System.Math.Abs(corner1.Y - corner0.Y);
             if (doc == null || initialProjection == DefinedViewportProjection.None || !(w > 0) || !(h > 0)) return null;
-            var vp = new RhinoViewport(this, initialProjection);
+            var vp = new RhinoViewport(initialProjection);
             if (!string.IsNullOrEmpty(title)) vp.Name = title;
             // Pixels follow the page rectangle's shape.
             double scale = 800.0 / System.Math.Max(w, h);
@@ -98,7 +83,6 @@ namespace Rhino.Display
             var geometry = new DetailView { IsParallelProjection = initialProjection != DefinedViewportProjection.Perspective && initialProjection != DefinedViewportProjection.TwoPointPerspective };
             var detail = new DocObjects.DetailViewObject(geometry, vp);
             detail.Attributes.Space = DocObjects.ActiveSpace.PageSpace;
-            detail.Attributes.ViewportId = MainViewport.Id;
             if (!string.IsNullOrEmpty(title)) detail.Attributes.Name = title;
             if (doc.Objects.AddRhinoObject(detail) == System.Guid.Empty) return null;
             m_details.Add(detail);

@@ -23,11 +23,10 @@ namespace Rhino.Display
         readonly Dictionary<string, string> m_userStrings = new Dictionary<string, string>();
 
         /// <summary>A free viewport, as a detail or a test would make: a Top view.</summary>
-        public RhinoViewport() : this(null, DefinedViewportProjection.Top) { }
+        public RhinoViewport() : this(DefinedViewportProjection.Top) { }
 
-        internal RhinoViewport(RhinoView parent, DefinedViewportProjection projection)
+        internal RhinoViewport(DefinedViewportProjection projection)
         {
-            ParentView = parent;
             Id = Guid.NewGuid();
             m_modeId = DisplayModeDescription.WireframeId;
             SetProjection(projection, null, false);
@@ -35,11 +34,10 @@ namespace Rhino.Display
 
         internal static RhinoViewport ForPage(string name)
         {
-            var vp = new RhinoViewport(null, DefinedViewportProjection.Top) { Name = name };
+            var vp = new RhinoViewport(DefinedViewportProjection.Top) { Name = name };
             return vp;
         }
 
-        public RhinoView ParentView { get; private set; }
         public Guid Id { get; }
         public string Name { get; set; }
 

@@ -21,12 +21,8 @@ namespace Rhino.Display
     {
         public ViewCaptureSettings(RhinoView sourceView, Size mediaSize, double dpi)
         {
-            View = sourceView; MediaSize = mediaSize; Resolution = dpi;
         }
 
-        public RhinoView View { get; }
-        public Size MediaSize { get; set; }
-        public double Resolution { get; set; }
         public bool RasterMode { get; set; }
         public bool DrawBackground { get; set; } = true;
         public bool DrawBackgroundBitmap { get; set; } = true;

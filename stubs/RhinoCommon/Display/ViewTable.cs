@@ -36,16 +36,12 @@ namespace Rhino.DocObjects.Tables
             set { m_redrawEnabled = value; }
         }
 
-        /// <summary>Number of times the views were redrawn (a redraw runs the enabled conduits).</summary>
-        public int RedrawCount { get; private set; }
-
         public void Redraw()
         {
             if (!m_redrawEnabled) return;
             foreach (var view in m_views.ToArray()) view.DrawNow();
         }
 
-        internal void Redrawn() => RedrawCount++;
 
         public RhinoView[] GetViewList(bool includeStandardViews, bool includePageViews)
             => m_views.Where(v => v is RhinoPageView ? includePageViews : includeStandardViews).ToArray();

@@ -7,8 +7,6 @@ namespace Rhino.DocObjects
     {
         internal BitmapEntry() { }
         public string FileName { get; internal set; } = "";
-        public Guid Id { get; internal set; }
-        public int Index { get; internal set; } = -1;
         public bool IsReference { get; internal set; }
     }
 }

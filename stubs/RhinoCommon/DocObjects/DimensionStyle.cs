@@ -9,7 +9,6 @@ namespace Rhino.DocObjects
 
         public string Name { get; set; } = "";
         public Guid Id { get; set; }
-        public int Index { get; internal set; } = -1;
         public bool IsDeleted { get; internal set; }
         public double DimensionScale { get; set; } = 1.0;
         public double TextHeight { get; set; } = 1.0;

@@ -19,8 +19,6 @@ namespace Rhino.DocObjects
             FamilyName = string.IsNullOrEmpty(familyName) ? "Arial" : familyName;
             Weight = weight;
             Style = style;
-            Underlined = underlined;
-            Strikeout = strikethrough;
         }
 
         public string FamilyName { get; }
@@ -30,8 +28,6 @@ namespace Rhino.DocObjects
         public FontStyle Style { get; }
         public bool Bold => Weight >= FontWeight.Semibold;
         public bool Italic => Style == FontStyle.Italic || Style == FontStyle.Oblique;
-        public bool Underlined { get; }
-        public bool Strikeout { get; }
         public int Index { get; internal set; } = -1;
 
         /// <summary>The face of the named quartet with the given bold and italic; null for an empty name.</summary>
@@ -44,25 +40,14 @@ namespace Rhino.DocObjects
         public static FontQuartet[] InstalledFontsAsQuartets()
         {
             var list = new List<FontQuartet>();
-            foreach (string s in s_installed) list.Add(new FontQuartet(s, true, true, true, true));
+            foreach (string s in s_installed) list.Add(new FontQuartet(s));
             return list.ToArray();
         }
     }
 
     public class FontQuartet
     {
-        public FontQuartet(string name, bool supportsRegular, bool supportsBold, bool supportsItalic, bool supportsBoldItalic)
-        {
-            QuartetName = name;
-            HasRegularFont = supportsRegular;
-            HasBoldFont = supportsBold;
-            HasItalicFont = supportsItalic;
-            HasBoldItalicFont = supportsBoldItalic;
-        }
+        public FontQuartet(string name) { QuartetName = name; }
         public string QuartetName { get; }
-        public bool HasRegularFont { get; }
-        public bool HasBoldFont { get; }
-        public bool HasItalicFont { get; }
-        public bool HasBoldItalicFont { get; }
     }
 }

@@ -7,7 +7,6 @@ namespace Rhino.DocObjects
     {
         internal Group() { }
         public string Name { get; internal set; } = "";
-        public Guid Id { get; internal set; }
         public int Index { get; internal set; } = -1;
         public bool IsDeleted { get; internal set; }
     }

@@ -14,7 +14,6 @@ namespace Rhino.DocObjects
         internal InstanceDefinition() { }
 
         public string Name { get; internal set; } = "";
-        public string Description { get; internal set; } = "";
         public Guid Id { get; internal set; }
         public int Index { get; internal set; } = -1;
         public bool IsDeleted { get; internal set; }

@@ -23,7 +23,6 @@ namespace Rhino.DocObjects
         public bool Visible { get; set; } = true;
         public ObjectMode Mode { get; set; } = ObjectMode.Normal;
         public ActiveSpace Space { get; set; } = ActiveSpace.ModelSpace;
-        public Guid ViewportId { get; set; }
         public ObjectSectionAttributesSource SectionAttributesSource { get; set; } = ObjectSectionAttributesSource.FromLayer;
 
         public ObjectAttributes Duplicate()

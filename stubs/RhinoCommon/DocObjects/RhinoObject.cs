@@ -98,7 +98,7 @@ namespace Rhino.DocObjects
             {
                 if (m_selected == 0) return 0;
                 m_selected = 0;
-                Document?.OnSelect(new[] { this }, false);
+                Document?.OnSelect(false);
                 return 1;
             }
             if (IsHidden || IsLocked) return 0;
@@ -106,7 +106,7 @@ namespace Rhino.DocObjects
             if (layer != null && ((!ignoreLayerVisibility && !layer.IsVisible) || (!ignoreLayerLocking && layer.IsLocked))) return 0;
             bool was = m_selected != 0;
             m_selected = persistentSelect ? 2 : 1;
-            if (!was) Document?.OnSelect(new[] { this }, true);
+            if (!was) Document?.OnSelect(true);
             return m_selected;
         }
 

@@ -12,37 +12,21 @@ namespace Rhino.DocObjects
 
     public class RhinoObjectSelectionEventArgs : EventArgs
     {
-        public RhinoObjectSelectionEventArgs(RhinoDoc doc, RhinoObject[] objects, bool selected)
-        { Document = doc; RhinoObjects = objects ?? new RhinoObject[0]; Selected = selected; }
-        public RhinoDoc Document { get; }
-        public RhinoObject[] RhinoObjects { get; }
-        public bool Selected { get; }
     }
 
     public class RhinoDeselectAllObjectsEventArgs : EventArgs
     {
-        public RhinoDeselectAllObjectsEventArgs(RhinoDoc doc, int count) { Document = doc; ObjectCount = count; }
-        public RhinoDoc Document { get; }
-        public int ObjectCount { get; }
     }
 
     public class RhinoReplaceObjectEventArgs : EventArgs
     {
-        public RhinoReplaceObjectEventArgs(RhinoDoc doc, RhinoObject oldObject, RhinoObject newObject)
-        { Document = doc; OldRhinoObject = oldObject; NewRhinoObject = newObject; ObjectId = oldObject?.Id ?? newObject?.Id ?? Guid.Empty; }
-        public RhinoDoc Document { get; }
+        public RhinoReplaceObjectEventArgs(RhinoObject oldObject, RhinoObject newObject) { ObjectId = oldObject?.Id ?? newObject?.Id ?? Guid.Empty; }
         public Guid ObjectId { get; }
-        public RhinoObject OldRhinoObject { get; }
-        public RhinoObject NewRhinoObject { get; }
     }
 
     public class RhinoModifyObjectAttributesEventArgs : EventArgs
     {
-        public RhinoModifyObjectAttributesEventArgs(RhinoDoc doc, RhinoObject obj, ObjectAttributes oldAttributes, ObjectAttributes newAttributes)
-        { Document = doc; RhinoObject = obj; OldAttributes = oldAttributes; NewAttributes = newAttributes; }
-        public RhinoDoc Document { get; }
+        public RhinoModifyObjectAttributesEventArgs(RhinoObject obj) { RhinoObject = obj; }
         public RhinoObject RhinoObject { get; }
-        public ObjectAttributes OldAttributes { get; }
-        public ObjectAttributes NewAttributes { get; }
     }
 }

@@ -48,12 +48,10 @@ namespace Rhino.DocObjects
         {
             OwnerId = ownerId;
             Index = index;
-            OriginalLocation = location;
             CurrentLocation = location;
         }
         public Guid OwnerId { get; }
         public int Index { get; }
-        public Point3d OriginalLocation { get; }
         public Point3d CurrentLocation { get; set; }
         public override ObjectType ObjectType => ObjectType.Grip;
     }

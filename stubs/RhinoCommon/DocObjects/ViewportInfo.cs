@@ -8,13 +8,11 @@ namespace Rhino.DocObjects
         public ViewportInfo(Rhino.Display.RhinoViewport rhinoViewport)
         {
             if (rhinoViewport == null) return;
-            IsParallelProjection = rhinoViewport.IsParallelProjection;
             CameraLocation = rhinoViewport.CameraLocation;
             CameraDirection = rhinoViewport.CameraDirection;
             CameraUp = rhinoViewport.CameraUp;
         }
 
-        public bool IsParallelProjection { get; private set; }
         public Point3d CameraLocation { get; private set; } = new Point3d(0, 0, 100);
         public Vector3d CameraDirection { get; private set; } = -Vector3d.ZAxis;
         public Vector3d CameraUp { get; private set; } = Vector3d.YAxis;
@@ -22,7 +20,7 @@ namespace Rhino.DocObjects
         public bool IsValidCamera => CameraLocation.IsValid && CameraDirection.IsValid && !CameraDirection.IsTiny()
             && !Vector3d.CrossProduct(CameraUp, CameraDirection).IsTiny();
 
-        public bool ChangeToParallelProjection(bool symmetricFrustum) { IsParallelProjection = true; return true; }
+        public bool ChangeToParallelProjection(bool symmetricFrustum) => true;
 
         public bool SetCameraLocation(Point3d location) { if (!location.IsValid) return false; CameraLocation = location; return true; }
         public bool SetCameraDirection(Vector3d direction) { if (!direction.IsValid || direction.IsTiny()) return false; CameraDirection = direction; return true; }

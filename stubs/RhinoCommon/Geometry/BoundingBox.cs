@@ -60,43 +60,22 @@ namespace Rhino.Geometry
             };
         }
 
-        public Point3d ClosestPoint(Point3d point) => ClosestPoint(point, true);
-        public Point3d ClosestPoint(Point3d point, bool includeInterior)
+        public Point3d ClosestPoint(Point3d point)
         {
             if (!IsValid) return Point3d.Unset;
-            var p = new Point3d(Clamp(point.X, m_min.X, m_max.X), Clamp(point.Y, m_min.Y, m_max.Y), Clamp(point.Z, m_min.Z, m_max.Z));
-            if (includeInterior || p != point) return p;
-            // inside: push to the nearest face
-            double[] dist = { point.X - m_min.X, m_max.X - point.X, point.Y - m_min.Y, m_max.Y - point.Y, point.Z - m_min.Z, m_max.Z - point.Z };
-            int k = 0;
-            for (int i = 1; i < 6; i++) if (dist[i] < dist[k]) k = i;
-            switch (k)
-            {
-                case 0: p.X = m_min.X; break; case 1: p.X = m_max.X; break;
-                case 2: p.Y = m_min.Y; break; case 3: p.Y = m_max.Y; break;
-                case 4: p.Z = m_min.Z; break; default: p.Z = m_max.Z; break;
-            }
-            return p;
+            return new Point3d(Clamp(point.X, m_min.X, m_max.X), Clamp(point.Y, m_min.Y, m_max.Y), Clamp(point.Z, m_min.Z, m_max.Z));
         }
 
         static double Clamp(double v, double lo, double hi) => v < lo ? lo : (v > hi ? hi : v);
 
-        public bool Contains(Point3d point, bool strict)
-        {
-            if (!IsValid || !point.IsValid) return false;
-            if (strict)
-                return m_min.X < point.X && point.X < m_max.X && m_min.Y < point.Y && point.Y < m_max.Y && m_min.Z < point.Z && point.Z < m_max.Z;
-            return m_min.X <= point.X && point.X <= m_max.X && m_min.Y <= point.Y && point.Y <= m_max.Y && m_min.Z <= point.Z && point.Z <= m_max.Z;
-        }
-        public bool Contains(BoundingBox box) => Contains(box, false);
-        public bool Contains(BoundingBox box, bool strict) => box.IsValid && Contains(box.m_min, strict) && Contains(box.m_max, strict);
+        public bool Contains(BoundingBox box) => IsValid && box.IsValid
+            && m_min.X <= box.m_min.X && box.m_max.X <= m_max.X && m_min.Y <= box.m_min.Y && box.m_max.Y <= m_max.Y && m_min.Z <= box.m_min.Z && box.m_max.Z <= m_max.Z;
 
-        public void Inflate(double amount) => Inflate(amount, amount, amount);
-        public void Inflate(double xAmount, double yAmount, double zAmount)
+        public void Inflate(double amount)
         {
             if (!IsValid) return;
-            m_min = new Point3d(m_min.X - xAmount, m_min.Y - yAmount, m_min.Z - zAmount);
-            m_max = new Point3d(m_max.X + xAmount, m_max.Y + yAmount, m_max.Z + zAmount);
+            m_min = new Point3d(m_min.X - amount, m_min.Y - amount, m_min.Z - amount);
+            m_max = new Point3d(m_max.X + amount, m_max.Y + amount, m_max.Z + amount);
         }
 
         public void Union(BoundingBox other)

@@ -63,18 +63,15 @@ namespace Rhino.Geometry
             };
         }
 
-        public bool Contains(Point3d point, bool strict)
-        {
-            if (!IsValid) return false;
-            m_plane.RemapToPlaneSpace(point, out Point3d q);
-            return m_dx.IncludesParameter(q.X, strict) && m_dy.IncludesParameter(q.Y, strict) && m_dz.IncludesParameter(q.Z, strict);
-        }
-
         public bool Contains(BoundingBox box, bool strict)
         {
             var c = box.GetCorners();
-            if (c == null) return false;
-            foreach (var p in c) if (!Contains(p, strict)) return false;
+            if (c == null || !IsValid) return false;
+            foreach (var p in c)
+            {
+                m_plane.RemapToPlaneSpace(p, out Point3d q);
+                if (!(m_dx.IncludesParameter(q.X, strict) && m_dy.IncludesParameter(q.Y, strict) && m_dz.IncludesParameter(q.Z, strict))) return false;
+            }
             return true;
         }
 

@@ -47,16 +47,13 @@ namespace Rhino.Geometry
             m_faces = other.m_faces; m_edges = other.m_edges; m_vertices = other.m_vertices; m_loops = other.m_loops; m_trims = other.m_trims;
             foreach (var f in m_faces) f.m_brep = this;
             foreach (var e in m_edges) e.m_brep = this;
-            foreach (var v in m_vertices) v.m_brep = this;
-            foreach (var l in m_loops) l.m_brep = this;
-            foreach (var t in m_trims) t.m_brep = this;
         }
 
         internal BrepFace AddSurfaceFace(Surface surface, bool reversed)
         {
             var f = new BrepFace(this, surface) { m_reversed = reversed, m_index = m_faces.Count };
             m_faces.Add(f);
-            var loop = new BrepLoop(f, BrepLoopType.Outer) { m_brep = this, m_index = m_loops.Count };
+            var loop = new BrepLoop(f, BrepLoopType.Outer);
             m_loops.Add(loop); f.m_loops.Add(loop);
             var du = surface.Domain(0); var dv = surface.Domain(1);
             var uv = new[] { new Point3d(du.T0, dv.T0, 0), new Point3d(du.T1, dv.T0, 0), new Point3d(du.T1, dv.T1, 0), new Point3d(du.T0, dv.T1, 0) };
@@ -91,7 +88,7 @@ namespace Rhino.Geometry
                 var c = loops[li];
                 double a = K.PolygonAreaInPlane(c.Samples(64), plane, out _, out _);
                 if ((li == 0 && a < 0) || (li > 0 && a > 0)) c.Reverse();
-                var loop = new BrepLoop(f, li == 0 ? BrepLoopType.Outer : BrepLoopType.Inner) { m_brep = this, m_index = m_loops.Count };
+                var loop = new BrepLoop(f, li == 0 ? BrepLoopType.Outer : BrepLoopType.Inner);
                 m_loops.Add(loop); f.m_loops.Add(loop);
                 foreach (var seg in c.DuplicateSegments())
                 {
@@ -105,7 +102,7 @@ namespace Rhino.Geometry
 
         void AddTrim(BrepLoop loop, Curve c2, Curve c3, IsoStatus iso)
         {
-            var t = new BrepTrim(c2) { m_brep = this, m_index = m_trims.Count, m_face = loop.m_face, m_loop = loop, m_curve3d = c3, m_iso = iso };
+            var t = new BrepTrim(c2) { m_index = m_trims.Count, m_face = loop.m_face, m_loop = loop, m_curve3d = c3, m_iso = iso };
             m_trims.Add(t); loop.m_trims.Add(t);
         }
 
@@ -115,7 +112,7 @@ namespace Rhino.Geometry
             m_faces.Add(f);
             foreach (var l in face.m_loops)
             {
-                var loop = new BrepLoop(f, l.m_type) { m_brep = this, m_index = m_loops.Count };
+                var loop = new BrepLoop(f, l.m_type);
                 m_loops.Add(loop); f.m_loops.Add(loop);
                 foreach (var t in l.m_trims) AddTrim(loop, t.m_inner.DuplicateCurve(), t.m_curve3d?.DuplicateCurve(), t.m_iso);
             }
@@ -168,7 +165,7 @@ namespace Rhino.Geometry
         BrepVertex VertexAt(Point3d p, double tol)
         {
             foreach (var v in m_vertices) if (v.Location.DistanceTo(p) <= tol) return v;
-            var nv = new BrepVertex(this, p) { m_index = m_vertices.Count };
+            var nv = new BrepVertex(p);
             m_vertices.Add(nv);
             return nv;
         }

@@ -131,7 +131,6 @@ namespace Rhino.Geometry
 
     public class BrepTrim : CurveProxy
     {
-        internal Brep m_brep;
         internal int m_index;
         internal BrepFace m_face;
         internal BrepLoop m_loop;
@@ -148,8 +147,6 @@ namespace Rhino.Geometry
 
     public class BrepLoop : GeometryBase
     {
-        internal Brep m_brep;
-        internal int m_index;
         internal BrepFace m_face;
         internal BrepLoopType m_type;
         internal List<BrepTrim> m_trims = new List<BrepTrim>();
@@ -182,11 +179,9 @@ namespace Rhino.Geometry
 
     public class BrepVertex : Point
     {
-        internal Brep m_brep;
-        internal int m_index;
         internal List<BrepEdge> m_edges = new List<BrepEdge>();
 
-        internal BrepVertex(Brep brep, Point3d location) : base(location) { m_brep = brep; }
+        internal BrepVertex(Point3d location) : base(location) { }
 
     }
 }

@@ -11,7 +11,6 @@ namespace Rhino.Geometry
         internal List<Guid> m_viewportIds = new List<Guid>();
         internal List<Guid> m_objectIds = new List<Guid>();
         internal List<int> m_layerIndices = new List<int>();
-        internal bool m_isExclusionList;
 
         public ClippingPlaneSurface(Plane plane) : base(plane, new Interval(-1.0, 1.0), new Interval(-1.0, 1.0)) { }
 
@@ -30,7 +29,6 @@ namespace Rhino.Geometry
         {
             m_objectIds = objectIds == null ? new List<Guid>() : objectIds.ToList();
             m_layerIndices = layerIndices == null ? new List<int>() : layerIndices.ToList();
-            m_isExclusionList = isExclusionList;
         }
 
         public override GeometryBase Duplicate()

@@ -15,7 +15,6 @@ namespace Rhino.PlugIns
         {
             public Guid Id;
             public string Path;
-            public Assembly Assembly;
             public PlugIn Instance;
             public bool Loaded;
             public readonly List<Command> Commands = new List<Command>();
@@ -28,7 +27,6 @@ namespace Rhino.PlugIns
         /// <summary>The plug-in whose commands are being created by the loader (null otherwise).</summary>
         internal static PlugIn Loading { get; private set; }
 
-        public Guid Id { get; private set; }
         public virtual string Name => Assembly.GetName().Name;
         public Assembly Assembly => m_assembly ?? GetType().Assembly;
         Assembly m_assembly;
@@ -109,7 +107,6 @@ namespace Rhino.PlugIns
             var record = existing ?? new Record();
             record.Id = id;
             record.Path = full;
-            record.Assembly = asm;
             if (existing == null) s_records.Add(record);
 
             PlugIn plugin;
@@ -120,7 +117,6 @@ namespace Rhino.PlugIns
                 s_records.Remove(record);
                 return false;
             }
-            plugin.Id = id;
             plugin.m_assembly = asm;
             record.Instance = plugin;
 

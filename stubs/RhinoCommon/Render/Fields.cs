@@ -15,7 +15,7 @@ namespace Rhino.Render.Fields
         {
             if (key == null) throw new ArgumentNullException(nameof(key));
             if (m_fields.TryGetValue(key, out var f)) f.Value = value;
-            else m_fields[key] = new Field(key, value);
+            else m_fields[key] = new Field(value);
         }
 
         public void Set(string key, string value) => Set(key, (object)value);
@@ -24,9 +24,8 @@ namespace Rhino.Render.Fields
 
     public class Field
     {
-        internal Field(string name, object value) { Name = name; Value = value; }
+        internal Field(object value) { Value = value; }
 
-        public string Name { get; }
         internal object Value { get; set; }
 
         /// <summary>The value as T, converted where a plain conversion exists (a double read as float, a number read from text).</summary>

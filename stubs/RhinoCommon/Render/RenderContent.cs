@@ -18,7 +18,6 @@ namespace Rhino.Render
         readonly List<KeyValuePair<string, RenderContent>> m_children = new List<KeyValuePair<string, RenderContent>>();
         string m_name;
         int m_changeDepth;
-        ChangeContexts m_changeContext;
 
         protected RenderContent()
         {
@@ -27,7 +26,6 @@ namespace Rhino.Render
         }
 
         public Guid Id { get; private set; }
-        public virtual Guid TypeId { get; internal set; }
         public virtual string TypeName { get; internal set; }
         public Fields.FieldDictionary Fields { get; }
         public RhinoDoc Document { get; internal set; }
@@ -43,7 +41,7 @@ namespace Rhino.Render
             {
                 if (m_name == value) return;
                 m_name = value;
-                if (DocumentAssoc != null) ContentRenamed?.Invoke(this, new RenderContentEventArgs(this, RenderContentEventArgs.Kind.Renamed));
+                if (DocumentAssoc != null) ContentRenamed?.Invoke(this, new RenderContentEventArgs(this));
             }
         }
 
@@ -116,7 +114,7 @@ namespace Rhino.Render
         // ---- changes ----------------------------------------------------------------------------
         public void BeginChange(ChangeContexts changeContext)
         {
-            if (m_changeDepth++ == 0) m_changeContext = changeContext;
+            m_changeDepth++;
         }
 
         public bool EndChange()
@@ -140,7 +138,7 @@ namespace Rhino.Render
 
         void RaiseChanged()
         {
-            if (DocumentAssoc != null) ContentChanged?.Invoke(this, new RenderContentEventArgs(this, RenderContentEventArgs.Kind.Changed));
+            if (DocumentAssoc != null) ContentChanged?.Invoke(this, new RenderContentEventArgs(this));
         }
 
         // ---- UI and rendering: nothing here -----------------------------------------------------
@@ -162,8 +160,8 @@ namespace Rhino.Render
             return Table != null && Table.ReplaceItem(this, newContent);
         }
 
-        internal static void RaiseAdded(RenderContent c) => ContentAdded?.Invoke(c, new RenderContentEventArgs(c, RenderContentEventArgs.Kind.Added));
-        internal static void RaiseDeleted(RenderContent c) => ContentDeleted?.Invoke(c, new RenderContentEventArgs(c, RenderContentEventArgs.Kind.Deleted));
+        internal static void RaiseAdded(RenderContent c) => ContentAdded?.Invoke(c, new RenderContentEventArgs(c));
+        internal static void RaiseDeleted(RenderContent c) => ContentDeleted?.Invoke(c, new RenderContentEventArgs(c));
     }
 
     public abstract class RenderMaterial : RenderContent
@@ -191,12 +189,9 @@ namespace Rhino.Render
 
     public class RenderContentEventArgs : EventArgs
     {
-        internal enum Kind { Added, Deleted, Renamed, Changed }
-
-        internal RenderContentEventArgs(RenderContent content, Kind kind) { Content = content; EventKind = kind; }
+        internal RenderContentEventArgs(RenderContent content) { Content = content; }
 
         public RenderContent Content { get; }
-        internal Kind EventKind { get; }
     }
 
     public enum DynamicIconUsage { General = 0, SubnodeControl = 1, ContentControl = 2, MaterialSwatch = 3 }

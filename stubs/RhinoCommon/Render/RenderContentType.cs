@@ -39,7 +39,6 @@ namespace Rhino.Render
             var t = s_types.FirstOrDefault(x => x.Id == typeId);
             if (t == null) return null;
             var c = t.m_make();
-            c.TypeId = t.Id;
             c.TypeName = t.EnglishName;
             return c;
         }

@@ -16,15 +16,12 @@ namespace Rhino.Render
         readonly Dictionary<EnvironmentUsage, Guid> m_envIds = new Dictionary<EnvironmentUsage, Guid>();
         readonly Dictionary<EnvironmentUsage, bool> m_overrides = new Dictionary<EnvironmentUsage, bool>();
 
-        public RenderSettings(RhinoDoc doc)
+        public RenderSettings()
         {
-            Document = doc;
             Sun = new Sun();
             LinearWorkflow = new LinearWorkflow();
             UserDictionary = new Collections.ArchivableDictionary();
         }
-
-        public RhinoDoc Document { get; }
 
         public BackgroundStyle BackgroundStyle { get; set; } = BackgroundStyle.SolidColor;
         public Color BackgroundColorTop { get; set; } = Color.White;

@@ -1,4 +1,4 @@
-// Stand-in for GH_IO's chunk: a named set of values kept in memory, written through GH_IWriter and read back through GH_IReader.
+// Stand-in for GH_IO's chunk: a set of values kept in memory, written through GH_IWriter and read back through GH_IReader.
 using System;
 using System.Collections.Generic;
 
@@ -8,8 +8,6 @@ namespace GH_IO.Serialization
     {
         // Values are keyed by name and index; an item set without an index has index -1.
         private readonly Dictionary<(string, int), object> _items = new Dictionary<(string, int), object>();
-
-        public string Name { get; } = "Chunk";
 
         private static (string, int) Key(string name, int index) => ((name ?? string.Empty).ToLowerInvariant(), index);
 

@@ -5,8 +5,6 @@ namespace GH_IO.Serialization
 {
     public interface GH_IReader
     {
-        string Name { get; }
-
         bool TryGetInt32(string item_name, ref int value);
         bool TryGetDouble(string item_name, int item_index, ref double value);
         bool TryGetBoolean(string item_name, ref bool value);

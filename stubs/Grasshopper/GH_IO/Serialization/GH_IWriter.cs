@@ -5,8 +5,6 @@ namespace GH_IO.Serialization
 {
     public interface GH_IWriter
     {
-        string Name { get; }
-
         void SetInt32(string item_name, int item_value);
         void SetDouble(string item_name, int item_index, double item_value);
         void SetBoolean(string item_name, bool item_value);

@@ -6,15 +6,13 @@ namespace Grasshopper.GUI
 {
     public class GH_CanvasMouseEvent
     {
-        public GH_CanvasMouseEvent(MouseButtons button, PointF canvasLocation, int clicks = 1)
+        public GH_CanvasMouseEvent(MouseButtons button, PointF canvasLocation)
         {
             Button = button;
             CanvasLocation = canvasLocation;
-            Clicks = clicks;
         }
 
         public MouseButtons Button { get; }
         public PointF CanvasLocation { get; }
-        public int Clicks { get; }
     }
 }

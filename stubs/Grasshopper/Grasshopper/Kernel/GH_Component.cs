@@ -14,7 +14,7 @@ namespace Grasshopper.Kernel
         protected GH_Component(string name, string nickname, string description, string category, string subCategory)
             : base(name, nickname, description, category, subCategory)
         {
-            Params = new GH_ComponentParamServer(this);
+            Params = new GH_ComponentParamServer();
             RegisterInputParams(new GH_InputParamManager(this));
             RegisterOutputParams(new GH_OutputParamManager(this));
         }
@@ -48,7 +48,6 @@ namespace Grasshopper.Kernel
                 output.ClearData();
             }
 
-            Phase = GH_SolutionPhase.Blank;
             base.ExpireSolution(recompute);
         }
 
@@ -77,7 +76,6 @@ namespace Grasshopper.Kernel
                 input.CollectData();
             }
 
-            Phase = GH_SolutionPhase.Computing;
             int iterations = IterationCount();
 
             try
@@ -89,12 +87,10 @@ namespace Grasshopper.Kernel
                 }
 
                 AfterSolveInstance();
-                Phase = GH_SolutionPhase.Computed;
             }
             catch (Exception ex)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, ex.Message);
-                Phase = GH_SolutionPhase.Failed;
             }
         }
 

@@ -6,18 +6,8 @@ namespace Grasshopper.Kernel
 {
     public class GH_ComponentParamServer
     {
-        public GH_ComponentParamServer(GH_Component owner)
-        {
-            Owner = owner;
-        }
-
-        public GH_Component Owner { get; }
-
         public List<IGH_Param> Input { get; } = new List<IGH_Param>();
         public List<IGH_Param> Output { get; } = new List<IGH_Param>();
-
-        /// <summary>Raised by OnParametersChanged.</summary>
-        public event EventHandler ParameterChanged;
 
         public bool RegisterInputParam(IGH_Param new_param)
         {
@@ -72,9 +62,9 @@ namespace Grasshopper.Kernel
             return true;
         }
 
+        /// <summary>Grasshopper redraws the canvas here; the headless host has none.</summary>
         public void OnParametersChanged()
         {
-            ParameterChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Grasshopper.Kernel
 
         public GH_Document()
         {
-            UndoUtil = new GH_UndoUtil(this);
+            UndoUtil = new GH_UndoUtil();
         }
 
         public GH_UndoUtil UndoUtil { get; }
@@ -147,13 +147,6 @@ namespace Grasshopper.Kernel
     public class GH_UndoUtil
     {
         private readonly List<string> _records = new List<string>();
-
-        internal GH_UndoUtil(GH_Document owner)
-        {
-            Document = owner;
-        }
-
-        public GH_Document Document { get; }
 
         /// <summary>The names of the undo records, oldest first.</summary>
         public IList<string> RecordNames => _records.AsReadOnly();

@@ -59,12 +59,8 @@ namespace Grasshopper.Kernel
 
         public virtual GH_Document OnPingDocument() => Document;
 
-        /// <summary>Raised whenever the object's solution is expired.</summary>
-        public event EventHandler SolutionExpired;
-
         public virtual void ExpireSolution(bool recompute)
         {
-            SolutionExpired?.Invoke(this, EventArgs.Empty);
             if (recompute)
             {
                 OnPingDocument()?.NewSolution(false);
@@ -153,8 +149,6 @@ namespace Grasshopper.Kernel
             : base(name, nickname, description, category, subCategory)
         {
         }
-
-        public GH_SolutionPhase Phase { get; set; } = GH_SolutionPhase.Blank;
 
         public void AddRuntimeMessage(GH_RuntimeMessageLevel level, string text)
         {

@@ -1,4 +1,4 @@
-// Stand-in for Grasshopper's kernel enums (GH_ParamAccess, GH_RuntimeMessageLevel, GH_Exposure, GH_SolutionPhase): only the values this project and the host use.
+// Stand-in for Grasshopper's kernel enums (GH_ParamAccess, GH_RuntimeMessageLevel, GH_Exposure): only the values this project and the host use.
 using System;
 
 namespace Grasshopper.Kernel
@@ -22,20 +22,7 @@ namespace Grasshopper.Kernel
     [Flags]
     public enum GH_Exposure
     {
-        hidden = 0,
         primary = 2,
         secondary = 4,
-        tertiary = 8,
-        quarternary = 16,
-    }
-
-    public enum GH_SolutionPhase
-    {
-        Blank = 0,
-        Collecting = 1,
-        Collected = 2,
-        Computing = 3,
-        Computed = 4,
-        Failed = 5,
     }
 }

@@ -6,9 +6,7 @@ namespace Rhino.DocObjects.Tables
 {
     public sealed class BitmapTable : Rhino.FileIO.CommonComponentTable<BitmapEntry>
     {
-        internal BitmapTable(RhinoDoc doc) { Document = doc; }
-
-        public RhinoDoc Document { get; }
+        internal BitmapTable() { }
 
         /// <summary>Adds a bitmap by its file; true when added (or already there and not replaced).</summary>
         public bool AddBitmap(string bitmapFilename, bool replaceExisting)
@@ -17,7 +15,7 @@ namespace Rhino.DocObjects.Tables
             for (int i = 0; i < m_items.Count; i++)
                 if (string.Equals(m_items[i].FileName, bitmapFilename, StringComparison.OrdinalIgnoreCase))
                     return true;
-            m_items.Add(new BitmapEntry { FileName = bitmapFilename, Id = Guid.NewGuid(), Index = m_items.Count });
+            m_items.Add(new BitmapEntry { FileName = bitmapFilename });
             return true;
         }
 

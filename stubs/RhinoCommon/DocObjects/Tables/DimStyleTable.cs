@@ -11,13 +11,11 @@ namespace Rhino.DocObjects.Tables
         readonly List<DimensionStyle> m_styles = new List<DimensionStyle>();
         int m_current;
 
-        internal DimStyleTable(RhinoDoc doc)
+        internal DimStyleTable()
         {
-            Document = doc;
-            m_styles.Add(new DimensionStyle { Name = "Default", Id = Guid.NewGuid(), Index = 0 });
+            m_styles.Add(new DimensionStyle { Name = "Default", Id = Guid.NewGuid() });
         }
 
-        public RhinoDoc Document { get; }
         public DimensionStyle Current => m_styles[m_current];
 
         public IEnumerator<DimensionStyle> GetEnumerator() => ((IEnumerable<DimensionStyle>)m_styles.ToArray()).GetEnumerator();

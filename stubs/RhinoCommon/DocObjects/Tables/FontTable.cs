@@ -8,9 +8,8 @@ namespace Rhino.DocObjects.Tables
     {
         readonly List<Font> m_fonts = new List<Font>();
 
-        internal FontTable(RhinoDoc doc) { Document = doc; }
+        internal FontTable() { }
 
-        public RhinoDoc Document { get; }
         public Font this[int index] => index >= 0 && index < m_fonts.Count ? m_fonts[index] : null;
 
         /// <summary>The index of the font with the face and style, added when missing.</summary>

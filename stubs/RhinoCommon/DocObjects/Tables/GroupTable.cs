@@ -31,7 +31,7 @@ namespace Rhino.DocObjects.Tables
         public int Add(string groupName)
         {
             if (string.IsNullOrEmpty(groupName) || FindName(groupName) != null) return -1;
-            var g = new Group { Name = groupName, Id = Guid.NewGuid(), Index = m_groups.Count };
+            var g = new Group { Name = groupName, Index = m_groups.Count };
             m_groups.Add(g);
             Document.Modified = true;
             return g.Index;

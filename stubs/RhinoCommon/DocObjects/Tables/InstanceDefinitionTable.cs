@@ -30,7 +30,7 @@ namespace Rhino.DocObjects.Tables
             var pieces = geometry.ToList();
             if (pieces.Count == 0 || pieces.Any(g => g == null)) return -1;
             var attrs = attributes?.ToList() ?? new List<ObjectAttributes>();
-            var idef = new InstanceDefinition { m_doc = Document, Name = name, Description = description ?? "", Id = Guid.NewGuid(), Index = m_defs.Count };
+            var idef = new InstanceDefinition { m_doc = Document, Name = name, Id = Guid.NewGuid(), Index = m_defs.Count };
             var move = Transform.Translation(Point3d.Origin - basePoint);
             for (int i = 0; i < pieces.Count; i++)
             {

@@ -9,9 +9,8 @@ namespace Rhino.DocObjects.Tables
     {
         readonly List<KeyValuePair<string, Guid[]>> m_positions = new List<KeyValuePair<string, Guid[]>>();
 
-        internal NamedPositionTable(RhinoDoc doc) { Document = doc; }
+        internal NamedPositionTable() { }
 
-        public RhinoDoc Document { get; }
         public string[] Names => m_positions.Select(p => p.Key).ToArray();
 
         /// <summary>Saves (or replaces) the named position of the objects; returns an id for it, empty on failure.</summary>

@@ -17,9 +17,8 @@ namespace Rhino.DocObjects.Tables
 
         readonly List<Saved> m_views = new List<Saved>();
 
-        internal NamedViewTable(RhinoDoc doc) { Document = doc; }
+        internal NamedViewTable() { }
 
-        public RhinoDoc Document { get; }
         public int Count => m_views.Count;
 
         public int FindByName(string name) => m_views.FindIndex(v => string.Equals(v.Name, name, StringComparison.OrdinalIgnoreCase));

@@ -213,7 +213,7 @@ namespace Rhino.DocObjects.Tables
             Remove(obj);
             obj.m_deleted = true;
             m_deleted[obj.Id] = obj;
-            if (wasSelected) Document.OnSelect(new[] { obj }, false);
+            if (wasSelected) Document.OnSelect(false);
             Document.OnDelete(obj);
             return true;
         }
@@ -263,7 +263,7 @@ namespace Rhino.DocObjects.Tables
         internal void CommitObject(RhinoObject obj)
         {
             if (obj == null || !ReferenceEquals(Find(obj.Id), obj)) return;
-            Document.OnModifyAttributes(obj, obj.m_attributes, obj.m_attributes);
+            Document.OnModifyAttributes(obj);
         }
 
         // ---------------------------------------------------------------- transforming
@@ -296,13 +296,12 @@ namespace Rhino.DocObjects.Tables
             if (obj == null || newAttributes == null || obj.IsDeleted) return false;
             bool idefPiece = obj.IsInstanceDefinitionGeometry && ReferenceEquals(obj.Document, Document);
             if (!idefPiece && !ReferenceEquals(Find(obj.Id), obj)) return false;
-            var old = obj.m_attributes;
             var fresh = newAttributes.Duplicate();
             fresh.ObjectId = obj.Id;
             if (idefPiece) fresh.Mode = ObjectMode.InstanceDefinitionObject;
             obj.m_attributes = fresh;
             if (obj.IsHidden || obj.IsLocked) Unselect(obj);
-            Document.OnModifyAttributes(obj, old, fresh);
+            Document.OnModifyAttributes(obj);
             return true;
         }
 
@@ -340,7 +339,7 @@ namespace Rhino.DocObjects.Tables
         {
             if (o.m_selected == 0) return;
             o.m_selected = 0;
-            Document.OnSelect(new[] { o }, false);
+            Document.OnSelect(false);
         }
 
         /// <summary>Unselects everything; raises DeselectAllObjects when something was selected.</summary>
@@ -353,7 +352,7 @@ namespace Rhino.DocObjects.Tables
                 o.m_selected = 0;
                 n++;
             }
-            if (n > 0) Document.OnDeselectAll(n);
+            if (n > 0) Document.OnDeselectAll();
             return n;
         }
 

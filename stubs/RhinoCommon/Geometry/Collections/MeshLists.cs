@@ -24,14 +24,13 @@ namespace Rhino.Geometry.Collections
 
         public void AddVertices(IEnumerable<Point3d> vertices) { if (vertices != null) m_mesh.m_vertices.AddRange(vertices); }
 
-        public bool SetVertex(int index, double x, double y, double z)
+        public bool SetVertex(int index, Point3d vertex)
         {
             if (index < 0 || index > m_mesh.m_vertices.Count) return false;
-            if (index == m_mesh.m_vertices.Count) m_mesh.m_vertices.Add(new Point3d(x, y, z));
-            else m_mesh.m_vertices[index] = new Point3d(x, y, z);
+            if (index == m_mesh.m_vertices.Count) m_mesh.m_vertices.Add(vertex);
+            else m_mesh.m_vertices[index] = vertex;
             return true;
         }
-        public bool SetVertex(int index, Point3d vertex) => SetVertex(index, vertex.X, vertex.Y, vertex.Z);
 
         /// <summary>Joins vertices at the same location; returns true when any were joined.</summary>
         public bool CombineIdentical(bool ignoreNormals, bool ignoreAdditional) => m_mesh.CombineIdenticalCore() > 0;

@@ -262,7 +262,7 @@ namespace Rhino.Geometry.Intersect
             return res.ToArray();
         }
 
-        struct Hit { public double t, u, v; public Point3d p, q; }
+        struct Hit { public double t; public Point3d p, q; }
 
         static List<Hit> CurveFaceHits(Curve curve, Surface surface, double tol)
         {
@@ -288,7 +288,7 @@ namespace Rhino.Geometry.Intersect
                     var q = inner.PointAt(u, v);
                     if (q.DistanceTo(p) > tol) continue;
                     if (face != null && face.IsPointOnFace(u, v, Math.Max(tol, 1e-9)) == PointFaceRelation.Exterior) continue;
-                    hits.Add(new Hit { t = t, u = u, v = v, p = p, q = q });
+                    hits.Add(new Hit { t = t, p = p, q = q });
                 }
                 return Unique(hits, tol);
             }
@@ -316,7 +316,7 @@ namespace Rhino.Geometry.Intersect
                             NewtonCurveSurface(curve, inner, ref t, ref u, ref v);
                             var p = curve.PointAt(t); var q = inner.PointAt(u, v);
                             if (p.DistanceTo(q) > tol) continue;
-                            hits.Add(new Hit { t = t, u = u, v = v, p = p, q = q });
+                            hits.Add(new Hit { t = t, p = p, q = q });
                         }
                     }
             }

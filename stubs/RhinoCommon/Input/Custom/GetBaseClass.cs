@@ -22,7 +22,6 @@ namespace Rhino.Input.Custom
         double m_number = RhinoMath.UnsetValue;
         Point3d m_point = Point3d.Unset;
         string m_string;
-        bool m_gotDefault;
 
         public void Dispose() { }
 
@@ -141,11 +140,10 @@ namespace Rhino.Input.Custom
             m_number = RhinoMath.UnsetValue;
             m_point = Point3d.Unset;
             m_string = null;
-            m_gotDefault = false;
         }
-        internal GetResult SetNumber(double value, bool isDefault = false) { m_number = value; m_gotDefault = isDefault; return SetResult(GetResult.Number); }
+        internal GetResult SetNumber(double value) { m_number = value; return SetResult(GetResult.Number); }
         internal GetResult SetPoint(Point3d value) { m_point = value; return SetResult(GetResult.Point); }
-        internal GetResult SetString(string value, bool isDefault = false) { m_string = value; m_gotDefault = isDefault; return SetResult(GetResult.String); }
+        internal GetResult SetString(string value) { m_string = value; return SetResult(GetResult.String); }
 
         // ---- reading the command line ----
 
@@ -186,9 +184,9 @@ namespace Rhino.Input.Custom
         /// <summary>What Enter gives: Nothing when accepted, otherwise Cancel. Getters with defaults answer the default.</summary>
         internal virtual GetResult OnEnter()
         {
-            if (m_defaultPoint.HasValue) { m_gotDefault = true; m_point = m_defaultPoint.Value; return GetResult.Point; }
-            if (m_defaultNumber.HasValue) { m_gotDefault = true; m_number = m_defaultNumber.Value; return GetResult.Number; }
-            if (m_defaultString != null) { m_gotDefault = true; m_string = m_defaultString; return GetResult.String; }
+            if (m_defaultPoint.HasValue) { m_point = m_defaultPoint.Value; return GetResult.Point; }
+            if (m_defaultNumber.HasValue) { m_number = m_defaultNumber.Value; return GetResult.Number; }
+            if (m_defaultString != null) { m_string = m_defaultString; return GetResult.String; }
             return m_acceptNothing ? GetResult.Nothing : GetResult.Cancel;
         }
 

@@ -13,15 +13,12 @@ namespace Rhino.Input.Custom
         public GetPoint() { AcceptPoint(true); }
 
         public event EventHandler<GetPointDrawEventArgs> DynamicDraw;
-        public event EventHandler<GetPointMouseEventArgs> MouseMove;
-        public event EventHandler<GetPointMouseEventArgs> MouseDown;
 
         protected virtual void OnDynamicDraw(GetPointDrawEventArgs e) => DynamicDraw?.Invoke(this, e);
-        protected virtual void OnMouseMove(GetPointMouseEventArgs e) => MouseMove?.Invoke(this, e);
-        protected virtual void OnMouseDown(GetPointMouseEventArgs e) => MouseDown?.Invoke(this, e);
+        protected virtual void OnMouseMove(GetPointMouseEventArgs e) { }
+        protected virtual void OnMouseDown(GetPointMouseEventArgs e) { }
 
-        public Point3d BasePoint { get; private set; } = Point3d.Unset;
-        public void SetBasePoint(Point3d basePoint, bool showDistanceInStatusBar) => BasePoint = basePoint;
+        public void SetBasePoint(Point3d basePoint, bool showDistanceInStatusBar) { }
         public void DrawLineFromPoint(Point3d startPoint, bool showDistanceInStatusBar) { }
         public void EnableDrawLineFromPoint(bool enable) { }
         public void PermitObjectSnap(bool permit) { }

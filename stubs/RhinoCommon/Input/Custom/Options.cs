@@ -7,11 +7,10 @@ namespace Rhino.Input.Custom
     {
         public OptionToggle(bool initialValue, string offValue, string onValue)
         {
-            InitialValue = CurrentValue = initialValue;
+            CurrentValue = initialValue;
             OffValue = offValue ?? "No";
             OnValue = onValue ?? "Yes";
         }
-        public bool InitialValue { get; }
         public bool CurrentValue { get; set; }
         public string OffValue { get; }
         public string OnValue { get; }
@@ -19,7 +18,7 @@ namespace Rhino.Input.Custom
 
     public class OptionDouble
     {
-        public OptionDouble(double initialValue) { InitialValue = CurrentValue = initialValue; }
+        public OptionDouble(double initialValue) { CurrentValue = initialValue; }
         public OptionDouble(double initialValue, double lowerLimit, double upperLimit) : this(initialValue)
         {
             LowerLimit = lowerLimit;
@@ -29,7 +28,6 @@ namespace Rhino.Input.Custom
         {
             if (setLowerLimit) LowerLimit = limit; else UpperLimit = limit;
         }
-        public double InitialValue { get; }
         public double CurrentValue { get; set; }
         public double? LowerLimit { get; }
         public double? UpperLimit { get; }
@@ -38,7 +36,7 @@ namespace Rhino.Input.Custom
 
     public class OptionInteger
     {
-        public OptionInteger(int initialValue) { InitialValue = CurrentValue = initialValue; }
+        public OptionInteger(int initialValue) { CurrentValue = initialValue; }
         public OptionInteger(int initialValue, int lowerLimit, int upperLimit) : this(initialValue)
         {
             LowerLimit = lowerLimit;
@@ -48,7 +46,6 @@ namespace Rhino.Input.Custom
         {
             if (setLowerLimit) LowerLimit = limit; else UpperLimit = limit;
         }
-        public int InitialValue { get; }
         public int CurrentValue { get; set; }
         public int? LowerLimit { get; }
         public int? UpperLimit { get; }

@@ -20,12 +20,8 @@ namespace Grasshopper.GUI.Canvas
 
     public enum GH_CanvasChannel
     {
-        First = 0,
-        Groups = 10,
         Wires = 20,
         Objects = 30,
-        Overlay = 40,
-        Last = 50,
     }
 
     public enum GH_ObjectResponse
