@@ -33,7 +33,7 @@ namespace GrasshopperHost
             GhaHost.Solve(v_component);
             foreach (IGH_Param v_param in v_component.Params.Output)
             {
-                Console.WriteLine(v_param.NickName + ": " + string.Join(", ", v_param.VolatileData.AllData(false)));
+                Console.WriteLine(v_param.NickName + ": [" + string.Join(", ", v_param.VolatileData.AllData(false)) + "]");
             }
 
             foreach (GH_RuntimeMessageLevel e_level in new[] { GH_RuntimeMessageLevel.Error, GH_RuntimeMessageLevel.Warning, GH_RuntimeMessageLevel.Remark })

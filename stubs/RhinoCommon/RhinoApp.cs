@@ -1,8 +1,6 @@
 // Stand-in for RhinoCommon's Rhino.RhinoApp: the command line (standard output and input), the command runner, the idle event and the licence answers.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
-using Rhino.Commands;
 using Rhino.Input;
 
 namespace Rhino

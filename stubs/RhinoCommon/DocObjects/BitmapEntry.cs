@@ -1,5 +1,4 @@
 // Stand-in for RhinoCommon's Rhino.DocObjects.BitmapEntry: a bitmap of the document's bitmap table.
-using System;
 
 namespace Rhino.DocObjects
 {

@@ -1,5 +1,4 @@
 // Stand-in for RhinoCommon's Rhino.DocObjects.Font and FontQuartet: only the members this project calls.
-using System;
 using System.Collections.Generic;
 
 namespace Rhino.DocObjects

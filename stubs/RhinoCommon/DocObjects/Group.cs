@@ -1,5 +1,4 @@
 // Stand-in for RhinoCommon's Rhino.DocObjects.Group: only the members this project calls.
-using System;
 
 namespace Rhino.DocObjects
 {

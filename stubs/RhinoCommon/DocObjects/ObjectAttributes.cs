@@ -1,7 +1,6 @@
 // Stand-in for RhinoCommon's Rhino.DocObjects.ObjectAttributes: only the members this project calls.
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Drawing;
 
 namespace Rhino.DocObjects

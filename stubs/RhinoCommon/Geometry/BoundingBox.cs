@@ -1,7 +1,6 @@
 // Stand-in for RhinoCommon's Rhino.Geometry.BoundingBox: only the members this project calls.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 
 namespace Rhino.Geometry

@@ -1,6 +1,5 @@
 // Stand-in for RhinoCommon's Rhino.Geometry.Box: only the members this project calls.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 

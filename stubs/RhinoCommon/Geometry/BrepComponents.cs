@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Rhino.Geometry.Collections;
 using K = Rhino.Geometry.GeometryKit;
 
 namespace Rhino.Geometry

@@ -1,6 +1,5 @@
 // Stand-in for RhinoCommon's Rhino.Geometry.Extrusion: only the members this project calls.
 // A closed or open profile moved along a straight path; the wall is evaluated exactly and ToBrep gives the wall and caps.
-using System;
 using System.Collections.Generic;
 using K = Rhino.Geometry.GeometryKit;
 

@@ -1,7 +1,6 @@
 // Stand-in for RhinoCommon's Rhino.UI.Panels and PanelIds: registered panel types are created (as Eto controls) when opened and remembered.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using Rhino.PlugIns;
 

@@ -1,5 +1,4 @@
 // Stand-in for Grasshopper's Grasshopper.Kernel.GH_ComponentParamServer: a component's input and output parameter lists.
-using System;
 using System.Collections.Generic;
 
 namespace Grasshopper.Kernel

@@ -1,8 +1,6 @@
 // Stand-in for RhinoCommon's Rhino.Geometry.Collections mesh lists (vertices, faces, normals): only the members this project calls.
-using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Rhino.Geometry.Collections
 {

@@ -1,5 +1,4 @@
 // Stand-in for RhinoCommon's Rhino.Input.Custom option types: OptionToggle, OptionDouble, OptionInteger, OptionColor and CommandLineOption.
-using System;
 
 namespace Rhino.Input.Custom
 {

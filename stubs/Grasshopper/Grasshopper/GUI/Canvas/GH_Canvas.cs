@@ -1,6 +1,5 @@
 // Stand-in for Grasshopper's canvas types GH_Canvas, GH_Viewport, GH_CanvasChannel and GH_ObjectResponse: a canvas is just a viewport and the Graphics being drawn on.
 using System.Drawing;
-using Grasshopper.Kernel;
 
 namespace Grasshopper.GUI.Canvas
 {

@@ -1,5 +1,4 @@
 // Stand-in for Grasshopper's geometric goo types GH_Point, GH_Vector, GH_Plane, GH_Line, GH_Curve, GH_Surface, GH_Brep, GH_Mesh and GH_TextEntity.
-using System;
 using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
