@@ -257,8 +257,10 @@ namespace galvaVex.GH.Core
                     List<Point3d> v_cp = new List<Point3d>();
 
                     // The control polygon of a closed curve repeats its first point at the end,
-                    // and the loop leaves that copy out.
-                    for (int i = 0; i < poly_cp.Count - 1; i++)
+                    // a periodic curve repeats its first degree-many points, and the loop leaves
+                    // those copies out.
+                    int n_wrapped = b_periodic ? Math.Max(1, n_degree) : 1;
+                    for (int i = 0; i < poly_cp.Count - n_wrapped; i++)
                     {
                         v_cp.Add(poly_cp[i]);
                     }
@@ -294,11 +296,14 @@ namespace galvaVex.GH.Core
                     int n_count = v_cp.Count;
                     List<Point3d> v_build = new List<Point3d>();
 
-                    // The side of the second point sets the walking direction, so one half is
-                    // always taken from the same side of the plane.
-                    Point3d pt_criterion = v_cp[1];
-                    pt_criterion.Transform(xform_transPlane);
-                    bool b_side = pt_criterion.Z * d_flipMul < 0;
+                    // The side of the point after the walk's start sets the walking direction, so
+                    // one half is always taken from the same side of the plane.
+                    bool Side(int n_start)
+                    {
+                        Point3d pt_criterion = v_cp[(n_start + 1) % n_count];
+                        pt_criterion.Transform(xform_transPlane);
+                        return pt_criterion.Z * d_flipMul < 0;
+                    }
 
                     if (n_count % 2 == 0)
                     {
@@ -328,7 +333,7 @@ namespace galvaVex.GH.Core
                             }
                         }
 
-                        List<Point3d> v_rotated = Rotate(v_cp, n_offset, b_side);
+                        List<Point3d> v_rotated = Rotate(v_cp, n_offset, Side(n_offset));
 
                         for (int i = 0; i < n_count; i++)
                         {
@@ -378,7 +383,7 @@ namespace galvaVex.GH.Core
                         // With an odd count, only the seam point sits on the plane, and the far
                         // point n/2 stays in the kept half.
                         v_cp[n_symIdx] = plane.ClosestPoint(v_cp[n_symIdx]);
-                        List<Point3d> v_rotated = Rotate(v_cp, n_symIdx, b_side);
+                        List<Point3d> v_rotated = Rotate(v_cp, n_symIdx, Side(n_symIdx));
 
                         for (int i = 0; i < n_count; i++)
                         {
