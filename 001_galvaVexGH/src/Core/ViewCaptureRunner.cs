@@ -126,7 +126,7 @@ namespace galvaVex.GH.Core
             {                                                   // 截圖後回復視圖原狀（背景／填充模式／視窗狀態）
                 // The fill is restored only when a background was requested, matching the only
                 // case where it may have changed.
-                if (opt.Background != null) attr.SetFill(oldFill);
+                if (opt.Background != null) attr.SetFill(oldFill, oldGround, oldGradLo, oldGradHi);
                 attr.FillMode = oldFillMode;
                 DisplayModeDescription.UpdateDisplayMode(displayMode);
                 v_view.Floating = wasFloating;

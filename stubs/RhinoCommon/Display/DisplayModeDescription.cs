@@ -91,6 +91,10 @@ namespace Rhino.Display
         public FrameBufferFillMode FillMode { get; set; } = FrameBufferFillMode.DefaultColor;
 
         public void SetFill(Color singleColor) { m_fillTop = m_fillBottom = m_fillTopRight = m_fillBottomRight = singleColor; }
+        public void SetFill(Color topLeft, Color bottomLeft, Color topRight, Color bottomRight)
+        {
+            m_fillTop = topLeft; m_fillBottom = bottomLeft; m_fillTopRight = topRight; m_fillBottomRight = bottomRight;
+        }
         public void GetFill(out Color topLeft, out Color bottomLeft, out Color topRight, out Color bottomRight)
         {
             topLeft = m_fillTop; bottomLeft = m_fillBottom; topRight = m_fillTopRight; bottomRight = m_fillBottomRight;
