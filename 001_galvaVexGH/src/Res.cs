@@ -32,7 +32,9 @@ internal static class Res
                     .GetManifestResourceStream($"{PREFIX}{key}");
                 // A missing resource or an unreadable stream yields null rather than an exception,
                 // so callers must accept a null icon.
-                return stream is null ? null : new Bitmap(stream);
+                if (stream is null) return null;
+                using Bitmap source = new Bitmap(stream);
+                return new Bitmap(source);
             }
             catch
             {
