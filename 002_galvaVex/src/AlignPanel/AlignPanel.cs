@@ -408,18 +408,17 @@ public class AlignPanel : Panel
             double d_objPtVal = 0;
             Vector3d pt;
             if(c_direction == 'X'){
-                // The move vector is a unit vector along the world axis. The box is measured in
-                // the selected plane, so the two frames agree only when that plane is the world
-                // XY.
-                pt = RCL.VectorCreate(new Point3d(1,0,0), Point3d.Origin);
+                // The move vector is a unit vector along the selected plane's axis, the same
+                // frame in which the box is measured.
+                pt = plane.XAxis;
                 d_objPtVal = ((bbx.GetCorners()[1].X - bbx.GetCorners()[0].X)/2 + bbx.GetCorners()[0].X);
             }
             else if (c_direction == 'Y'){
-                pt = RCL.VectorCreate(new Point3d(0,1,0), Point3d.Origin);
+                pt = plane.YAxis;
                 d_objPtVal = ((bbx.GetCorners()[3].Y - bbx.GetCorners()[0].Y)/2 + bbx.GetCorners()[0].Y);
             }
             else{
-                pt = RCL.VectorCreate(new Point3d(0,0,1), Point3d.Origin);
+                pt = plane.ZAxis;
                 d_objPtVal = ((bbx.GetCorners()[4].Z - bbx.GetCorners()[0].Z)/2 + bbx.GetCorners()[0].Z);
             }
             var targetTranslateVal = distBedrock + distInterval*i;
@@ -489,15 +488,15 @@ public class AlignPanel : Panel
             double d_objPtVal = 0;
             Vector3d pt;
             if(c_direction == 'X'){
-                pt = RCL.VectorCreate(new Point3d(1,0,0), Point3d.Origin);
+                pt = plane.XAxis;
                 d_objPtVal = ((bbx.GetCorners()[1].X - bbx.GetCorners()[0].X)/2 + bbx.GetCorners()[0].X);
             }
             else if (c_direction == 'Y'){
-                pt = RCL.VectorCreate(new Point3d(0,1,0), Point3d.Origin);
+                pt = plane.YAxis;
                 d_objPtVal = ((bbx.GetCorners()[3].Y - bbx.GetCorners()[0].Y)/2 + bbx.GetCorners()[0].Y);
             }
             else{
-                pt = RCL.VectorCreate(new Point3d(0,0,1), Point3d.Origin);
+                pt = plane.ZAxis;
                 d_objPtVal = ((bbx.GetCorners()[4].Z - bbx.GetCorners()[0].Z)/2 + bbx.GetCorners()[0].Z);
             }
             // Each target centre steps from the previous group's centre by half that group's
