@@ -367,6 +367,7 @@ namespace galvaVex.AnnotationCommands {
 
     Point3d _tableAt = Point3d.Unset;
     readonly List<string> _weights = new List<string>();
+    readonly Dictionary<Guid, string> _byMesh = new Dictionary<Guid, string>();
     readonly List<Guid> _drawn = new List<Guid>();
     bool _weighed, _busy;
     readonly Guides _guides = new Guides();
@@ -591,23 +592,22 @@ namespace galvaVex.AnnotationCommands {
 
     void Weigh(RhinoDoc doc, CalloutResult plan) {
       // Weights are worked out once, on the first refresh that draws the table. Later refreshes
-      // reuse the stored list instead of weighing every mesh again.
-      if (_weighed) return;
+      // reuse the stored weights instead of weighing every mesh again.
+      if (!_weighed) {
+        int n_digits = ToleranceDigits.Of(doc);
 
-      int n_digits = ToleranceDigits.Of(doc);
-
-      // Per mesh, so each spot gets the weight of the mesh its id names.
-      Dictionary<Guid, string> byMesh = new Dictionary<Guid, string>();
-      foreach (Guid id in _ids) {
-        // The same id listed twice is weighed only once.
-        if (!byMesh.ContainsKey(id)) byMesh.Add(id, PartsTable.WeightOf(doc, doc.Objects.FindId(id), L, n_digits));
+        // Per mesh, so each spot gets the weight of the mesh its id names.
+        foreach (Guid id in _ids) {
+          // The same id listed twice is weighed only once.
+          if (!_byMesh.ContainsKey(id)) _byMesh.Add(id, PartsTable.WeightOf(doc, doc.Objects.FindId(id), L, n_digits));
+        }
+        _weighed = true;
       }
 
       _weights.Clear();
-      // A spot whose id has no weighed mesh gets "-". The list stays index-aligned with plan.Spots
-      // as it stood when it was built.
-      foreach (CalloutSpot spot in plan.Spots) _weights.Add(byMesh.TryGetValue(spot.Id, out string s_value) ? s_value : "-");
-      _weighed = true;
+      // A spot whose id has no weighed mesh gets "-". The list is rebuilt on every call, so it stays
+      // index-aligned with plan.Spots.
+      foreach (CalloutSpot spot in plan.Spots) _weights.Add(_byMesh.TryGetValue(spot.Id, out string s_value) ? s_value : "-");
     }
 
     // The guide and the plane axes, each with an arrowhead. Only the guide's arrowhead answers a click.
