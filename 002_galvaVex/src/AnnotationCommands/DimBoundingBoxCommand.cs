@@ -73,6 +73,8 @@ namespace galvaVex.AnnotationCommands
             var rc = Pick(ref n_type, ref n_digits, ref b_drawBox, ref b_world, v_objects);
             if (rc != Result.Success) return rc;
             if (v_objects.Count == 0) return Result.Nothing;
+            // Math.Round accepts at most 15 fractional digits.
+            n_digits = Math.Min(n_digits, 15);
 
             // Settings are saved only after a successful pick with at least one object, so a
             // cancelled run keeps the previous choices.
