@@ -60,7 +60,7 @@ namespace galvaVex.AnnotationCommands
                     var pt = getter.Point();
                     // The dot shows the rounded value while the command line prints the full,
                     // unrounded Z.
-                    double z = Math.Round(pt.Z, optDigits.CurrentValue);
+                    double z = Math.Round(pt.Z, Math.Min(optDigits.CurrentValue, 15));
                     doc.Objects.AddTextDot(z.ToString(CultureInfo.CurrentCulture), pt);
                     doc.Views.Redraw();
                     RhinoApp.WriteLine(L.STR("Z level {0}", pt.Z));

@@ -166,7 +166,7 @@ namespace galvaVex.CurveCommands
 
             Sort(v_circles, s_order);
 
-            int n = digits.CurrentValue;
+            int n = Math.Min(digits.CurrentValue, 15);
             bool diameter = wide.CurrentValue;
             // Only the new dots end up selected, which lets the user move or delete them as a
             // group straight after the command.
