@@ -253,7 +253,7 @@ namespace galvaVex.AnnotationCommands
                     if (double.IsNaN(f_part)) return double.NaN;
                     f_sum += f_part;
                 }
-                return f_sum;
+                return f_sum * System.Math.Abs(instance.InstanceXform.Determinant);
             }
 
             if (!galvaVex.Utilities.DensityLibrary.Parse(obj.Attributes.GetUserString("Density"), out double f_density))

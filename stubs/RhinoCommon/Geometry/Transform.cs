@@ -70,6 +70,34 @@ namespace Rhino.Geometry
             return a;
         }
 
+        /// The determinant of the 4x4 matrix, by elimination with row pivoting.
+        public double Determinant
+        {
+            get
+            {
+                double[,] a = ToArray();
+                double det = 1.0;
+                for (int c = 0; c < 4; c++)
+                {
+                    int p = c;
+                    for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
+                    if (a[p, c] == 0.0) return 0.0;
+                    if (p != c)
+                    {
+                        for (int k = 0; k < 4; k++) { double t = a[c, k]; a[c, k] = a[p, k]; a[p, k] = t; }
+                        det = -det;
+                    }
+                    det *= a[c, c];
+                    for (int r = c + 1; r < 4; r++)
+                    {
+                        double f = a[r, c] / a[c, c];
+                        for (int k = c; k < 4; k++) a[r, k] -= f * a[c, k];
+                    }
+                }
+                return det;
+            }
+        }
+
         public bool TryGetInverse(out Transform inverseTransform)
         {
             inverseTransform = ZeroTransformation;
