@@ -342,7 +342,7 @@ namespace galvaVex.CurveCommands
                     if (offset != null) brep = offset;
                 }
                 // The flat shapes are laid on the active construction plane before flowing,
-                // because Flow morphs from a line in world space.
+                // and the source line of the flow is moved onto that plane with them.
                 brep.Transform(local);
                 v_made.Add(brep);
             }
@@ -350,6 +350,7 @@ namespace galvaVex.CurveCommands
             // The source line is longer than the curve by one head length. Geometry built out to
             // the curve length therefore maps to a shorter share of the target than its own X.
             LineCurve straight = new LineCurve(Point3d.Origin, new Point3d(f_length + shape.HeadLong, 0, 0));
+            straight.Transform(local);
             var avail = doc.CreateDefaultAttributes();
             // A wire density of -1 shows surfaces without interior isocurves.
             avail.WireDensity = -1;
@@ -370,7 +371,7 @@ namespace galvaVex.CurveCommands
         }
         private static bool Flow(GeometryBase what, Curve from, Curve to, bool b_rigid, double tol)
         {
-            // The flow runs from a straight line along world X onto the picked curve. The flat
+            // The flow runs from a straight line along the construction plane X axis onto the picked curve. The flat
             // pieces are built along X from 0 to the curve length, so each X maps to the same
             // distance along the curve.
             var warp = new FlowSpaceMorph(from, to, false, false, true) { Tolerance = tol };
