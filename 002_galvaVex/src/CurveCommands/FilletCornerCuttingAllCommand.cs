@@ -206,7 +206,7 @@ namespace galvaVex.CurveCommands
                 if (i == 0 && closed)
                 {
                     endA = cis[cis.Count - 1].PointA;
-                    endB = cis[1].PointA;
+                    endB = cis[cis.Count - 2].PointA;
                 }
                 else
                 {
@@ -266,7 +266,7 @@ namespace galvaVex.CurveCommands
             pieces.AddRange(arcs);
 
             Curve[] joined = Curve.JoinCurves(pieces, tol, false);
-            return joined == null || joined.Length == 0 ? null : joined[0];
+            return joined == null || joined.Length != 1 ? null : joined[0];
         }
 
         // Adds the parameters where a piece should start and end, so that the part
