@@ -156,6 +156,8 @@ namespace galvaVex.CurveCommands
             go.SetCommandPrompt ( s_prompt );
             go.GeometryFilter = ObjectType.Curve;
             go.SubObjectSelect = false;
+            // The first pick stays selected, and may be picked again to choose a corner of it.
+            go.AlreadySelectedObjectSelect = true;
             go.DisablePreSelect ();
             // Accepting a bare number lets the user type a radius at the prompt instead of
             // choosing the option.
@@ -221,8 +223,10 @@ namespace galvaVex.CurveCommands
                 // Sharp corners are reported as joints between pieces.
                 int i = Nearest ( pieces, at_a );
                 int j = Nearest ( pieces, at_b );
-                // Both clicks landing nearest the same segment means no joint lies between them.
-                if ( i == j )
+                // Both clicks landing nearest the same segment, or nearest segments that share no
+                // joint, means no single joint lies between them.
+                int gap = Math.Abs ( i - j );
+                if ( i == j || ( gap != 1 && ! ( curve.IsClosed && gap == pieces.Length - 1 ) ) )
                 {
                     RhinoApp.WriteLine ( L.STR("No corner") );
                     return Result.Nothing;
@@ -414,10 +418,11 @@ namespace galvaVex.CurveCommands
             var domain = curve.Domain;
             var near_min = curve.Trim ( domain.Min, t_click );
             var near_max = curve.Trim ( t_click, domain.Max );
-            // A failed trim counts as infinitely long, so that side is never chosen as the near
-            // end; if both fail the maximum end is returned.
-            double len_min = near_min is null ? double.MaxValue : near_min.GetLength ();
-            double len_max = near_max is null ? double.MaxValue : near_max.GetLength ();
+            // A click exactly at an end counts as zero length on that side. Any other failed trim
+            // counts as infinitely long, so that side is never chosen as the near end; if both
+            // fail the maximum end is returned.
+            double len_min = t_click <= domain.Min ? 0.0 : near_min is null ? double.MaxValue : near_min.GetLength ();
+            double len_max = t_click >= domain.Max ? 0.0 : near_max is null ? double.MaxValue : near_max.GetLength ();
             return len_min < len_max ? domain.Min : domain.Max;
         }
 
