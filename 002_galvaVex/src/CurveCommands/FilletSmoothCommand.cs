@@ -219,6 +219,8 @@ namespace galvaVex.CurveCommands
             gx.SetCommandPrompt(s_prompt);
             gx.GeometryFilter = ObjectType.Curve;
             gx.SubObjectSelect = false;   // whole curves only
+            // The first pick stays selected, and may be picked again to choose a corner of it.
+            gx.AlreadySelectedObjectSelect = true;
             gx.DisablePreSelect();
             // A bare number typed at the prompt is taken as a new radius instead of ending the
             // pick.
@@ -315,8 +317,10 @@ namespace galvaVex.CurveCommands
 
             int ia = NearestTo(pieces, clickA);
             int ib = NearestTo(pieces, clickB);
-            // Both clicks nearest the same segment means no corner lies between them.
-            if (ia == ib)
+            // Both clicks nearest the same segment, or nearest segments that share no joint,
+            // means no single corner lies between them.
+            int n_gap = Math.Abs(ia - ib);
+            if (ia == ib || (n_gap != 1 && !(curve.IsClosed && n_gap == pieces.Length - 1)))
             {
                 RhinoApp.WriteLine(L.STR("No corner"));
                 return Result.Nothing;

@@ -18,6 +18,7 @@ namespace Rhino.Input.Custom
         public ObjectType GeometryFilter { get; set; } = ObjectType.AnyObject;
         public bool SubObjectSelect { get; set; } = true;
         public bool GroupSelect { get; set; }
+        public bool AlreadySelectedObjectSelect { get; set; }
         public bool DeselectAllBeforePostSelect { get; set; } = true;
         public bool InactiveDetailPickEnabled { get; set; }
         public bool ProxyBrepFromSubD { get; set; } = true;
