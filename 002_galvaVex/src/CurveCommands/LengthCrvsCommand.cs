@@ -95,9 +95,9 @@ public class LengthCrvsCommand : Command
         // A saved type name no longer in TYPES gives IndexOf -1, which Math.Max turns into the
         // first entry, Dot.
         int type_saved = Math.Max(0, Array.IndexOf(TYPES, UTL.GetSetting(path, SECTION, "type", TYPES[0])));
-        // Digit count is clamped to at least 0 because Math.Round rejects a negative digit count;
-        // the option lower bound keeps it there when the user edits it.
-        OptionInteger op_digits = new OptionInteger(Math.Max(0, UTL.GetSetting(path, SECTION, "ndigit", 2)), true, 0);
+        // Digit count is clamped to 0..15 because Math.Round rejects a digit count outside that range;
+        // the option bounds keep it there when the user edits it.
+        OptionInteger op_digits = new OptionInteger(Math.Min(15, Math.Max(0, UTL.GetSetting(path, SECTION, "ndigit", 2))), 0, 15);
         // Height never goes below the model tolerance, so a saved 0 or negative value becomes tol,
         // for example 0.001.
         OptionDouble op_height = new OptionDouble(Math.Max(tol, UTL.GetSetting(path, SECTION, "height", 1.0)), true, tol);
