@@ -122,6 +122,7 @@ namespace galvaVex.CurveCommands
                                                      : doc.CreateDefaultAttributes();
 
                 var pieces = PolylineSplitter.Split(polylines[i], dlg.Limit);
+                int n_before = n_new;
                 foreach ( var seg in pieces ) {
                     // smooth each piece
                     var sm_curve = PolylineSplitter.Smoothed(
@@ -134,15 +135,15 @@ namespace galvaVex.CurveCommands
                     Guid id = doc.Objects.AddCurve(sm_curve, attr);
                     if ( id != Guid.Empty ) { doc.Objects.Select(id); n_new++; }
                 }
-                // The original is deleted only after all its pieces have been added; it is deleted
-                // even when none of its pieces produced a curve.
-                if ( dlg.DeleteInput )
+                // The original is deleted only after all its pieces have been added; it is kept
+                // when none of its pieces produced a curve.
+                if ( dlg.DeleteInput && n_new > n_before )
                     doc.Objects.Delete(ogiobjects[i], true);
             }
 
             doc.Views.RedrawEnabled = true;
             doc.Views.Redraw();
-            // Nothing is reported when every piece failed, even if originals were deleted.
+            // Nothing is reported when every piece failed.
             return n_new > 0 ? Result.Success : Result.Nothing;
         }
         private class OnlyPolylines : GetObject {
