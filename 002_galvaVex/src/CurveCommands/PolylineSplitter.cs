@@ -16,8 +16,17 @@ namespace galvaVex.CurveCommands
     /// </summary>
     public static List<Point3d> Corners(Polyline line, double f_limit)
     {
-      // Points come out in vertex order, one per index that Turns reports.
+      // Points come out in vertex order: the seam vertex of a closed polyline first when it turns,
+      // then one per index that Turns reports.
       List<Point3d> list = new List<Point3d>();
+      if (line != null && line.IsClosed && line.Count > 2)
+      {
+        Vector3d direction_0 = line[0] - line[line.Count - 2];
+        Vector3d direction_1 = line[1] - line[0];
+        if (!direction_0.IsZero && !direction_1.IsZero &&
+            RhinoMath.ToDegrees(Vector3d.VectorAngle(direction_0, direction_1)) > f_limit)
+          list.Add(line[0]);
+      }
       foreach (int n_turn in Turns(line, f_limit))
         list.Add(line[n_turn]);
       return list;
