@@ -179,9 +179,9 @@ namespace galvaVex.EditCommands
             if (targetIdx >= 0)
               break;
           }
-          // Index zero is a segment start, which is already a joint between segments, so nothing
-          // is split there and no replacement takes place.
-          if (targetIdx >= 0 && targetPointIdx > 0)
+          // Index zero and the last index are segment ends, which are already joints between
+          // segments, so nothing is split there and no replacement takes place.
+          if (targetIdx >= 0 && targetPointIdx > 0 && targetPointIdx < segments[targetIdx].ToNurbsCurve().Points.Count - 1)
           {
             var targetSeg = segments[targetIdx].ToNurbsCurve();
             int segDegree = targetSeg.Degree;
