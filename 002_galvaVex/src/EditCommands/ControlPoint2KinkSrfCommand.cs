@@ -199,7 +199,7 @@ namespace galvaVex.EditCommands
                 }
                 else
                 {
-                    break;
+                    return Result.Cancel;
                 }
             }
 
@@ -250,10 +250,24 @@ namespace galvaVex.EditCommands
 
             if (ns.IsPeriodic(0))
             {
-                // A periodic surface has no clamped ends, so inserting the degree at both domain
-                // ends clamps it before its control rows are split.
-                ns.KnotsU.InsertKnot(ns.Domain(0).T0, ns.Degree(0));
-                ns.KnotsU.InsertKnot(ns.Domain(0).T1, ns.Degree(0));
+                // A periodic surface stores its first degree rows again after its distinct rows, so
+                // those copies are dropped and the first row is repeated once at the end; the rows
+                // then close on themselves before they are split.
+                int distinct = ns.Points.CountU - ns.Degree(0);
+                int cV0 = ns.Points.CountV;
+                NurbsSurface closed = NurbsSurface.Create(3, ns.IsRational, ns.Degree(0) + 1, ns.Degree(1) + 1, distinct + 1, cV0);
+                for (int i = 0; i <= distinct; i++)
+                {
+                    for (int j = 0; j < cV0; j++)
+                    {
+                        closed.Points.SetControlPoint(i, j, ns.Points.GetControlPoint(i % distinct, j));
+                    }
+                }
+                for (int i = 0; i < ns.KnotsV.Count; i++)
+                {
+                    closed.KnotsV[i] = ns.KnotsV[i];
+                }
+                ns = closed;
             }
 
             // The split happens in the first parameter direction only, so when direction is true
@@ -427,15 +441,14 @@ namespace galvaVex.EditCommands
 
             // Order is degree + 1, and the counts are swapped so that row i of the result is
             // column i of the source.
-            NurbsSurface transposed = NurbsSurface.Create(3, false, degV + 1, degU + 1, cV, cU);
+            NurbsSurface transposed = NurbsSurface.Create(3, ns.IsRational, degV + 1, degU + 1, cV, cU);
             if (transposed == null) return null;
 
             for (int i = 0; i < cV; i++)
             {
                 for (int j = 0; j < cU; j++)
                 {
-                    ns.Points.GetPoint(j, i, out Point3d pt);
-                    transposed.Points.SetControlPoint(i, j, new ControlPoint(pt));
+                    transposed.Points.SetControlPoint(i, j, ns.Points.GetControlPoint(j, i));
                 }
             }
 
@@ -559,7 +572,7 @@ namespace galvaVex.EditCommands
                 return new List<NurbsSurface>();
             }
 
-            NurbsSurface nsrf1 = NurbsSurface.Create(3, false, uk2 + 1, deg1 + 1, uk1, v_cnt);
+            NurbsSurface nsrf1 = NurbsSurface.Create(3, srf.IsRational, uk2 + 1, deg1 + 1, uk1, v_cnt);
             if (nsrf1 == null)
             {
                 return new List<NurbsSurface>();
@@ -568,8 +581,7 @@ namespace galvaVex.EditCommands
             {
                 for (int j = 0; j < v_cnt; j++)
                 {
-                    srf.Points.GetPoint(i, j, out Point3d point3d);
-                    nsrf1.Points.SetControlPoint(i, j, new ControlPoint(point3d));
+                    nsrf1.Points.SetControlPoint(i, j, srf.Points.GetControlPoint(i, j));
                 }
             }
             // Each piece gets a fresh uniform knot vector in the split direction, so the original
@@ -581,7 +593,7 @@ namespace galvaVex.EditCommands
                 nsrf1.KnotsV[i] = srf.KnotsV[i];
             }
 
-            NurbsSurface nsrf2 = NurbsSurface.Create(3, false, uk4 + 1, deg1 + 1, uk3, v_cnt);
+            NurbsSurface nsrf2 = NurbsSurface.Create(3, srf.IsRational, uk4 + 1, deg1 + 1, uk3, v_cnt);
             if (nsrf2 == null)
             {
                 return new List<NurbsSurface> { nsrf1 };
@@ -590,8 +602,7 @@ namespace galvaVex.EditCommands
             {
                 for (int j = 0; j < v_cnt; j++)
                 {
-                    srf.Points.GetPoint(div1 + i, j, out Point3d point3d);
-                    nsrf2.Points.SetControlPoint(i, j, new ControlPoint(point3d));
+                    nsrf2.Points.SetControlPoint(i, j, srf.Points.GetControlPoint(div1 + i, j));
                 }
             }
             nsrf2.KnotsU.CreateUniformKnots(1.0);
