@@ -126,7 +126,7 @@ namespace galvaVex.EditCommands
                 {
                     var ctrl = nc.ControlPolygon();
                     var pts  = new List<Point3d>();
-                    if (ctrl != null && ctrl.Count > 0)
+                    if (!periodic && ctrl != null && ctrl.Count > 0)
                     {
                         int ctrlCount = ctrl.Count;
                         // A control polygon that repeats its first point at the end would count
@@ -181,7 +181,7 @@ namespace galvaVex.EditCommands
                             for (int i = 0; i < N; i++)
                                 pts_symm.Add(pts[(shell_idx + i) % N]);
 
-                            var second = pts[1]; second.Transform(rhino_to_world);
+                            var second = pts_symm[1]; second.Transform(rhino_to_world);
                             // When the second point lies on the discarded side, the order is
                             // reversed and then rotated so the seam point stays at index 0.
                             if (second.Z * crossed < 0.0)
@@ -226,7 +226,7 @@ namespace galvaVex.EditCommands
                             for (int i = 0; i < N; i++)
                                 pts_symm.Add(pts[(startIdx + i) % N]);
 
-                            var second = pts[1]; second.Transform(rhino_to_world);
+                            var second = pts_symm[1]; second.Transform(rhino_to_world);
                             if (second.Z * crossed < 0.0)
                             {
                                 pts_symm.Reverse();
@@ -266,7 +266,7 @@ namespace galvaVex.EditCommands
                         for (int i = 0; i < N; i++)
                             pts_symm.Add(pts[(shell_idx + i) % N]);
 
-                        var second = pts[1]; second.Transform(rhino_to_world);
+                        var second = pts_symm[1]; second.Transform(rhino_to_world);
                         if (second.Z * crossed < 0.0)
                         {
                             pts_symm.Reverse();
