@@ -172,6 +172,9 @@ namespace galvaVex.EditCommands
             {
                 Surface srf = op.Surface();
                 if (srf == null) continue;
+                // Only a single untrimmed face can be replaced by the rebuilt surface as a whole.
+                Brep brep0 = op.Brep();
+                if (brep0 != null && (brep0.Faces.Count != 1 || !brep0.Faces[0].IsSurface)) continue;
 
                 // The surface is converted to NURBS so its control-point grid and knot vectors can
                 // be read.

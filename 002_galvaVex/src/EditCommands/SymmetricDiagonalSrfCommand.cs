@@ -158,6 +158,11 @@ namespace galvaVex.EditCommands
             var surfId = objref.ObjectId;
             var surf0 = objref.Surface();
 
+            // Only a single untrimmed face can be replaced by the rebuilt surface as a whole.
+            var brep0 = objref.Brep();
+            if (brep0 != null && (brep0.Faces.Count != 1 || !brep0.Faces[0].IsSurface))
+                return Result.Cancel;
+
             // A surface closed in U or V is turned away before any work, since mirroring one half
             // onto the other would break the seam.
             if (surf0.IsClosed(0) || surf0.IsClosed(1))
@@ -313,7 +318,7 @@ namespace galvaVex.EditCommands
                 // Each diagonal point is moved to its closest point on the mirror plane, so the
                 // mirror leaves it in place and both halves meet along the diagonal.
                 var cp_diag = ns.Points.GetControlPoint(i, i).Location;
-                newNs.Points.SetControlPoint(i, i, new ControlPoint(mirrorPlane.ClosestPoint(cp_diag)));
+                newNs.Points.SetControlPoint(i, i, new ControlPoint(mirrorPlane.ClosestPoint(cp_diag), ns.Points.GetControlPoint(i, i).Weight));
 
                 // Only j > i is visited. Each off-diagonal pair is handled once, with the kept
                 // point copied unchanged and its mirror image written to the transposed index.
@@ -322,22 +327,22 @@ namespace galvaVex.EditCommands
                     if (!diagaxis1)
                     {
                         var pt_target = ns.Points.GetControlPoint(j, i).Location;
-                        newNs.Points.SetControlPoint(j, i, new ControlPoint(pt_target));
+                        newNs.Points.SetControlPoint(j, i, ns.Points.GetControlPoint(j, i));
 
                         var pt_src = pt_target;
                         // Point3d is a struct, so this transform changes only pt_src and leaves
                         // pt_target as it was.
                         pt_src.Transform(xform);
-                        newNs.Points.SetControlPoint(i, j, new ControlPoint(pt_src));
+                        newNs.Points.SetControlPoint(i, j, new ControlPoint(pt_src, ns.Points.GetControlPoint(j, i).Weight));
                     }
                     else
                     {
                         var pt_target = ns.Points.GetControlPoint(i, j).Location;
-                        newNs.Points.SetControlPoint(i, j, new ControlPoint(pt_target));
+                        newNs.Points.SetControlPoint(i, j, ns.Points.GetControlPoint(i, j));
 
                         var pt_src = pt_target;
                         pt_src.Transform(xform);
-                        newNs.Points.SetControlPoint(j, i, new ControlPoint(pt_src));
+                        newNs.Points.SetControlPoint(j, i, new ControlPoint(pt_src, ns.Points.GetControlPoint(i, j).Weight));
                     }
                 }
             }

@@ -4,7 +4,7 @@ namespace Rhino.Geometry
     public struct ControlPoint
     {
         public ControlPoint(Point3d pt) { Location = pt; Weight = 1.0; }
-        internal ControlPoint(Point3d pt, double weight) { Location = pt; Weight = weight; }
+        public ControlPoint(Point3d pt, double weight) { Location = pt; Weight = weight; }
 
         public Point3d Location { get; set; }
         public double Weight { get; set; }
