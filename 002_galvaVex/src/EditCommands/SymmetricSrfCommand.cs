@@ -144,7 +144,7 @@ namespace galvaVex.EditCommands
 
 					Polyline pl = crv.ControlPolygon();
 					List<Point3d> pts = new List<Point3d>();
-					if (pl != null && pl.Count > 0)
+					if (!isPeriodic && pl != null && pl.Count > 0)
 					{
 						int cnt2 = pl.Count;
 						int loopCnt = pl[0].DistanceTo(pl[cnt2 - 1]) < 1e-12 ? cnt2 - 1 : cnt2;
@@ -222,7 +222,7 @@ namespace galvaVex.EditCommands
 							{
 								newPts2.Add(pts[(firstIdx + i) % cnt3]);
 							}
-							Point3d tmp = pts[1];
+							Point3d tmp = newPts2[1];
 							tmp.Transform(xform);
 
 							// If the second point is on the discarded side, the order is reversed.
@@ -283,7 +283,7 @@ namespace galvaVex.EditCommands
 								newPts2.Add(pts[(newFirstIdx + i) % cnt3]);
 							}
 
-							Point3d tmp2 = pts[1];
+							Point3d tmp2 = newPts2[1];
 							tmp2.Transform(xform);
 							if (tmp2.Z * ptside_z < 0)
 							{
@@ -335,7 +335,7 @@ namespace galvaVex.EditCommands
 							newPts2.Add(pts[(firstIdx + i) % cnt3]);
 						}
 
-						Point3d tmp = pts[1];
+						Point3d tmp = newPts2[1];
 						tmp.Transform(xform);
 
 						if (tmp.Z * ptside_z < 0)
@@ -512,6 +512,12 @@ namespace galvaVex.EditCommands
 			foreach (ObjRef rObj in go.Objects())
 			{
 				Surface srf = rObj.Surface();
+				// Only a single untrimmed face can be replaced by the rebuilt surface as a whole.
+				Brep brep0 = rObj.Brep();
+				if (brep0 != null && (brep0.Faces.Count != 1 || !brep0.Faces[0].IsSurface))
+				{
+					continue;
+				}
 				if (srf != null)
 				{
 					// Knots and degrees are copied from the source surface so that the rebuilt
