@@ -13,8 +13,8 @@ using ZensaVan.Localization;
 
 namespace galvaVex.LayerCommands {
     /// <summary>
-    /// Hides every visible layer that holds none of the picked objects and makes the first picked
-    /// object's layer current.
+    /// Hides every visible layer that holds none of the picked objects and is no parent of a layer
+    /// that holds one, and makes the first picked object's layer current.
     /// </summary>
     public class LayerOnByObjectsCommand : Command {
         private readonly Localizer L = Localizer.Create();
@@ -54,6 +54,12 @@ namespace galvaVex.LayerCommands {
                 // is in the set.
                 if (currentIdx < 0) currentIdx = idx;
                 layerIndices.Add(idx);
+                // Parent layers of a kept layer are kept too, so the kept layer stays visible.
+                Layer parent = doc.Layers.FindIndex(idx);
+                while (parent != null && parent.ParentLayerId != Guid.Empty) {
+                    parent = doc.Layers.FindId(parent.ParentLayerId);
+                    if (parent != null && !layerIndices.Add(parent.Index)) break;
+                }
             }
             if (layerIndices.Count == 0) return Result.Nothing;
 
@@ -66,8 +72,7 @@ namespace galvaVex.LayerCommands {
                 // Layers that are already hidden are left alone, so they are not modified again.
                 if (!layer.IsVisible) continue;
 
-                // Only IsVisible is changed. A child of a kept layer can still be hidden here, and
-                // a kept child's parent can also be hidden.
+                // Only IsVisible is changed. A child of a kept layer can still be hidden here.
                 layer.IsVisible = false;
                 doc.Layers.Modify(layer, layer.Index, true);
             }
