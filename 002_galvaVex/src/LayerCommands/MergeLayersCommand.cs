@@ -82,6 +82,7 @@ namespace galvaVex.LayerCommands {
                         if (siblings == null) continue;
 
                         foreach(RhinoObject os in siblings) {
+                            if (os == null || Array.IndexOf(aSrc, os.Attributes.LayerIndex) < 0) continue;
                             MoveToLayer(doc, os, targetIdx);
                         }
                     }
