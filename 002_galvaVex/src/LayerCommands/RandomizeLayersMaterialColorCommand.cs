@@ -129,10 +129,10 @@ namespace galvaVex.LayerCommands
         // Replaces the layer's old basic material instead of stacking a new one each run.
         private static bool Dress(RhinoDoc doc, Layer layer, string s_name, Color colour)
         {
-            // The lookup is by name, so any render material sharing the name is removed too,
-            // including one made by hand or shared by two layers of the same name.
-            Rhino.Render.RenderMaterial previous = Named(doc, s_name);
-            if (previous != null) doc.RenderMaterials.Remove(previous);
+            // Only the material already on this layer is removed, and only when it carries the
+            // same name, so materials of other layers or made by hand elsewhere are kept.
+            Rhino.Render.RenderMaterial previous = layer.RenderMaterial;
+            if (previous != null && previous.Name == s_name) doc.RenderMaterials.Remove(previous);
 
             Material material = new Material { DiffuseColor = colour };
             material.Name = s_name;
@@ -145,16 +145,6 @@ namespace galvaVex.LayerCommands
             // Changes to the Layer object take effect only once it is written back through Modify.
             doc.Layers.Modify(layer, layer.Index, true);
             return true;
-        }
-
-        private static Rhino.Render.RenderMaterial Named(RhinoDoc doc, string s_name)
-        {
-            foreach (Rhino.Render.RenderMaterial each in doc.RenderMaterials)
-            {
-                // Name comparison is exact and case-sensitive, and the first match wins.
-                if (each != null && each.Name == s_name) return each;
-            }
-            return null;
         }
     }
 }
