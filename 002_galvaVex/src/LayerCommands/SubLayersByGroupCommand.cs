@@ -130,8 +130,7 @@ namespace galvaVex.LayerCommands
             {
                 foreach (Layer layer in n_children)
                 {
-                    RhinoObject[] inside = doc.Objects.FindByLayer(layer);
-                    if (inside == null || inside.Length == 0)
+                    if (!HoldsObjects(doc, layer))
                         doc.Layers.Purge(layer.Index, true);
                 }
             }
@@ -139,6 +138,26 @@ namespace galvaVex.LayerCommands
             doc.Views.RedrawEnabled = true;
             doc.Views.Redraw();
             return Result.Success;
+        }
+
+        /// <summary>
+        /// True when the layer or any of its sub-layers holds an object, so purging it would
+        /// delete objects.
+        /// </summary>
+        private static bool HoldsObjects(RhinoDoc doc, Layer layer)
+        {
+            RhinoObject[] inside = doc.Objects.FindByLayer(layer);
+            if (inside != null && inside.Length > 0) return true;
+
+            Layer[] sub_layers = layer.GetChildren();
+            if (sub_layers != null)
+            {
+                foreach (Layer sub_layer in sub_layers)
+                {
+                    if (HoldsObjects(doc, sub_layer)) return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>
