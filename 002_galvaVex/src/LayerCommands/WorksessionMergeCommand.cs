@@ -132,9 +132,10 @@ namespace galvaVex.LayerCommands
                         // Paths already holding the prefix are local copies from this or an
                         // earlier run, so they are never copied again.
                         if (s_each_path.Contains(PREFIX)) continue;
-                        // This is a plain substring test on the full path, so any layer whose path
-                        // contains the reference name, reference or not, is copied.
-                        if (!s_each_path.Contains(reference.Name)) continue;
+                        // Only reference layers under this top-level reference layer are copied.
+                        if (!each.IsReference) continue;
+                        if (s_each_path != reference.FullPath &&
+                            !s_each_path.StartsWith(reference.FullPath + "::", StringComparison.Ordinal)) continue;
 
                         // The copy mirrors the source path under the prefix, so "Site::Roads"
                         // becomes "WS-Site::Roads" and reruns land on the same target.
