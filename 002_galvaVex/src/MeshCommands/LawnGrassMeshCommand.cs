@@ -363,12 +363,31 @@ namespace galvaVex.MeshCommands
       // to Min+997.7.
       int n_x = (int)((width - settings.Space * 2) / settings.Space);
       int n_y = (int)((height - settings.Space * 2) / settings.Space);
+      long n_grid = (long)n_x * n_y;
       // A box narrower than about three Spaces gives zero or negative counts, which would divide
       // by zero below.
       if (n_x <= 0 || n_y <= 0)
       {
         RhinoApp.WriteLine(L.STR("Region too small"));
         return Result.Nothing;
+      }
+      // A grid beyond the int range cannot be indexed by InsidePoints.
+      if (n_grid > int.MaxValue)
+        return Result.Failure;
+
+      // The count checked here is the full grid, before InsidePoints allocates and tests it, so a
+      // tiny Space is caught before the long containment pass. Enter takes the default answer
+      // given as true.
+      if (n_grid > MANY_POINTS)
+      {
+        bool ok = true;
+        Result answer = RhinoGet.GetBool(L.STR("Proceed with {0}", n_grid), true, "No", "Yes", ref ok);
+        // An Escape or other failed answer is passed straight back, while Nothing takes the
+        // default.
+        if (answer != Result.Success && answer != Result.Nothing)
+          return answer;
+        if (!ok)
+          return Result.Cancel;
       }
       double f_stepX = width / n_x;
       double f_stepY = height / n_y;
@@ -390,20 +409,6 @@ namespace galvaVex.MeshCommands
       {
         RhinoApp.WriteLine(L.STR("Nothing inside"));
         return Result.Nothing;
-      }
-
-      // The count checked here is the points actually inside the region, not the full grid. Enter
-      // takes the default answer given as true.
-      if (v_roots.Count > MANY_POINTS)
-      {
-        bool ok = true;
-        Result answer = RhinoGet.GetBool(L.STR("Proceed with {0}", v_roots.Count), true, "No", "Yes", ref ok);
-        // An Escape or other failed answer is passed straight back, while Nothing takes the
-        // default.
-        if (answer != Result.Success && answer != Result.Nothing)
-          return answer;
-        if (!ok)
-          return Result.Cancel;
       }
 
       RhinoApp.SetCommandPrompt(L.STR("Projecting points"));
@@ -497,7 +502,8 @@ namespace galvaVex.MeshCommands
           OptionDouble o_angle_max = new OptionDouble(settings.AngleMax, settings.AngleMin,
               100.0 + 20.0);
           OptionDouble o_angle_min = new OptionDouble(settings.AngleMin, 0.0, settings.AngleMax);
-          OptionDouble o_space = new OptionDouble(settings.Space, true, 0.0);
+          // Space cannot go below the model tolerance either, since the grid divides by it.
+          OptionDouble o_space = new OptionDouble(settings.Space, true, tol);
 
           GetOption opt = new GetOption();
           opt.SetCommandPrompt(L.STR("Lawn grass options"));
@@ -536,13 +542,14 @@ namespace galvaVex.MeshCommands
       // so the only real task here is to make sure the curves all lie in one
       // flat plane.
       List<Curve> planar = new List<Curve>(v_boundaries.Count);
-      // Curves that are already planar keep their own plane, so the finished region mesh is also
-      // flattened. This puts every region onto z = 0, where InsidePoints tests its grid.
+      // Curves not lying in the world XY plane are projected onto it, so an outline and its holes
+      // at other heights meet in one plane; the finished region mesh is also flattened. This puts
+      // every region onto z = 0, where InsidePoints tests its grid.
       Transform flatten = Transform.PlanarProjection(Plane.WorldXY);
       foreach (Curve c in v_boundaries)
       {
         Curve copy = c.DuplicateCurve();
-        if (!copy.IsPlanar(tol))
+        if (!copy.IsInPlane(Plane.WorldXY, tol))
           copy.Transform(flatten);
         planar.Add(copy);
       }
