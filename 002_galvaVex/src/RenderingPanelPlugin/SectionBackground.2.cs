@@ -417,7 +417,7 @@ namespace galvaVex.RenderingPanelPlugin
                 if (_defaultMaterial != null)
                 {
                     _defaultMaterial.DynamicIcon(new System.Drawing.Size(64, 32), out System.Drawing.Bitmap image, Rhino.Render.DynamicIconUsage.MaterialSwatch);
-                    _defaultMaterialIcon = image.ToEto();
+                    _defaultMaterialIcon = image?.ToEto();
                 }
             }
 
@@ -437,7 +437,7 @@ namespace galvaVex.RenderingPanelPlugin
                 doc_material.DynamicIcon(new System.Drawing.Size(64, 32), out System.Drawing.Bitmap image, Rhino.Render.DynamicIconUsage.MaterialSwatch);
                 materialList.Add(new MaterialItem()
                 {
-                    Image = image.ToEto(),
+                    Image = image?.ToEto(),
                     Name = doc_material.DisplayName,
                     Material = doc_material
                 });
