@@ -104,7 +104,7 @@ namespace galvaVex.RenderingPanelPlugin
             var delayTimer = new UITimer { Interval = 0.1 };
             delayTimer.Elapsed += (p_sender_, p_e) =>
             {
-                if (RhinoDoc.ActiveDoc.Views.ActiveView != null)
+                if (RhinoDoc.ActiveDoc?.Views.ActiveView != null)
                 {
                     delayTimer.Stop();
                     this.LoadComponentsValue();
