@@ -171,9 +171,10 @@ namespace galvaVex.SolidCommands
 
             foreach (var pair in brepToFace)
             {
-                // Objects that are not a Brep are skipped, so they add no faces and no remaining
-                // solid, but they are still deleted further down.
-                var brep = rhinoObjectCache[pair.Key].Geometry as Brep;
+                // Extrusions are converted to a Brep. Other objects that are not a Brep are skipped,
+                // so they add no faces and no remaining solid, but they are still deleted further down.
+                var geometry = rhinoObjectCache[pair.Key].Geometry;
+                var brep = geometry as Brep ?? (geometry as Extrusion)?.ToBrep();
                 if (brep == null)
                     continue;
 
