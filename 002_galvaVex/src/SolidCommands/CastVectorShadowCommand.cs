@@ -215,9 +215,9 @@ namespace galvaVex.SolidCommands
             var curves = new List<Curve>();
             foreach (var brep in casters)
             {
-                // Boundary silhouettes are taken per caster, so overlapping casters give separate
-                // loops, which are merged later where coplanar.
-                var sils = Silhouette.Compute(brep, SilhouetteType.Boundary, view, tol, angle);
+                // Projecting and boundary silhouettes are taken per caster, so overlapping casters
+                // give separate loops, which are merged later where coplanar.
+                var sils = Silhouette.Compute(brep, SilhouetteType.Projecting | SilhouetteType.Boundary, view, tol, angle);
                 // A caster without silhouettes is skipped; only an empty total stops the command.
                 if (sils is null) { continue; }
                 foreach (var sil in sils)
