@@ -329,7 +329,7 @@ namespace galvaVex.SurfaceCommands
     {
       // Uses the current culture's number format, so the decimal separator follows the user's
       // locale.
-      var text = Math.Round(f_distance, n_digits).ToString();
+      var text = Math.Round(f_distance, Math.Min(n_digits, 15)).ToString();
 
       // The line and the dot are grouped so they move together; a Guid that failed to add is left
       // out of the group and the selection.
