@@ -367,9 +367,11 @@ namespace galvaVex.TransformCommands
         // 면의 UV 원점에서 따온 평면. “평면 바닥”을 원점에 놓기 위해, 그리고 그 방향이 회전의 기준이 된다.
         private static bool Frame(BrepFace face, out Plane plane)
         {
-            // The frame normal follows the face's surface normal and ignores face orientation.
-            // Depending on that, a solid can end up resting on XY or hanging below it.
-            return face.FrameAt(face.Domain(0).Min, face.Domain(1).Min, out plane) && plane.IsValid;
+            // The frame normal follows the face's surface normal. For a solid it is turned to point
+            // into the solid, so the solid rests on XY rather than hanging below it.
+            if (!face.FrameAt(face.Domain(0).Min, face.Domain(1).Min, out plane) || !plane.IsValid) return false;
+            if (face.Brep != null && face.Brep.IsSolid && !face.OrientationIsReversed) plane.Flip();
+            return true;
         }
 
         // 면 테두리에서 가장 긴 모서리.

@@ -19,6 +19,7 @@ namespace Rhino.Geometry
 
         internal BrepFace(Brep brep, Surface surface) { m_brep = brep; m_inner = surface; }
 
+        public Brep Brep => m_brep;
         public int FaceIndex => m_index;
         public bool OrientationIsReversed { get => m_reversed; set => m_reversed = value; }
         public BrepLoop OuterLoop => m_loops.FirstOrDefault(l => l.m_type == BrepLoopType.Outer);

@@ -129,6 +129,13 @@ namespace Rhino.Geometry
             return true;
         }
 
+        /// Swaps the X and Y axes and reverses Z, so the frame stays right-handed.
+        public void Flip()
+        {
+            var x = m_xaxis;
+            m_xaxis = m_yaxis; m_yaxis = x; m_zaxis = -m_zaxis;
+        }
+
         public bool Equals(Plane other) => this == other;
         public override bool Equals(object obj) => obj is Plane p && this == p;
         public override int GetHashCode() => m_origin.GetHashCode() ^ (m_xaxis.GetHashCode() * 31) ^ (m_yaxis.GetHashCode() * 17) ^ (m_zaxis.GetHashCode() * 7);
