@@ -370,8 +370,8 @@ namespace galvaVex.TransformCommands
                 // Both turns are applied with redraw off so the two groups appear to move in one
                 // step. Each group turns about its own axis, from its own reference point to the
                 // same meeting point.
-                Turn(doc, li_1, cp_1, line_1.To, pt_1, meet);
-                Turn(doc, li_2, cp_2, line_2.To, pt_2, meet);
+                Turn(doc, li_1, cp_1, cp_1 + line_1.Direction, pt_1, meet);
+                Turn(doc, li_2, cp_2, cp_2 + line_2.Direction, pt_2, meet);
                 doc.Views.RedrawEnabled = true;
 
                 return Result.Success;
