@@ -288,7 +288,7 @@ namespace galvaVex.Utilities
         if (brep == null)
         {
           if (shape is Extrusion extrusion) brep = extrusion.ToBrep();
-          if (shape is Surface surface) brep = Brep.CreateFromSurface(surface);
+          else if (shape is Surface surface) brep = Brep.CreateFromSurface(surface);
         }
         if (brep == null) return null;
 
@@ -334,8 +334,8 @@ namespace galvaVex.Utilities
         return layers;
       }
 
-      /// <remarks>Each triangle joins the layers whose middle lies from its lowest z up to, but not
-      /// including, its highest z: only those middles can cut it.</remarks>
+      /// <remarks>Each triangle joins the layers whose middle lies from its lowest z up to and
+      /// including its highest z: only those middles can cut it.</remarks>
       public List<int>[] Members(Soup soup)
       {
         List<int>[] members = new List<int>[Count];
@@ -351,9 +351,9 @@ namespace galvaVex.Utilities
           // match.
           int first = Array.BinarySearch(Middle, f_low);
           if (first < 0) first = ~first;
-          for (; first < Count; first++) //every layer whose middle is below the triangle's top
+          for (; first < Count; first++) //every layer whose middle is at or below the triangle's top
           {
-            if (Middle[first] >= f_high) break;
+            if (Middle[first] > f_high) break;
             members[first].Add(tri);
           }
         }
