@@ -326,10 +326,15 @@ namespace galvaVex.mkCommands
             double bboxDiag = bbox.Diagonal.Length;
             double projSize = curveCenter_ci.DistanceTo(targetPoint);
             Vector3d brepDir = targetPoint - curveCenter_ci;
+            if (projSize <= doc.ModelAbsoluteTolerance)
+            {
+              brepDir = direction;
+              projSize = brepDir.Length;
+            }
             // Scales the vector so its length is (projSize + bboxDiag) * 5. Example: projSize 2
             // and bboxDiag 4 give an extrusion length of 30, so the cutters pass well through the
-            // body. If the target point coincides with the curve center, projSize is 0 and the
-            // division is by zero.
+            // body. If the target point coincides with the curve center, the chosen direction is
+            // used in its place.
             brepDir *= ((projSize + bboxDiag) / projSize) * 5.0;
 
             Curve offsetCurve = curv;
