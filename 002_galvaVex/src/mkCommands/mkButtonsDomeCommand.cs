@@ -260,12 +260,18 @@ namespace galvaVex.mkCommands
                             // lies in.
                             double dCurveMaxLen = crvBBox.Max.X - crvBBox.Min.X;
                             double dCurveHeight = a.DistanceTo(b);
+                            // A curve whose centroid lies on the body gives no distance to scale
+                            // by, and is counted and skipped for this body.
+                            if (dCurveHeight <= doc.ModelAbsoluteTolerance)
+                            {
+                                skippedCount++;
+                                continue;
+                            }
                             // The extrusion vector points from the centroid toward the body, with
                             // length 5 × (distance + curve width). For example, a distance of 2
                             // and a width of 10 give a factor of (12/2)×5 = 30, so the vector is
                             // 60 long. This keeps extrusions and projection lines long enough to
-                            // pass through the body. A distance of zero makes this division
-                            // undefined.
+                            // pass through the body.
                             Vector3d dirSurface = (b - a) * (((dCurveHeight + dCurveMaxLen) / dCurveHeight) * 5);
 
                             Curve crvForSurface = crv;
@@ -275,6 +281,10 @@ namespace galvaVex.mkCommands
                             if (dOffset != 0 && crv.TryGetPlane(out Plane curvePlane))
                             {
                                 var offsets = crv.Offset(curvePlane, dOffset, doc.ModelAbsoluteTolerance, CurveOffsetCornerStyle.Round);
+                                if (offsets != null && offsets.Length > 0 && crv.Contains(offsets[0].PointAtStart, curvePlane, doc.ModelAbsoluteTolerance) == PointContainment.Inside)
+                                {
+                                    offsets = crv.Offset(curvePlane, -dOffset, doc.ModelAbsoluteTolerance, CurveOffsetCornerStyle.Round);
+                                }
                                 if (offsets != null && offsets.Length > 0)
                                 {
                                     crvForSurface = offsets[0];

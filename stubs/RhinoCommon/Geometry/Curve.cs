@@ -450,6 +450,18 @@ namespace Rhino.Geometry
             return InPolygon(poly, q.X, q.Y);
         }
 
+        /// <summary>Where a point lies against this closed curve, seen in the plane.</summary>
+        public PointContainment Contains(Point3d testPoint, Plane plane, double tolerance)
+        {
+            if (!IsClosed || !testPoint.IsValid) return PointContainment.Unset;
+            if (Encloses(testPoint, plane, tolerance)) return PointContainment.Inside;
+            // Encloses is false on the curve too, so the curve is told apart by its distance in the plane
+            var q = K.ToPlane(plane, testPoint);
+            var onc = K.ToPlane(plane, Eval(ClosestParam(testPoint)));
+            double d = Math.Sqrt((onc.X - q.X) * (onc.X - q.X) + (onc.Y - q.Y) * (onc.Y - q.Y));
+            return d <= Math.Max(tolerance, 1e-12) ? PointContainment.Coincident : PointContainment.Outside;
+        }
+
         internal static bool InPolygon(IList<Point3d> poly, double x, double y)
         {
             bool inside = false;

@@ -10,4 +10,5 @@ namespace Rhino.Geometry
     public enum IsoStatus { None = 0, X = 1, Y = 2, West = 3, South = 4, East = 5, North = 6 }
     public enum BrepSolidOrientation { Unknown = 2, None = 0, Outward = 1, Inward = -1 }
     public enum PointFaceRelation { Exterior = 0, Interior = 1, Boundary = 2 }
+    public enum PointContainment { Unset = 0, Inside = 1, Outside = 2, Coincident = 3 }
 }
