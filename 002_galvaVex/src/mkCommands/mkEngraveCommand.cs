@@ -252,16 +252,22 @@ namespace galvaVex.mkCommands
                             double subD = bbox.Max.X - bbox.Min.X;
                             double dist = startPt.DistanceTo(projPt);
                             Vector3d extrudeVec = projPt - startPt;
+                            if (dist <= doc.ModelAbsoluteTolerance)
+                            {
+                                extrudeVec = direction;
+                                dist = direction.Length;
+                            }
                             // Scale the stretch so the cutter runs past the projected point: (dist
                             // + subD) / dist lengthens the vector by the profile's X extent, and
                             // the factor 5 stretches it further. With dist 2 and an X extent of 10
-                            // the vector becomes 30 times its length, 60 units. If dist is 0 the
-                            // division yields a non-finite vector.
+                            // the vector becomes 30 times its length, 60 units. If the projected
+                            // point coincides with the start point, the chosen direction is used in
+                            // its place.
                             extrudeVec *= (dist + subD) / dist * 5.0;
                             var cutter = GadgetUtilities.ExtrudePlanarBrep(profile, extrudeVec, doc.ModelAbsoluteTolerance);
                             if (cutter != null)
                             {
-                                Vector3d offsetDir = extrudeVec; offsetDir.Unitize();
+                                Vector3d offsetDir = -extrudeVec; offsetDir.Unitize();
                                 var offsetV = offsetDir * height;
 
                                 if (height > 0)
@@ -271,7 +277,7 @@ namespace galvaVex.mkCommands
                                     if (intersectBreps != null && intersectBreps.Length > 0)
                                     {
                                         // The shrunk intersection piece is moved by the signed
-                                        // height along the extrude direction, then unioned back. A
+                                        // height against the extrude direction, then unioned back. A
                                         // positive height therefore raises the region of the body
                                         // under the outline.
                                         var modIntersect = GadgetUtilities.ShrinkTrimmedPolySurface(intersectBreps[0]);
