@@ -340,6 +340,11 @@ namespace galvaVex.mkCommands
                             double ampLength = brep.GetBoundingBox(false).Diagonal.Length; // 브렙면 길이(Diagonal)
                             double DtoIP = brepCenter.DistanceTo(closestPoint);
                             Vector3d extendedVec = closestPoint - brepCenter;
+                            if (DtoIP <= doc.ModelAbsoluteTolerance)
+                            {
+                                extendedVec = direction;
+                                DtoIP = direction.Length;
+                            }
                             // 여유분의 추가 여유 감안하여 비율 조정
                             extendedVec = extendedVec * ((DtoIP + ampLength) / DtoIP)*5;
 
@@ -372,11 +377,15 @@ namespace galvaVex.mkCommands
                                 joinResults.Add(clonePs);
                                 foreach (var dfs in retopoedPs.Faces.Select(f => f.DuplicateFace(false)).ToArray())
                                 {
-                                    // Every join starts again from the unchanged clonePs, so each
-                                    // face is tested alone; a face that joins is not added to the
-                                    // document, and only faces that fail to join are added.
-                                    Brep[] joinedBreps = Brep.JoinBreps(new Brep[] { clonePs, dfs }, doc.ModelAbsoluteTolerance);
-                                    if (joinedBreps == null || joinedBreps.Length != 1)
+                                    // Each face is joined to the result so far; a face that joins
+                                    // becomes part of that result, and faces that fail to join are
+                                    // added as separate objects.
+                                    Brep[] joinedBreps = Brep.JoinBreps(new Brep[] { joinResults[0], dfs }, doc.ModelAbsoluteTolerance);
+                                    if (joinedBreps != null && joinedBreps.Length == 1)
+                                    {
+                                        joinResults[0] = joinedBreps[0];
+                                    }
+                                    else
                                     {
                                         // 합치기 실패 시 면을 개별 객체로 추가
                                         // 객체 생성 시 속성 설정
@@ -393,6 +402,7 @@ namespace galvaVex.mkCommands
                                         doc.Objects.AddBrep(dfs, attrs);
                                     }
                                 }
+                                doc.Objects.AddBrep(joinResults[0]);
                             }
                         }
                     }
