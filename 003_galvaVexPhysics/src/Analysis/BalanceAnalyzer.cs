@@ -136,9 +136,9 @@ namespace galvaVex.Physics.Analysis
 
             var v_stability_options = StabilityOptionsFor(p_options);
 
-            // With a single body the shared ground result is reused for its contact, keeping its
-            // lowest height and penetration depth.
-            var v_custom = v_entries.Count == 1 ? Rebase(v_ground, v_result.GroundPlane) : null;
+            // With a single body made of exactly the input objects, the shared ground result is
+            // reused for its contact, keeping its lowest height and penetration depth.
+            var v_custom = v_entries.Count == 1 && SameObjects(v_entries[0].Objects, v_objects) ? Rebase(v_ground, v_result.GroundPlane) : null;
 
             p_progress?.Invoke(v_total, v_total, GL.STR("Progress contact"));
 
@@ -249,6 +249,17 @@ namespace galvaVex.Physics.Analysis
                 PenetrationDepth = p_shared.PenetrationDepth,
                 IsValid = true,
             };
+        }
+
+        private static bool SameObjects(IList<RhinoObject> p_first, IList<RhinoObject> p_second)
+        {
+            var v_first_ids = new HashSet<Guid>();
+            foreach (var v_object in p_first)
+                if (v_object != null) v_first_ids.Add(v_object.Id);
+            var v_second_ids = new HashSet<Guid>();
+            foreach (var v_object in p_second)
+                if (v_object != null) v_second_ids.Add(v_object.Id);
+            return v_first_ids.SetEquals(v_second_ids);
         }
 
         /// <summary>
