@@ -103,13 +103,15 @@ namespace galvaVex.Physics.Solvers
             // with standard gravity the factor is 100.
             double f_newtonToEngine = p_options.Gravity * f_scale / 9.80665;
             List<Track> v_tracks = new List<Track>();
+            List<Track> v_slots = new List<Track>();
             for (int n = 0; n < v_bodies.Count; n++)
             {
                 Track v_track = AddBody(v_world, v_bodies[n], p_ground, f_scale);
+                v_slots.Add(v_track);
                 if (v_track == null)
                 {
-                    // A body with no usable mesh gets no track, so the tracks no longer line up
-                    // index for index with the input bodies.
+                    // A body with no usable mesh gets no track; its slot keeps an empty trajectory,
+                    // so the result still lines up index for index with the input bodies.
                     continue;
                 }
                 // The loads list may be shorter than the body list; bodies past its end simply get
@@ -149,9 +151,9 @@ namespace galvaVex.Physics.Solvers
             Integrate(v_world, v_tracks, p_options, f_scale, p_progress, p_cancel);
             v_world.Dispose();
 
-            foreach (Track v_track in v_tracks)
+            foreach (Track v_track in v_slots)
             {
-                v_trajectories.Add(v_track.Trajectory);
+                v_trajectories.Add(v_track != null ? v_track.Trajectory : new TippingTrajectory());
             }
             return v_trajectories;
         }
@@ -824,9 +826,10 @@ namespace galvaVex.Physics.Solvers
 
             if (!p_track.Moved)
             {
-                // Measured from the original centre of mass, so a body that moves and returns near
-                // its start stays unmoved.
-                if (((v_position - v_com)).Length > p_track.MovedThreshold)
+                // Measured from the starting centre of mass after any drop, so a body that moves and
+                // returns near its start stays unmoved.
+                Point3d v_start = new Point3d(p_track.Start.X / f_scale, p_track.Start.Y / f_scale, p_track.Start.Z / f_scale);
+                if (((v_position - v_start)).Length > p_track.MovedThreshold)
                 {
                     p_track.Moved = true;
                 }
