@@ -344,7 +344,7 @@ namespace galvaVex.Physics.Solvers
         }
         /// <summary>
         /// Intersects the line of action of weight plus loads with the support plane. This fails if
-        /// the net force is zero or lies parallel to the plane.
+        /// the net force is zero, lies parallel to the plane or points away from it.
         /// </summary>
         private static bool TryResultant(Point3d p_center, double f_weight, Plane p_plane, Vector3d p_up, IList<ExternalLoad> v_loads, out Point2d p_result)
         {
@@ -369,7 +369,7 @@ namespace galvaVex.Physics.Solvers
             // This is the point on the line of action nearest the centre: (F × M) / |F|².
             Point3d line_point = p_center + Vector3d.CrossProduct(applied, moment) / square;
             double normal = applied * p_up;
-            if (Math.Abs(normal) <= RhinoMath.ZeroTolerance)
+            if (normal >= -RhinoMath.ZeroTolerance)
             {
                 return false;
             }
