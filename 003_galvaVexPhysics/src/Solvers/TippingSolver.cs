@@ -618,9 +618,9 @@ namespace galvaVex.Physics.Solvers {
       // found as (F x M) / |F|^2.
       Point3d origin = p_center + Vector3d.CrossProduct(force, moment) / along;
       double tDown = force * p_up;
-      // A resultant lying in the ground plane never crosses it, which means the body slides or
-      // lifts.
-      if (Math.Abs(tDown) <= RhinoMath.ZeroTolerance) return false;
+      // A resultant with no downward component never presses on the ground, which means the body
+      // slides or lifts.
+      if (tDown >= -RhinoMath.ZeroTolerance) return false;
       // t is measured from the line origin along the force, and the hit point is where that line
       // meets the ground plane.
       double t = (p_plane.Origin - origin) * p_up / tDown;
