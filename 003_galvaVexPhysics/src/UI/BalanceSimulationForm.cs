@@ -182,7 +182,8 @@ namespace galvaVex.Physics.UI
 
 			private static string Format(double f_x, double f_y, double f_z, string s_format)
 			{
-				return f_x.ToString(s_format) + ", " + f_y.ToString(s_format) + ", " + f_z.ToString(s_format);
+				return f_x.ToString(s_format, CultureInfo.InvariantCulture) + ", " + f_y.ToString(s_format, CultureInfo.InvariantCulture)
+				   + ", " + f_z.ToString(s_format, CultureInfo.InvariantCulture);
 			}
 
 			private static bool TryParse(string s_text, out double f_x, out double f_y, out double f_z)
@@ -195,7 +196,7 @@ namespace galvaVex.Physics.UI
 				string[] v_parts = s_text.Split(',');
 				if(v_parts.Length != 3)
 					return false;
-				CultureInfo v_culture = CultureInfo.CurrentCulture;
+				CultureInfo v_culture = CultureInfo.InvariantCulture;
 				return double.TryParse(v_parts[0].Trim(), System.Globalization.NumberStyles.Float, v_culture, out f_x)
 				   && double.TryParse(v_parts[1].Trim(), System.Globalization.NumberStyles.Float, v_culture, out f_y)
 				   && double.TryParse(v_parts[2].Trim(), System.Globalization.NumberStyles.Float, v_culture, out f_z);
@@ -2423,8 +2424,8 @@ namespace galvaVex.Physics.UI
 				if(v_trajectory.Moved && !v_trajectory.FinalTransform.Equals(Transform.Identity))
 				{
 					b_anyMotion = true;
-					// A body that returned upright counts as moved but not as overturned.
-					if(v_trajectory.Outcome != TippingOutcome.ReturnedUpright)
+					// A body that returned upright or never started counts as moved but not as overturned.
+					if(v_trajectory.Outcome == TippingOutcome.Overturned)
 						n_overturned++;
 				}
 			}
@@ -2442,7 +2443,10 @@ namespace galvaVex.Physics.UI
 			if(v_options.SustainedLoad && LoadedStillAccelerating(v_perBody, v_options.RestSpeed))
 				v_text.AppendLine("  · " + GL.STR("Collapse sustained"));
 			// A gap under the bodies that closed before the motion.
-			double f_preDrop = v_trajectories.Count > 0 ? v_trajectories[0].PreDropDistance : 0.0;
+			// The solver records it on one trajectory, which need not be the first.
+			double f_preDrop = 0.0;
+			foreach(TippingTrajectory v_run in v_trajectories)
+				f_preDrop = Math.Max(f_preDrop, v_run.PreDropDistance);
 			if(f_preDrop > 0.0)
 				v_text.AppendLine("  · " + GL.STR("Dropped before animating", f_preDrop.ToString("F3")));
 			int n_fixed = 0;
