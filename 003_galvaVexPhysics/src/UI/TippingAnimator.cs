@@ -29,6 +29,7 @@ namespace galvaVex.Physics.UI
         private readonly RhinoDoc _doc;
         private readonly PhysicsConduit _conduit;
         private readonly List<Track> _tracks = new List<Track>();
+        private int _added;
         private UITimer _timer;
         private readonly Stopwatch _clock = new Stopwatch();
         private double _speed = 1.0;
@@ -58,9 +59,11 @@ namespace galvaVex.Physics.UI
         public void Add(TippingTrajectory p_trajectory)
         {
             // Empty trajectories are never stored, so Start, BeginManual and JumpToEnd can always
-            // read Frames[0] and the last frame.
+            // read Frames[0] and the last frame. Each track keeps its place in the Add order, so a
+            // step still names its own trajectory when an empty one before it was left out.
+            int n_slot = _added++;
             if (p_trajectory == null || p_trajectory.Frames.Count == 0) { return; }
-            _tracks.Add(new Track { Trajectory = p_trajectory });
+            _tracks.Add(new Track { Trajectory = p_trajectory, Slot = n_slot });
             if (p_trajectory.Duration > Duration) { Duration = p_trajectory.Duration; }
         }
 
@@ -92,8 +95,8 @@ namespace galvaVex.Physics.UI
 
         // Moves the animation to a given time -- the dialog's frame slider.
         //
-        // Returns whether any track is still running. This is a forward index
-        // advance rather than a search: trajectories are monotonic in time.
+        // Returns whether any track is still running. This is an index walk from
+        // the current frame rather than a search: trajectories are monotonic in time.
         public bool SeekTo(double f_time)
         {
             bool v_running = false;
@@ -101,11 +104,15 @@ namespace galvaVex.Physics.UI
             {
                 Track t = _tracks[i];
                 List<TippingFrame> v_frames = t.Trajectory.Frames;
-                // The index only moves forward. Seeking to an earlier time leaves each track on
-                // its current frame; only Start or BeginManual rewind to frame 0.
+                // The index moves forward or back to the last frame at or before the requested
+                // time, never before frame 0.
                 while (t.Index + 1 < v_frames.Count && v_frames[t.Index + 1].Time <= f_time)
                 {
                     t.Index++;
+                }
+                while (t.Index > 0 && v_frames[t.Index].Time > f_time)
+                {
+                    t.Index--;
                 }
                 Advance(i, t, v_frames[t.Index]);
                 if (t.Index + 1 < v_frames.Count) { v_running = true; }
@@ -225,7 +232,7 @@ namespace galvaVex.Physics.UI
             {
                 v_handler(this, new TippingStepEventArgs
                 {
-                    TrackIndex = n_index,
+                    TrackIndex = p_track.Slot,
                     Delta = v_delta,
                     Frame = p_frame
                 });
@@ -235,6 +242,7 @@ namespace galvaVex.Physics.UI
         private sealed class Track
         {
             public TippingTrajectory Trajectory;
+            public int Slot;
             public int Index;
             /// <summary>
             /// This starts at identity, so a track's first posted delta is its frame's whole

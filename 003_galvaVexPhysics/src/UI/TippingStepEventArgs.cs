@@ -10,7 +10,7 @@ namespace galvaVex.Physics.UI;
 /// </summary>
 public class TippingStepEventArgs : EventArgs {
   /// <summary>
-  /// Identifies the animator track this step belongs to.
+  /// Identifies the trajectory this step belongs to, by its place in the animator's Add order.
   /// </summary>
   public int TrackIndex;
   public Transform Delta = Transform.Identity;
