@@ -16,6 +16,7 @@ namespace ZensaVan.EtoCommonLib.Contorls
         private int? _oldIndex = null;
         private string _oldKey = null;
         private Object _oldValue = null;
+        private bool _isSetting = false;
 
         #endregion
 
@@ -76,19 +77,28 @@ namespace ZensaVan.EtoCommonLib.Contorls
         {
             // Stored before assigning, so the event raised by the assignment is swallowed.
             _oldIndex = n_value;
-            SelectedIndex = _oldIndex.Value;
+            _isSetting = true;
+            try { SelectedIndex = _oldIndex.Value; }
+            finally { _isSetting = false; }
+            UpdateOld();
         }
 
         public void SetKey(string s_value)
         {
             _oldKey = s_value;
-            SelectedKey = _oldKey;
+            _isSetting = true;
+            try { SelectedKey = _oldKey; }
+            finally { _isSetting = false; }
+            UpdateOld();
         }
 
         public void SetValue(Object p_value)
         {
             _oldValue = p_value;
-            SelectedValue = _oldValue;
+            _isSetting = true;
+            try { SelectedValue = _oldValue; }
+            finally { _isSetting = false; }
+            UpdateOld();
         }
 		#endregion
 
@@ -96,7 +106,7 @@ namespace ZensaVan.EtoCommonLib.Contorls
 
 		private void OnRadioButtonList_IndexChanged(object p_sender, EventArgs p_e)
         {
-            if (IsIndexChanged() == false)
+            if (_isSetting || IsIndexChanged() == false)
                 return;
             UpdateOld();
             UserIndexChanged?.Invoke(this, p_e);
@@ -104,7 +114,7 @@ namespace ZensaVan.EtoCommonLib.Contorls
 
         private void OnRadioButtonList_KeyChanged(object p_sender, EventArgs p_e)
 		{
-			if (IsKeyChanged() == false)
+			if (_isSetting || IsKeyChanged() == false)
 				return;
 			UpdateOld();
 			UserKeyChanged?.Invoke(this, p_e);
@@ -112,7 +122,7 @@ namespace ZensaVan.EtoCommonLib.Contorls
 
 		private void OnRadioButtonList_ValueChanged(object p_sender, EventArgs p_e)
 		{
-			if (IsValueChanged() == false)
+			if (_isSetting || IsValueChanged() == false)
 				return;
 			UpdateOld();
 			UserValueChanged?.Invoke(this, p_e);
