@@ -62,8 +62,8 @@ namespace ZensaVan.EtoCommonLib.Contorls
         {
             try
             {
-                var dValue = double.Parse(p_e.NewText);
-                if (dValue < MinValue || MaxValue < dValue)
+                var nValue = int.Parse(p_e.NewText);
+                if (nValue < MinValue || MaxValue < nValue)
                     p_e.Cancel = true;
             }
             catch

@@ -50,7 +50,7 @@ namespace ZensaVan.EtoCommonLib.Contorls
             {
                 // Any edit whose resulting text fails to parse is cancelled, including empty text.
                 // With the defaults 0 to 100, typing "150" is also rejected.
-                double n = Double.Parse(event_args.NewText);
+                int n = Int32.Parse(event_args.NewText);
 
                 if (n < MinValue || MaxValue < n)
                 {
