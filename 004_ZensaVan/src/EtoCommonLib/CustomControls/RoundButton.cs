@@ -77,6 +77,14 @@ namespace ZensaVan.EtoCommonLib.CustomControls
             Invalidate();
         }
 
+        protected override void OnMouseUp(MouseEventArgs p_e)
+        {
+            base.OnMouseUp(p_e);
+
+            if (p_e.Buttons == MouseButtons.Primary && new RectangleF(0, 0, Width, Height).Contains(p_e.Location))
+                OnClick(EventArgs.Empty);
+        }
+
         protected virtual void OnClick(EventArgs p_e)
         {
             // Click - invoke the event
