@@ -33,7 +33,7 @@ namespace ZensaVan.Tests
             Assert.Equal(new Point3d(10, 0, 0), ((Curve)v_doc.Objects.FindId(v_line.Id).Geometry).PointAtStart);
 
             // One object, and an invalid vector that becomes no move at all.
-            Assert.Same(v_pt, RCL.MoveObject(v_pt, new Vector3d(0, 0, 1)));
+            Assert.Equal(new Point3d(11, 2, 4), ((Rhino.Geometry.Point)RCL.MoveObject(v_pt, new Vector3d(0, 0, 1)).Geometry).Location);
             RCL.MoveObject(v_doc.Objects.FindId(v_pt.Id), Vector3d.Unset);
             Assert.Equal(new Point3d(11, 2, 4), Location(v_doc, v_pt));
         }
@@ -45,7 +45,7 @@ namespace ZensaVan.Tests
             var v_pt = AddPoint(1, 1, 1);
 
             var v_done = RCL.TransformObjects(new List<RhinoObject> { v_pt }, Transform.Translation(0, 0, 5), true);
-            Assert.Single(v_done);
+            Assert.Equal(new Point3d(1, 1, 6), ((Rhino.Geometry.Point)Assert.Single(v_done).Geometry).Location);
             Assert.Equal(2, v_doc.Objects.Count);
             Assert.Equal(new Point3d(1, 1, 1), Location(v_doc, v_pt));
             Assert.Contains(v_doc.Objects, o => ((Rhino.Geometry.Point)o.Geometry).Location == new Point3d(1, 1, 6));

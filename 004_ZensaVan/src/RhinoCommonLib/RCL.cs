@@ -231,7 +231,7 @@ namespace ZensaVan.RhinoCommonLib
                 var newId = RhinoDoc.ActiveDoc.Objects.Transform(obj.Id, p_transform, !b_copy);
                 if (newId != Guid.Empty)
                 {
-                    newObjs.Add(obj);
+                    newObjs.Add(RhinoDoc.ActiveDoc.Objects.FindId(newId));
                 }
             }
 
