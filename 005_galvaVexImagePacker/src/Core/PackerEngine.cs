@@ -295,7 +295,7 @@ namespace galvaVex.ImagePacker.Core
             // Order matters: every step skips a source path an earlier step already registered, so
             // embedded copies win over bitmap-table copies, and both win over copying a linked
             // file.
-            ExportEmbeddedFiles(p_doc, s_exportDir, rls_onlyFileNames, prl_result, dic_byFullPath, dic_byFileName, rhs_takenNames);
+            bool b_embeddedSaved = ExportEmbeddedFiles(p_doc, s_exportDir, rls_onlyFileNames, prl_result, dic_byFullPath, dic_byFileName, rhs_takenNames);
             ExportBitmapTable(p_doc, s_exportDir, rls_onlyFileNames, prl_result, dic_byFullPath, dic_byFileName, rhs_takenNames);
             ExportLinkedFiles(p_doc, s_exportDir, rls_onlyFileNames, prl_result, dic_byFullPath, dic_byFileName, rhs_takenNames);
 
@@ -332,8 +332,9 @@ namespace galvaVex.ImagePacker.Core
                     b_noneCanWrite = true;
             }
 
-            // deleting is skipped when a file the document still points at, with the name of an exported image, is missing
-            bool b_delete = b_deleteEmbedded && !b_noneCanWrite;
+            // deleting is skipped when a file the document still points at, with the name of an exported image, is missing,
+            // or when an embedded file was not exported
+            bool b_delete = b_deleteEmbedded && !b_noneCanWrite && b_embeddedSaved;
 
             // The backup is made only when a delete will really happen; if it fails, the delete is
             // dropped rather than risking the only copy.
@@ -371,7 +372,8 @@ namespace galvaVex.ImagePacker.Core
         /// Saves every embedded file of the 3dm file through `File3dmEmbeddedFile.SaveToFile`,
         /// keeping the original name where it is free.
         /// </summary>
-        private static void ExportEmbeddedFiles(RhinoDoc p_doc,
+        /// <returns>False when reading the 3dm threw or an embedded file could not be saved.</returns>
+        private static bool ExportEmbeddedFiles(RhinoDoc p_doc,
                                                 string s_exportDir,
                                                 ICollection<string> p_only,
                                                 PackResult p_result,
@@ -379,13 +381,15 @@ namespace galvaVex.ImagePacker.Core
                                                 Dictionary<string, string> p_byFileName,
                                                 HashSet<string> p_takenNames)
         {
+            bool b_allSaved = true;
+
             // The 3dm on disk is read again, so embedded files added since the last save are not
             // seen.
             try
             {
                 using File3dm fl3_file = File3dm.Read(p_doc.Path);
                 if (fl3_file == null)
-                    return; // <- return
+                    return b_allSaved; // <- return
 
                 foreach (File3dmEmbeddedFile fle_file in fl3_file.EmbeddedFiles)
                 {
@@ -410,6 +414,7 @@ namespace galvaVex.ImagePacker.Core
                     if (!fle_file.SaveToFile(str_destination))
                     {
                         RhinoApp.WriteLine(GL.STR("ImagePacker: failed - {0}", str_path));
+                        b_allSaved = false;
                         continue; // <- continue
                     }
 
@@ -428,7 +433,10 @@ namespace galvaVex.ImagePacker.Core
             catch (Exception exc_e)
             {
                 p_result.Error = exc_e.Message;
+                b_allSaved = false;
             }
+
+            return b_allSaved;
         }
 
         /// <summary>
@@ -503,6 +511,20 @@ namespace galvaVex.ImagePacker.Core
                                               HashSet<string> p_takenNames)
         {
             string str_dir = NormalizeDir(s_exportDir);
+
+            // Files already in the export folder keep their names, so no copy may take them.
+            foreach (RenderContent rcn_content in ContentWalker.All(p_doc))
+            {
+                string str_inPlace = ContentWalker.FileOf(rcn_content);
+                if (str_inPlace != null && File.Exists(str_inPlace)
+                    && string.Equals(NormalizeDir(Path.GetDirectoryName(str_inPlace)), str_dir, StringComparison.OrdinalIgnoreCase))
+                {
+                    p_takenNames.Add(Path.GetFileName(str_inPlace));
+                    // and their name leads back to them, so the relink does not move them onto a renamed copy
+                    if (!p_byFileName.ContainsKey(Path.GetFileName(str_inPlace)))
+                        p_byFileName[Path.GetFileName(str_inPlace)] = str_inPlace;
+                }
+            }
 
             foreach (RenderContent rcn_content in ContentWalker.All(p_doc))
             {
