@@ -57,6 +57,7 @@ public class DialogMain : Form
     private Button     _closeBtn;
 
     private string _selectedDir = "";
+    private string _pickedDir   = "";
 
     //===============================================================
     #region initialization
@@ -299,6 +300,11 @@ public class DialogMain : Form
     private void OnSelectPathRadio_CheckedChanged(object? p_sender, EventArgs p_e)
     {
         _pathTxt.TextColor = HostUtils.RunningInDarkMode ? Colors.White : Colors.Black;
+
+        if (_selectPathRdo.Checked && !string.IsNullOrEmpty(_pickedDir))
+        {
+            SetPathText(_pickedDir);
+        }
     }
 
     //-------------------------------------------------------------------
@@ -310,6 +316,7 @@ public class DialogMain : Form
             return;
         }
 
+        _pickedDir = dlg.Directory ?? "";
         SetPathText(dlg.Directory);
         // Setting the radio after the path means its handler sees the chosen folder already in
         // place.
