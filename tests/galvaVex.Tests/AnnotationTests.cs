@@ -242,6 +242,40 @@ public class AnnotationTests
         Assert.Equal("False,True,True,True,True,True,True,True", UTL.GetSetting(s_ini, "addcallouts", "tableused", ""));
     }
 
+    [Fact]
+    public void Callout_table_keeps_each_weight_beside_its_part_after_a_reverse()
+    {
+        var doc = RhinoDoc.Create(null);
+        doc.ModelUnitSystem = UnitSystem.Millimeters;
+        string s_ini = Path.Combine(UTL.GalvaVexDirectory(), "galvaVex.ini");
+        UTL.SaveSetting(s_ini, "addcallouts", "tablecolumns", "Name,Weight");
+        UTL.SaveSetting(s_ini, "addcallouts", "tableused", "True,True,False,False,False,False,False,False");
+        UTL.SaveSetting(s_ini, "addcallouts", "reversesort", false);
+        var meshes = SITES.Take(2).Select(p => Cube(p.X, p.Y, 5)).ToList();
+        var ids = meshes.Select((m, i) => Add(doc, m, a => { a.Name = "P" + (i + 1); a.SetUserString("Density", (i + 1).ToString()); })).ToList();
+
+        var dialog = new AddCalloutsDialog(doc, meshes, ids, false, true, true);
+        var reverse = (CheckBox)typeof(AddCalloutsDialog).GetField("_reverse", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+        reverse.Checked = true;
+
+        double Row(string s_text) => doc.Objects.Select(o => o.Geometry).OfType<TextEntity>().Single(t => t.PlainText == s_text).Plane.Origin.Y;
+        Assert.Equal(Row("P1"), Row("1 g"), 6);
+        Assert.Equal(Row("P2"), Row("2 g"), 6);
+        dialog.AbortButton.PerformClick();
+        UTL.SaveSetting(s_ini, "addcallouts", "reversesort", false);
+    }
+
+    [Fact]
+    public void Block_weight_follows_the_instance_scale()
+    {
+        var doc = RhinoDoc.Create(null);
+        doc.ModelUnitSystem = UnitSystem.Millimeters;
+        var dense = Cube(0, 0, 5); dense.SetUserString("Density", "1");
+        int n_def = doc.InstanceDefinitions.Add("Scaled", "", Point3d.Origin, new GeometryBase[] { dense }, new[] { new ObjectAttributes() });
+        var id = doc.Objects.AddInstanceObject(n_def, Transform.Scale(Point3d.Origin, 2));
+        Assert.Equal(8.ToString(CultureInfo.CurrentCulture) + " g", PartsTable.WeightOf(doc, doc.Objects.FindId(id), Texts(), 2));
+    }
+
     static Localizer Texts()
     {
         var L = Localizer.Create();

@@ -340,6 +340,8 @@ public class CurveTests
         Assert.Equal(new Point3d(10, 0, 0), pieces[0][0]);
         Assert.Equal(new Point3d(10, 0, 0), pieces[3][1]);
         Assert.Contains(pieces, p => p[0] == Point3d.Origin);
+        // the seam vertex is a corner too
+        Assert.Equal(new[] { Point3d.Origin, new Point3d(10, 0, 0), new Point3d(10, 10, 0), new Point3d(0, 10, 0) }, PolylineSplitter.Corners(square, 45));
 
         var round = new Polyline(Enumerable.Range(0, 37).Select(i => new Point3d(Math.Cos(i * Math.PI / 18), Math.Sin(i * Math.PI / 18), 0)));
         round[36] = round[0];
@@ -462,6 +464,39 @@ public class CurveTests
         Assert.Equal(Rhino.Commands.Result.Nothing, rc);
         Assert.Equal(new[] { FullRound.NO_FULL_ROUND }, reports);
         Assert.Equal(3, doc.Objects.Count);
+    }
+
+    [Fact]
+    public void FilletCornerCutting_takes_the_clicked_end_even_on_its_end_parameter()
+    {
+        var line = Line(0, 0, 10, 0);
+        Assert.Equal(line.Domain.Min, (double)CallPrivate(typeof(FilletCornerCuttingCommand), "NearEnd", new object[] { line, line.Domain.Min }));
+        Assert.Equal(line.Domain.Max, (double)CallPrivate(typeof(FilletCornerCuttingCommand), "NearEnd", new object[] { line, line.Domain.Max }));
+    }
+
+    [Fact]
+    public void ArrowsByCrvs_lays_the_arrow_on_the_curve_under_a_moved_construction_plane()
+    {
+        Host.Start();
+        Type shape_type = typeof(ArrowsByCrvsCommand).GetNestedType("Shape", BindingFlags.NonPublic);
+        object shape = Activator.CreateInstance(shape_type);
+        foreach (var (s_field, v) in new (string, object)[] { ("Kind", 0), ("Side", 1), ("Line", 1.0), ("HeadWide", 3.0), ("HeadLong", 2.0) })
+            shape_type.GetField(s_field).SetValue(shape, v);
+        var cplane = Plane.WorldXY;
+        cplane.Origin = new Point3d(3, 4, 5);
+        BoundingBox Drawn(Plane p_plane)
+        {
+            var doc = RhinoDoc.Create(null);
+            CallPrivate(typeof(ArrowsByCrvsCommand), "Draw", new object[] { doc, Line(0, 0, 20, 0), shape, p_plane, false, 0.0, 0.001 });
+            return Assert.Single(doc.Objects.GetObjectList(ObjectType.AnyObject)).Geometry.GetBoundingBox(true);
+        }
+
+        // a construction plane parallel to world XY gives the same arrow on the curve
+        var box = Drawn(Plane.WorldXY);
+        Near(box.Min, Drawn(cplane).Min, 1e-6);
+        Near(box.Max, Drawn(cplane).Max, 1e-6);
+        Assert.Equal(0, box.Min.Z, 6);
+        Assert.Equal(0, box.Max.Z, 6);
     }
 
     [Fact]

@@ -335,6 +335,15 @@ public partial class EditSurfaceMeshTests
     }
 
     [Fact]
+    public void DistancePt2Objs_labels_a_dot_when_more_than_fifteen_digits_are_asked()
+    {
+        Host.Start();
+        var doc = RhinoDoc.Create(null);
+        Call(typeof(DistancePt2ObjsCommand), "Dot", doc, Point3d.Origin, new Point3d(0, 0, 4), 4.0, 16);
+        Assert.Equal("4", doc.Objects.Select(o => o.Geometry).OfType<TextDot>().Single().Text);
+    }
+
+    [Fact]
     public void ExtendSrf4Sides_trims_each_side_back_by_a_length_along_the_surface()
     {
         Type type = typeof(ExtendSrf4SidesCommand);

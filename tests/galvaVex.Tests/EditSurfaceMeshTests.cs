@@ -135,6 +135,22 @@ public partial class EditSurfaceMeshTests
     }
 
     [Fact]
+    public void ControlPoint2KinkSrf_keeps_the_weights_of_a_rational_surface()
+    {
+        Host.Start();
+        NurbsSurface s = Grid(6, 4, 3, 2);
+        s.Points.SetPoint(2, 1, Cp(s, 2, 1), 2.5);
+
+        var t = (NurbsSurface)Call(typeof(ControlPoint2KinkSrfCommand), "TransposeNurbsSurface", s);
+        foreach (var (u, v) in Samples(s))
+            Near(s.PointAt(u, v), t.PointAt(v, u));
+
+        var pieces = (List<NurbsSurface>)Call(ControlPoint2KinkSrfCommand.Instance, "DivideSrfAtPt", s, Cp(s, 3, 0));
+        Assert.Equal(2.5, pieces[0].Points.GetControlPoint(2, 1).Weight);
+        Assert.Equal(1.0, pieces[1].Points.GetControlPoint(0, 0).Weight);
+    }
+
+    [Fact]
     public void SymmetricDiagonalSrf_reverses_v_points_and_mirrors_the_v_knots()
     {
         Host.Start();
@@ -223,6 +239,16 @@ public partial class EditSurfaceMeshTests
         var grid = (NurbsSurface)Call(typeof(SymmetricSrfCommand), "AddNurbsSurface", 3, 4, pp, ku, kv, 2, 3);
         Near(pp[1 * 4 + 2], Cp(grid, 1, 2));
         Assert.Null(Call(typeof(SymmetricSrfCommand), "AddNurbsSurface", 3, 4, pp.Take(11).ToList(), ku, kv, 2, 3));
+    }
+
+    [Fact]
+    public void SymmetricSrf_keeps_the_picked_side_of_closed_rows_whatever_their_seam_and_drops_periodic_wraps()
+    {
+        var even = new List<Point3d> { new(0, -5, 0), new(-3, -3, 0), new(-4, 1, 0), new(0, 5, 0), new(4, 1, 0), new(3, -3, 0), new(0, -5, 0) };
+        // The point nearest the plane is the fifth, so the walk from it is checked, not the row's own second point.
+        Near(even, SymmetricRows(NurbsCurve.Create(false, 3, new Point3d[] { new(-4, 1, 0), new(0.3, 5, 0), new(3.5, 2, 0), new(4, -2, 0), new(0.1, -5, 0), new(-3, -3, 0), new(-4, 1, 0) }))[0]);
+        // A periodic row stores its first three points again at its end; they are not counted twice.
+        Near(even, SymmetricRows(NurbsCurve.Create(true, 3, new Point3d[] { new(0.1, -5, 0), new(-3, -3, 0), new(-4, 1, 0), new(0.3, 5, 0), new(3.5, 2, 0), new(4, -2, 0) }))[0]);
     }
 
     // ---------------------------------------------------------------- grass

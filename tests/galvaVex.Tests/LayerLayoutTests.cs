@@ -125,6 +125,23 @@ public class LayerLayoutTests
     // ---------------------------------------------------------------- layers
 
     [Fact]
+    public void Layer_material_replaces_only_the_layers_own_material_when_two_layers_share_a_name()
+    {
+        var doc = RhinoDoc.Create(null);
+        Guid Parent(string s_name) => doc.Layers[doc.Layers.Add(new Layer { Name = s_name })].Id;
+        int n_first = doc.Layers.Add(new Layer { Name = "Wall", ParentLayerId = Parent("A") });
+        int n_second = doc.Layers.Add(new Layer { Name = "Wall", ParentLayerId = Parent("B") });
+        Type type = typeof(RandomizeLayersMaterialColorCommand);
+
+        Call(type, "Dress", doc, doc.Layers[n_first], "Wall", Color.Red);
+        Call(type, "Dress", doc, doc.Layers[n_second], "Wall", Color.Blue);
+        Assert.Contains(doc.Layers[n_first].RenderMaterial, doc.RenderMaterials);
+        // A rerun replaces the layer's own material instead of stacking a new one.
+        Call(type, "Dress", doc, doc.Layers[n_first], "Wall", Color.Green);
+        Assert.Equal(2, doc.RenderMaterials.Count());
+    }
+
+    [Fact]
     public void Layer_path_is_made_level_by_level_once_and_flattened_for_file_names()
     {
         var doc = RhinoDoc.Create(null);

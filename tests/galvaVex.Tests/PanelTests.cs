@@ -86,6 +86,20 @@ public class PanelTests
     }
 
     [Fact]
+    public void Distribute_in_the_construction_plane_moves_along_its_axes()
+    {
+        var (doc, a_ids) = Lines((0, 2), (3, 4), (10, 2));
+        doc.Views.ActiveView.ActiveViewport.SetConstructionPlane(new Plane(Point3d.Origin, -Vector3d.XAxis, -Vector3d.YAxis));
+        Click(new Align(0), "OnXE_Button_Clicked", "center");
+        Assert.Equal(5, Box(doc, a_ids[1]).Center.X, 9);
+
+        (doc, a_ids) = Lines((0, 2), (3, 6), (10, 2));
+        doc.Views.ActiveView.ActiveViewport.SetConstructionPlane(new Plane(Point3d.Origin, -Vector3d.XAxis, -Vector3d.YAxis));
+        Click(new Align(0), "OnXE_Button_Clicked", "gap");
+        Assert.Equal(8, Box(doc, a_ids[1]).Max.X, 9);
+    }
+
+    [Fact]
     public void Lighting_section_shows_the_sun_in_slider_units_and_writes_a_user_move_back()
     {
         Host.Start();

@@ -291,6 +291,19 @@ public class SolidTransformDialogTests
     }
 
     [Fact]
+    public void VolumeOverlapped_keeps_a_layer_whose_middle_meets_a_ring_of_mesh_vertices()
+    {
+        var doc = Start();
+        // Side rings at z 0.25 and 0.75, the very middles of the two 0.5 layers.
+        Guid a = doc.Objects.AddMesh(Mesh.CreateFromBox(new Box(new BoundingBox(new Point3d(0, 0, 0), new Point3d(2, 2, 1))), 1, 1, 4));
+        var form = Overlap(doc, false, a);
+        Field<NumericStepper>(form, "_step").Value = 0.5;
+
+        Calculate(form);
+        Assert.Equal("4", Values(form)[3]);
+    }
+
+    [Fact]
     public void VolumeOverlapped_reports_no_mesh_and_keeps_its_table_empty_when_nothing_meshes()
     {
         var doc = Start();

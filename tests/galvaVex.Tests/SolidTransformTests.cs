@@ -393,6 +393,22 @@ public class SolidTransformTests
     // ---------------------------------------------------------------- mk commands
 
     [Fact]
+    public void OrientByFlatFaceToXY_rests_a_solid_on_XY_above_its_largest_flat_face()
+    {
+        Host.Start();
+        var doc = RhinoDoc.Create(null);
+        var box = new Box(new BoundingBox(new Point3d(0, 0, 0), new Point3d(4, 3, 1)));
+        RhinoObject obj = doc.Objects.FindId(doc.Objects.AddBrep(box.ToBrep()));
+        object[] args = { obj, 0.001, null, null };
+        Assert.True((bool)typeof(OrientByFlatFaceToXYCommand).GetMethod("Resting", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args));
+
+        var placed = box.ToBrep();
+        placed.Transform(Transform.PlaneToPlane((Plane)args[2], Plane.WorldXY));
+        BoundingBox bbox = placed.GetBoundingBox(true);
+        Assert.Equal((0.0, 1.0), (Math.Round(bbox.Min.Z, 9), Math.Round(bbox.Max.Z, 9)));
+    }
+
+    [Fact]
     public void mkButtonsDome_takes_only_two_lines_and_two_arcs_as_a_rounded_rectangle()
     {
         Host.Start();
