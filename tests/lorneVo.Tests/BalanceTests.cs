@@ -62,6 +62,17 @@ namespace lorneVo.Tests
             Assert.Equal(new[] { v_sheet.Id }, v_bad.InvalidObjectIds);
         }
 
+        [Fact]
+        public void Analyzer_AGroupMemberPulledInBelowTheSelection_GivesTheBodyItsOwnLowestPoint()
+        {
+            using RhinoDoc v_doc = Kit.Doc();
+            // Only the upper block is picked; its group brings in the block it stands on.
+            RhinoObject v_upper = Kit.Box(v_doc, 0, 0, 10, 10, 10, 20), v_lower = Kit.Box(v_doc, 0, 0, 0, 10, 10, 10);
+            v_doc.Groups.Add(new[] { v_upper.Id, v_lower.Id });
+            AnalysisResult v_result = BalanceAnalyzer.Run(v_doc, new[] { v_upper }, new AnalysisOptions { Bodies = BodyMode.ByTopGroup, Ground = GroundMode.WorldXY });
+            Assert.Equal(0.0, v_result.Bodies.Single().Contact.LowestHeight, 6);
+        }
+
         /// <summary>A 10 mm cube of density 1000 (1 kg, about 9.8 N) with its ground contact and stability.</summary>
         private static (galvaVex.Physics.Model.RigidBody, ContactResult, StabilityResult, StabilityOptions) Cube(RhinoDoc p_doc, double f_friction)
         {

@@ -106,6 +106,43 @@ namespace lorneVo.Tests
         }
 
         [Fact]
+        public void MultiBody_ABodyWithoutAMeshKeepsItsSlot_AndABoxDroppedOntoTheGroundDidNotStart()
+        {
+            using RhinoDoc v_doc = Kit.Doc();
+            // The scene of the test above, lying 5 above the ground: it is lowered onto it first.
+            AnalysisResult v_scene = Scene(v_doc, Kit.Box(v_doc, 0, 0, 5, 20, 20, 25), Kit.Box(v_doc, 100, 0, 5, 110, 10, 105));
+            var v_bodies = new List<BodyResult> { new BodyResult { Body = v_scene.Bodies[0].Body }, v_scene.Bodies[0], v_scene.Bodies[1] };
+            var v_loads = new List<List<ExternalLoad>> { new List<ExternalLoad>(), new List<ExternalLoad>(), new List<ExternalLoad> { Kit.Push(new Point3d(100, 5, 105), Vector3d.XAxis, 0.05) } };
+
+            List<TippingTrajectory> v_runs = MultiBodySolver.Solve(v_doc, v_bodies, Plane.WorldXY, MultiBodyOptions.FromDocument(v_doc), v_loads);
+
+            Assert.Equal(3, v_runs.Count);
+            Assert.Empty(v_runs[0].Frames);
+            Assert.Equal(5.0, v_runs[1].PreDropDistance, 3);
+            Assert.Equal(TippingOutcome.DidNotStart, v_runs[1].Outcome);
+            Assert.Equal(TippingOutcome.Overturned, v_runs[2].Outcome);
+        }
+
+        [Fact]
+        public void ALoadLiftingMoreThanTheWeight_LiftsOrSlides_InTheRestingPoseAndTippingSolvers()
+        {
+            using RhinoDoc v_doc = Kit.Doc();
+            RhinoObject v_cube = Kit.Box(v_doc, 0, 0, 0, 10, 10, 10, Kit.Text("Density", "1000"));
+            var v_body = Kit.Body(v_doc, v_cube);
+            // 1 kg weighs 9.8 N; 20 N pulls straight up through the centre.
+            var v_loads = new[] { Kit.Push(new Point3d(5, 5, 10), Vector3d.ZAxis, 20) };
+            string s_lifts = "The load lifts or slides the body — a quasi-static rotation model cannot follow that. Reduce the force or check the critical values.";
+
+            RestingPoseResult v_pose = RestingPoseSolver.Solve(v_body, new[] { v_cube }, ContactOptions.FromDocument(v_doc), Plane.WorldXY, v_loads);
+            Assert.False(v_pose.Converged);
+            Assert.Contains(s_lifts, v_pose.Warnings);
+
+            TippingTrajectory v_tip = TippingSolver.Solve(v_body, new[] { v_cube }, ContactOptions.FromDocument(v_doc), Plane.WorldXY, TippingOptions.FromDocument(v_doc), v_loads);
+            Assert.Equal(TippingOutcome.Aborted, v_tip.Outcome);
+            Assert.Contains(s_lifts, v_tip.Warnings);
+        }
+
+        [Fact]
         public void MultiBody_IsNeededOnlyForBodiesThatCanMeet_AndCountsOverlaps()
         {
             using RhinoDoc v_doc = Kit.Doc();
