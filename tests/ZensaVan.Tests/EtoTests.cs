@@ -107,6 +107,7 @@ namespace ZensaVan.Tests
                 Assert.True(Typing(v_box, ""));
                 Assert.True(Typing(v_box, "5"));
                 Assert.False(Typing(v_box, "20"));
+                Assert.True(Typing(v_box, "15.5"));
             }
         }
 
@@ -209,6 +210,10 @@ namespace ZensaVan.Tests
             n_key = n_value = 0;
             v_list.Children.OfType<RadioButton>().ElementAt(2).Checked = true;
             Assert.Equal((2, 1, 0, 0), (v_list.SelectedIndex, n_index, n_key, n_value));
+
+            // A SetIndex to another button raises none of the three.
+            v_list.SetIndex(0);
+            Assert.Equal((0, 1, 0, 0), (v_list.SelectedIndex, n_index, n_key, n_value));
         }
 
         [Fact]
@@ -325,6 +330,18 @@ namespace ZensaVan.Tests
                 else Callback<Control.ICallback>(v_button).OnMouseLeave(v_button, v_e);
                 Assert.Equal(b_enter, v_button.Hover);
             }
+        }
+
+        [Fact]
+        public void RoundButton_ReleasedOnTheButton_RaisesClick()
+        {
+            var v_button = new RoundButton { Text = "Go", Size = new Size(60, 30) };
+            int n_clicks = 0;
+            v_button.Click += (s, e) => n_clicks++;
+
+            Mouse(v_button, true, 5, 5);
+            Mouse(v_button, false, 5, 5);
+            Assert.Equal(1, n_clicks);
         }
 
         [Fact]

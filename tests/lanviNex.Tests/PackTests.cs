@@ -79,6 +79,21 @@ namespace lanviNex.Tests
         }
 
         [Fact]
+        public void Pack_LeavesAFileAlreadyInTheFolder_ToItsContent_WhenASameNamedFileIsCopied()
+        {
+            using var scene = new Scene();
+            var other = scene.Texture(scene.File(@"src/wood.jpg", 40));
+            string str_inPlace = scene.File(@"model_Embedded/wood.jpg", 3);
+            var inPlace = scene.Texture(str_inPlace);
+
+            PackerEngine.Pack(scene.Doc, scene.ExportDir, null, false, false);
+
+            Assert.Equal(3, new FileInfo(str_inPlace).Length);
+            Assert.Equal(str_inPlace, inPlace.Filename);
+            Assert.Equal(Path.Combine(scene.ExportDir, "wood (2).jpg"), other.Filename);
+        }
+
+        [Fact]
         public void Pack_OnlySelectedNames_UnlessEmbeddedFilesGo_ThenWidensAndBacksUp()
         {
             using var scene = new Scene();
