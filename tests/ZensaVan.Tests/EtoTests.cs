@@ -5,7 +5,7 @@ using Eto.Forms;
 using Eto.Headless;
 using Xunit;
 using ZensaVan.EtoCommonLib;
-using ZensaVan.EtoCommonLib.Contorls;
+using ZensaVan.EtoCommonLib.Controls;
 using ZensaVan.EtoCommonLib.CustomControls;
 using ZensaVan.EtoCommonLib.Views;
 

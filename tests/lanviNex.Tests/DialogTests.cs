@@ -2,7 +2,7 @@ using Eto.Drawing;
 using Eto.Forms;
 using galvaVex.ImagePacker.Core;
 using galvaVex.ImagePacker.UI;
-using ZensaVan.EtoCommonLib.Contorls;
+using ZensaVan.EtoCommonLib.Controls;
 using Xunit;
 
 namespace lanviNex.Tests

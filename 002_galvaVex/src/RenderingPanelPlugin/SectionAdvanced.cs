@@ -8,7 +8,7 @@ using Rhino.Display;
 
 using System;
 
-using ZensaVan.EtoCommonLib.Contorls;
+using ZensaVan.EtoCommonLib.Controls;
 
 namespace galvaVex.RenderingPanelPlugin
 {

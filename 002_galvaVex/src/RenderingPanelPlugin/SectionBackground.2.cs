@@ -6,7 +6,7 @@ using Eto.Forms;
 using Rhino;
 using Rhino.UI;
 using ZensaVan;
-using ZensaVan.EtoCommonLib.Contorls;
+using ZensaVan.EtoCommonLib.Controls;
 using static galvaVex.RenderingPanelPlugin.MyMouseCallback;
 
 namespace galvaVex.RenderingPanelPlugin

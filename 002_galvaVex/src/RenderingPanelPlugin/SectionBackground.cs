@@ -19,7 +19,7 @@ using System.Linq;
 using System.Drawing.Drawing2D;
 using ZensaVan;
 using galvaVex.RenderingPanelPlugin;
-using ZensaVan.EtoCommonLib.Contorls;
+using ZensaVan.EtoCommonLib.Controls;
 using ZensaVan.Utilities;
 using ZensaVan.RhinoCommonLib;
 

@@ -13,7 +13,7 @@ using GL = galvaVex.RenderingPanelPlugin.GL;
 
 #region USINGS
 
-using SliderPlus = ZensaVan.EtoCommonLib.Contorls.SliderPlus;
+using SliderPlus = ZensaVan.EtoCommonLib.Controls.SliderPlus;
 
 #endregion
 

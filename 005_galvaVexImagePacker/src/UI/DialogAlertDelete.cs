@@ -5,7 +5,7 @@ using Eto.Forms;
 
 using Rhino.UI;
 
-using ZensaVan.EtoCommonLib.Contorls;
+using ZensaVan.EtoCommonLib.Controls;
 
 namespace galvaVex.ImagePacker.UI;
 

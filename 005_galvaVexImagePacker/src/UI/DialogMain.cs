@@ -9,7 +9,7 @@ using Rhino;
 using Rhino.Runtime;
 using Rhino.UI;
 
-using ZensaVan.EtoCommonLib.Contorls;
+using ZensaVan.EtoCommonLib.Controls;
 
 using galvaVex.ImagePacker.Core;
 

@@ -5,7 +5,7 @@ using System.Linq;
 using Eto.Forms;
 
 
-namespace ZensaVan.EtoCommonLib.Contorls
+namespace ZensaVan.EtoCommonLib.Controls
 {
     public class RadioButtonRelated : RadioButtonPlus
     {

@@ -3,7 +3,7 @@ using System;
 using Eto.Forms;
 
 
-namespace ZensaVan.EtoCommonLib.Contorls
+namespace ZensaVan.EtoCommonLib.Controls
 {
     /// <summary>
     /// Calendar that raises its User events only when the selection differs from the last value

@@ -3,7 +3,7 @@ using System;
 using Eto.Drawing;
 using Eto.Forms;
 
-namespace ZensaVan.EtoCommonLib.Contorls
+namespace ZensaVan.EtoCommonLib.Controls
 {
     /// <summary>
     /// CheckBox whose UserCheckedChanged fires only for changes not made through SetChecked.

@@ -3,7 +3,7 @@ using System;
 using Eto.Drawing;
 using Eto.Forms;
 
-namespace ZensaVan.EtoCommonLib.Contorls
+namespace ZensaVan.EtoCommonLib.Controls
 {
     /// <summary>
     /// DropDown raising User events only when index, key or value differs from the stored snapshot;

@@ -1,6 +1,6 @@
 using Eto.Forms;
 
-namespace ZensaVan.EtoCommonLib.Contorls
+namespace ZensaVan.EtoCommonLib.Controls
 {
     /// <summary>
     /// Text box that keeps its text within MinValue..MaxValue inclusive; with the defaults 100 is

@@ -2,7 +2,7 @@ using System;
 using Eto;
 using Eto.Forms;
 
-namespace ZensaVan.EtoCommonLib.Contorls
+namespace ZensaVan.EtoCommonLib.Controls
 {
     public class TextBoxPlus_Integer : TextBoxPlus
     {

@@ -3,7 +3,7 @@ using System;
 using Eto.Forms;
 
 
-namespace ZensaVan.EtoCommonLib.Contorls
+namespace ZensaVan.EtoCommonLib.Controls
 {
     public class SliderPlus : Slider
     {

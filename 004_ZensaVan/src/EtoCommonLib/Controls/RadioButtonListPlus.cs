@@ -3,7 +3,7 @@ using System;
 using Eto.Forms;
 
 
-namespace ZensaVan.EtoCommonLib.Contorls
+namespace ZensaVan.EtoCommonLib.Controls
 {
     /// <summary>
     /// RadioButtonList raising User events only for index, key or value changes not made through

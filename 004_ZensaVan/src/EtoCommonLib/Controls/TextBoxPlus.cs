@@ -2,7 +2,7 @@ using System;
 
 using Eto.Forms;
 
-namespace ZensaVan.EtoCommonLib.Contorls
+namespace ZensaVan.EtoCommonLib.Controls
 {
     /// <summary>
     /// TextBox raising UserTextChanged only for text not set through SetText.
