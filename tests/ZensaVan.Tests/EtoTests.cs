@@ -237,7 +237,7 @@ namespace ZensaVan.Tests
                 SliderPlus.ReadyUser = false;
             }
 
-            var v_calendar = new CanendarPlus();
+            var v_calendar = new CalendarPlus();
             int n_date = 0, n_range = 0;
             v_calendar.UserSelectedDateChanged += (s, e) => n_date++;
             v_calendar.UserSelectedRangeChanged += (s, e) => n_range++;

@@ -9,7 +9,7 @@ namespace ZensaVan.EtoCommonLib.Controls
     /// Calendar that raises its User events only when the selection differs from the last value
     /// seen or set through SetDate or SetRange.
     /// </summary>
-    public class CanendarPlus : Calendar
+    public class CalendarPlus : Calendar
     {
         #region Fields
 
@@ -27,7 +27,7 @@ namespace ZensaVan.EtoCommonLib.Controls
         #endregion
         #region Constructors
 
-        public CanendarPlus() : base()
+        public CalendarPlus() : base()
         {
             SelectedDateChanged += OnCalendar_SelectedDateChanged;
             SelectedRangeChanged += OnCalendar_SelectedRangeChanged;
