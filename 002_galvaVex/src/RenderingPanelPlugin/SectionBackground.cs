@@ -47,7 +47,7 @@ namespace galvaVex.RenderingPanelPlugin
 
         DynamicTable _group360;
 
-        private MyMouseCallback _mouseCallback;
+        private BackgroundRotateMouseCallback _mouseCallback;
         private const int UPDATE_INTERVAL_MS = 50;
 
         RenderContent _dragTexture;
@@ -81,7 +81,7 @@ namespace galvaVex.RenderingPanelPlugin
 
             // The callback is created only after the controls exist, since it refers back to this
             // section.
-            _mouseCallback = new MyMouseCallback(this);
+            _mouseCallback = new BackgroundRotateMouseCallback(this);
             _mouseCallback.Enabled = true;
 
             // Interval is in seconds. The timer stops itself before refreshing so that each burst
