@@ -6,7 +6,6 @@ using Rhino;
 using Rhino.UI;
 using ZensaVan.Localization;
 using System.Security.Cryptography;
-using E = Rhino.Input.Custom;
 
 namespace galvaVex.Physics
 {

@@ -12,10 +12,6 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Attributes;
 using Rhino.Geometry;
 using Color = System.Drawing.Color;
-using WinFormsPointF = System.Drawing.PointF;
-using WinFormsRectangleF = System.Drawing.RectangleF;
-using WinFormsSize = System.Drawing.Size;
-using WinFormsSizeF = System.Drawing.SizeF;
 
 namespace galvaVex.GH.UI;
 
@@ -146,7 +142,7 @@ public class BezierMapperAttributes : GH_ComponentAttributes
     {
         // 캔버스 톤에 맞춘 옅은 그라데이션 + 격자 + 테두리
         using (var fillBrush = new LinearGradientBrush(
-                   new WinFormsRectangleF(_graph.X, _graph.Y - 1f, _graph.Width, _graph.Height + 2f),
+                   new RectangleF(_graph.X, _graph.Y - 1f, _graph.Width, _graph.Height + 2f),
                    FIELD_TOP,
                    FIELD_BOTTOM,
                    LinearGradientMode.Vertical))

@@ -12,7 +12,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using ED = Eto.Drawing;
 
 namespace galvaVex.CurveCommands
 {
@@ -142,9 +141,9 @@ namespace galvaVex.CurveCommands
             _scale = new NumericStepper { MinValue = 1, MaxValue = 1000, Value = ApplicationSettings.CurvatureGraphSettings.HairScale };
             _density = new NumericStepper { MinValue = 1, MaxValue = 100, Value = ApplicationSettings.CurvatureGraphSettings.HairDensity };
             Color hair = ApplicationSettings.CurvatureGraphSettings.CurveHairColor;
-            _hair = new ColorPicker { Value = ED.Color.FromArgb(hair.R, hair.G, hair.B, hair.A) };
+            _hair = new ColorPicker { Value = Eto.Drawing.Color.FromArgb(hair.R, hair.G, hair.B, hair.A) };
             _deviation = new Label();
-            _failed = new Label { Visible = false, Wrap = WrapMode.Word, TextColor = ED.Colors.Red };
+            _failed = new Label { Visible = false, Wrap = WrapMode.Word, TextColor = Eto.Drawing.Colors.Red };
 
             _tolerance.ValueChanged += OnToleranceChanged;
             _passes.ValueChanged += OnPassesChanged;
@@ -155,7 +154,7 @@ namespace galvaVex.CurveCommands
             _density.ValueChanged += OnDensityChanged;
             _hair.ValueChanged += OnHairChanged;
 
-            var body = new TableLayout { Spacing = new ED.Size(5, 5) };
+            var body = new TableLayout { Spacing = new Eto.Drawing.Size(5, 5) };
             body.Rows.Add(new TableRow(new Label { Text = L.STR("Tolerance") }, _tolerance));
             body.Rows.Add(new TableRow(new Label { Text = L.STR("Passes") }, _passes));
             body.Rows.Add(new TableRow(new Label { Text = L.STR("Keep start") }, _start));
@@ -316,7 +315,7 @@ namespace galvaVex.CurveCommands
 
         void OnHairChanged(object sender, EventArgs e)
         {
-            ED.Color c = _hair.Value;
+            Eto.Drawing.Color c = _hair.Value;
             // Eto and System.Drawing colours are separate types, so the colour is rebuilt channel
             // by channel from the byte components.
             ApplicationSettings.CurvatureGraphSettings.CurveHairColor = Color.FromArgb(c.Ab, c.Rb, c.Gb, c.Bb);

@@ -9,8 +9,6 @@ using Rhino.UI;
 using Rhino.UI.Controls;
 using ZensaVan.Localization;
 
-using DrawColor = System.Drawing.Color;
-
 namespace galvaVex.CurveCommands
 {
   /// <summary>
@@ -335,7 +333,7 @@ namespace galvaVex.CurveCommands
         OnRedraw();
       };
 
-      DrawColor hairColor = CurvatureGraphSettings.CurveHairColor;
+      System.Drawing.Color hairColor = CurvatureGraphSettings.CurveHairColor;
       _hair = new ColorPicker
       {
         Value = Color.FromArgb(hairColor.R, hairColor.G, hairColor.B, hairColor.A)
@@ -345,7 +343,7 @@ namespace galvaVex.CurveCommands
         Color val = _hair.Value;
         // System.Drawing's FromArgb takes alpha first. The byte components of the Eto color are
         // reordered to match.
-        CurvatureGraphSettings.CurveHairColor = DrawColor.FromArgb(val.Ab, val.Rb, val.Gb, val.Bb);
+        CurvatureGraphSettings.CurveHairColor = System.Drawing.Color.FromArgb(val.Ab, val.Rb, val.Gb, val.Bb);
         OnRedraw();
       };
 

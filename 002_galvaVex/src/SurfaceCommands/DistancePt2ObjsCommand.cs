@@ -9,7 +9,7 @@ using Rhino.FileIO;
 using Rhino.Geometry;
 using Rhino.Input;
 using Rhino.Input.Custom;
-using L = ZensaVan.Localization.Localizer;
+using ZensaVan.Localization;
 using UTL = ZensaVan.Utilities.UTL;
 
 namespace galvaVex.SurfaceCommands
@@ -106,7 +106,7 @@ namespace galvaVex.SurfaceCommands
     /// Report is static and reaches this through Instance, so the constructor must have run before
     /// it is called.
     /// </summary>
-    private readonly L L = L.Create();
+    private readonly Localizer L = Localizer.Create();
 
     public DistancePt2ObjsCommand()
     {

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Drawing;
 using System.Globalization;
-using L = ZensaVan.Localization.Localizer;
+using ZensaVan.Localization;
 using UTL = ZensaVan.Utilities.UTL;
 using Rhino;
 using Rhino.Commands;
@@ -84,7 +84,7 @@ namespace galvaVex.SurfaceCommands
         ("ru-RU", "Нельзя сократить настолько."),
       });
     }
-    private readonly L L = L.Create();
+    private readonly Localizer L = Localizer.Create();
 
     public static ExtendSrf4SidesCommand Instance { get; private set; }
 

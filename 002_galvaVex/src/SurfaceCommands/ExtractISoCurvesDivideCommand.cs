@@ -9,7 +9,6 @@ using ZensaVan.Utilities;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using L = ZensaVan.Localization.Localizer;
 
 
 namespace galvaVex.SurfaceCommands
@@ -18,7 +17,7 @@ namespace galvaVex.SurfaceCommands
     {
         private const string SECTION = "extractisocurvesdivide";
 
-        private readonly L L = L.Create();
+        private readonly Localizer L = Localizer.Create();
         public ExtractISoCurvesDivideCommand()
         {
             Instance = this;

@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using galvaVex.Physics.Analysis;
 using Rhino.DocObjects;
 using Rhino.Geometry;
-using PhysicsPlane = Rhino.Geometry.Plane;
-using PhysicsPoint3d = Rhino.Geometry.Point3d;
-using PhysicsTransform = Rhino.Geometry.Transform;
-using PhysicsVector3d = Rhino.Geometry.Vector3d;
 
 namespace galvaVex.Physics.Solvers
 {
@@ -24,16 +20,16 @@ namespace galvaVex.Physics.Solvers
     {
         // Vertices only, plus the lowest point over the ground when a ground plane
         // is given.
-        public static List<PhysicsPoint3d> Build(IList<RhinoObject> v_objects, ContactOptions p_options,
-            PhysicsPlane? p_ground = null)
+        public static List<Point3d> Build(IList<RhinoObject> v_objects, ContactOptions p_options,
+            Plane? p_ground = null)
         {
-            List<PhysicsPoint3d> v_cloud = new List<PhysicsPoint3d>();
+            List<Point3d> v_cloud = new List<Point3d>();
             if (v_objects == null) { return v_cloud; }
             foreach (RhinoObject v_object in v_objects)
             {
                 // Top-level objects start untransformed; only block instances add a transform.
-                Collect(v_object, PhysicsTransform.Identity, p_options, v_cloud, 0);
-                PhysicsPoint3d v_seed;
+                Collect(v_object, Transform.Identity, p_options, v_cloud, 0);
+                Point3d v_seed;
                 if (p_ground.HasValue &&
                     GroundPlaneResolver.TryLowestPoint(v_object, p_ground.Value, p_options, out v_seed))
                 {
@@ -48,14 +44,14 @@ namespace galvaVex.Physics.Solvers
         // A multi-body table may contain duplicate seeds or shared vertices.
         // Removing only xyz coincidences changes neither support nor CoM, but
         // avoids paying for the identical points.
-        private static List<PhysicsPoint3d> Dedupe(List<PhysicsPoint3d> v_cloud, double f_tolerance)
+        private static List<Point3d> Dedupe(List<Point3d> v_cloud, double f_tolerance)
         {
             // A zero or negative tolerance falls back to a tiny cell, which avoids dividing by
             // zero.
             double v_cell = f_tolerance > 0.0 ? f_tolerance : 1e-9;
             HashSet<string> v_seen = new HashSet<string>();
-            List<PhysicsPoint3d> v_unique = new List<PhysicsPoint3d>(v_cloud.Count);
-            foreach (PhysicsPoint3d v_p in v_cloud)
+            List<Point3d> v_unique = new List<Point3d>(v_cloud.Count);
+            foreach (Point3d v_p in v_cloud)
             {
                 // Invalid points are dropped before keying.
                 if (!v_p.IsValid) { continue; }
@@ -69,8 +65,8 @@ namespace galvaVex.Physics.Solvers
             return v_unique;
         }
 
-        private static void Collect(RhinoObject p_object, PhysicsTransform p_xform, ContactOptions p_options,
-            List<PhysicsPoint3d> v_cloud, int n_depth)
+        private static void Collect(RhinoObject p_object, Transform p_xform, ContactOptions p_options,
+            List<Point3d> v_cloud, int n_depth)
         {
             // The depth cap ends recursion through deeply nested or self-referencing block
             // definitions.
@@ -84,7 +80,7 @@ namespace galvaVex.Physics.Solvers
                 if (v_definition == null) { return; }
                 // The outer transform is applied after the instance's own transform, so nested
                 // blocks compose from the inside out.
-                PhysicsTransform v_inner = p_xform * v_instance.InstanceXform;
+                Transform v_inner = p_xform * v_instance.InstanceXform;
                 foreach (RhinoObject v_child in v_definition.GetObjects())
                 {
                     Collect(v_child, v_inner, p_options, v_cloud, n_depth + 1);
@@ -95,7 +91,7 @@ namespace galvaVex.Physics.Solvers
             GeometryBase v_geometry = p_object.Geometry;
             if (v_geometry == null) { return; }
             // Under identity, the per-point and per-mesh transforms are skipped.
-            bool v_identity = p_xform.Equals(PhysicsTransform.Identity);
+            bool v_identity = p_xform.Equals(Transform.Identity);
 
             // (1) Exact brep vertices -- the true corners.
             Brep v_brep = v_geometry as Brep;
@@ -108,7 +104,7 @@ namespace galvaVex.Physics.Solvers
             {
                 foreach (BrepVertex v_vertex in v_brep.Vertices)
                 {
-                    PhysicsPoint3d v_point = v_vertex.Location;
+                    Point3d v_point = v_vertex.Location;
                     if (!v_identity) { v_point.Transform(p_xform); }
                     v_cloud.Add(v_point);
                 }
@@ -127,14 +123,14 @@ namespace galvaVex.Physics.Solvers
             }
         }
 
-        public static List<PhysicsPoint3d> Apply(List<PhysicsPoint3d> v_points, PhysicsTransform p_xform)
+        public static List<Point3d> Apply(List<Point3d> v_points, Transform p_xform)
         {
             // Under identity, the same list instance is returned, not a copy.
-            if (p_xform.Equals(PhysicsTransform.Identity)) { return v_points; }
-            List<PhysicsPoint3d> v_out = new List<PhysicsPoint3d>(v_points.Count);
-            foreach (PhysicsPoint3d v_p in v_points)
+            if (p_xform.Equals(Transform.Identity)) { return v_points; }
+            List<Point3d> v_out = new List<Point3d>(v_points.Count);
+            foreach (Point3d v_p in v_points)
             {
-                PhysicsPoint3d v_q = v_p;
+                Point3d v_q = v_p;
                 v_q.Transform(p_xform);
                 v_out.Add(v_q);
             }
@@ -142,11 +138,11 @@ namespace galvaVex.Physics.Solvers
         }
 
         // Lowest point of the cloud above the ground plane, or 0 for an empty cloud.
-        public static double LowestHeight(IList<PhysicsPoint3d> v_points, PhysicsPlane p_ground)
+        public static double LowestHeight(IList<Point3d> v_points, Plane p_ground)
         {
-            PhysicsVector3d v_normal = p_ground.ZAxis;
+            Vector3d v_normal = p_ground.ZAxis;
             double v_lowest = double.PositiveInfinity;
-            foreach (PhysicsPoint3d v_p in v_points)
+            foreach (Point3d v_p in v_points)
             {
                 // Signed distance along the plane's Z axis. With the origin at z = 0 and normal
                 // +Z, a point at z = -2 gives -2, so points below the ground count as lowest.

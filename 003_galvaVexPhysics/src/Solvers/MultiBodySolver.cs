@@ -11,7 +11,6 @@ using Jitter2.LinearMath;
 using Rhino;
 using Rhino.DocObjects;
 using Rhino.Geometry;
-using RQuaternion = Rhino.Geometry.Quaternion;
 using RigidBody = Jitter2.Dynamics.RigidBody;
 
 namespace galvaVex.Physics.Solvers
@@ -854,9 +853,9 @@ namespace galvaVex.Physics.Solvers
             return new Jitter2.LinearMath.JVector((float)(p_point.X * f_scale), (float)(p_point.Y * f_scale), (float)(p_point.Z * f_scale));
         }
 
-        private static RQuaternion ToRhino(JQuaternion p_quaternion)
+        private static Quaternion ToRhino(JQuaternion p_quaternion)
         {
-            return new RQuaternion(p_quaternion.W, p_quaternion.X, p_quaternion.Y, p_quaternion.Z);
+            return new Quaternion(p_quaternion.W, p_quaternion.X, p_quaternion.Y, p_quaternion.Z);
         }
 
         // -------------------------------------------------------------------- types

@@ -5,10 +5,6 @@ using Eto.Forms;
 using galvaVex.Physics.Solvers;
 using Rhino;
 using Rhino.Geometry;
-using PhysicsPlane = Rhino.Geometry.Plane;
-using PhysicsPoint3d = Rhino.Geometry.Point3d;
-using PhysicsTransform = Rhino.Geometry.Transform;
-using PhysicsVector3d = Rhino.Geometry.Vector3d;
 
 namespace galvaVex.Physics.UI
 {
@@ -67,7 +63,7 @@ namespace galvaVex.Physics.UI
             if (p_trajectory.Duration > Duration) { Duration = p_trajectory.Duration; }
         }
 
-        public void Start(double f_speed, PhysicsPlane p_ground)
+        public void Start(double f_speed, Plane p_ground)
         {
             // A second Start while running is ignored, so only one timer ever drives OnTick.
             if (_tracks.Count == 0 || IsRunning) { return; }
@@ -81,7 +77,7 @@ namespace galvaVex.Physics.UI
             foreach (Track t in _tracks)
             {
                 t.Index = 0;
-                t.Applied = PhysicsTransform.Identity;
+                t.Applied = Transform.Identity;
                 _conduit.Animated.Add(Marker(t.Trajectory.Frames[0]));
             }
             _conduit.Animating = true;
@@ -120,14 +116,14 @@ namespace galvaVex.Physics.UI
             return v_running;
         }
 
-        public void BeginManual(PhysicsPlane p_ground)
+        public void BeginManual(Plane p_ground)
         {
             _conduit.GroundPlane = p_ground;
             _conduit.Animated.Clear();
             foreach (Track t in _tracks)
             {
                 t.Index = 0;
-                t.Applied = PhysicsTransform.Identity;
+                t.Applied = Transform.Identity;
                 _conduit.Animated.Add(Marker(t.Trajectory.Frames[0]));
             }
             _conduit.Animating = true;
