@@ -12,11 +12,6 @@ namespace galvaVex.GH.Core
     /// 把目標視圖框準（平行投影時依框範圍調整鏡頭），以點陣位圖輸出成檔。</summary>
     public static class ViewCaptureRunner
     {
-        /// <summary>
-        /// 1/SCALE (2^-32) is the smallest frame or frustum size treated as nonzero.
-        /// </summary>
-        private const double SCALE = 4294967296.0;
-
         /// <summary>截圖參數。</summary>
         public class Options
         {
@@ -73,7 +68,7 @@ namespace galvaVex.GH.Core
                 frameHeight = bb.Max.Y - bb.Min.Y;
                 // A flat or degenerate frame (for example a line) fails this test and the capture
                 // falls back to the view's own aspect.
-                b_frame = frameWidth  > 1.0 / SCALE && frameHeight > 1.0 / SCALE;
+                b_frame = frameWidth  > RhinoMath.ZeroTolerance && frameHeight > RhinoMath.ZeroTolerance;
                 if (b_frame) center = plane.PointAt(bb.Center.X, bb.Center.Y);
             }
 
@@ -181,7 +176,7 @@ namespace galvaVex.GH.Core
 
             // Using the smaller half-extent makes sure the frame fits on the tighter side.
             double halfFrustumW = Math.Min(top, right);                  // frustum 半寬／半高取較小者
-            if (halfFrustumW <= 1.0 / SCALE || halfH <= 1.0 / SCALE)    return;
+            if (halfFrustumW <= RhinoMath.ZeroTolerance || halfH <= RhinoMath.ZeroTolerance)    return;
             // The ratio of current half-extent to target half-extent zooms in when the frame is
             // smaller than the view.
             vp.Magnify(halfFrustumW / halfH, true);

@@ -51,7 +51,7 @@ public class AlignPanel : Panel
     private Label _distributeLbl;
     private RadioButtonList _distributeRbl;
 
-    private int _buttonSpacing = 5;
+    private int _buttonSpacing = C.BUTTON_SPACING;
 
     public static Guid PanelId => typeof(AlignPanel).GUID;
 

@@ -103,7 +103,7 @@ namespace galvaVex.CurveCommands
                 double d = crv.GetLength();
                 // Curves at or below this length are skipped, so no zero-length or
                 // near-zero-length line is added.
-                if( d <= 2.3283064365386963e-10) continue;
+                if( d <= RhinoMath.ZeroTolerance) continue;
 
                 // Draw the line.
                 Point3d pt_crv = crv.PointAtStart;

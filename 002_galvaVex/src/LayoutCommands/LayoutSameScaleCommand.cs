@@ -96,7 +96,7 @@ namespace galvaVex.LayoutCommands
                 double ds = 1.0 / r;
                 // A tolerance of 2^-32 keeps details that only differ by rounding from being
                 // committed again.
-                if (Math.Abs(ds - baseScale) <= 2.3283064365386963e-10)
+                if (Math.Abs(ds - baseScale) <= RhinoMath.ZeroTolerance)
                 {
                     continue;
                 }

@@ -40,7 +40,7 @@ namespace galvaVex.MeshCommands
         {
             double a = root.DistanceTo(tip);
             // The threshold is 2^-32, used to reject a root and tip that coincide.
-            if (a < 2.3283064365386963e-10) return false;
+            if (a < RhinoMath.ZeroTolerance) return false;
 
             // Fails when mid is collinear with root and tip, since the plane's Y axis cannot be
             // defined.
@@ -50,7 +50,7 @@ namespace galvaVex.MeshCommands
             // The parabola through (0,0), (a,0) and (b,c) gives f = c/(b²−ab) and g = −a·f.
             // Example: a=10, b=5, c=2 gives d=−25, f=−0.08, g=0.8, so z(5)=2.
             double d = b * b - b * a;
-            if (Math.Abs(d) < 2.3283064365386963e-10) return false;
+            if (Math.Abs(d) < RhinoMath.ZeroTolerance) return false;
             double f = c / d;
             double g = -a * f;
 

@@ -76,7 +76,7 @@ namespace galvaVex.RenderingPanelPlugin
         MinValue = 0,
         MaxValue = C.DEFAULT_MAX_INTENSITY * 100,
         Increment = 1,
-        Height = 24,
+        Height = C.CONTROL_HEIGHT,
         DisplayScale = 0.01f
       };
 
@@ -88,7 +88,7 @@ namespace galvaVex.RenderingPanelPlugin
         MinValue = 0,
         MaxValue = 3600,
         Increment = 1,
-        Height = 24,
+        Height = C.CONTROL_HEIGHT,
         Suffix = "°",
         DisplayScale = 0.1f
       };
@@ -104,7 +104,7 @@ namespace galvaVex.RenderingPanelPlugin
         MinValue = -900,
         MaxValue = 900,
         Increment = 1,
-        Height = 24,
+        Height = C.CONTROL_HEIGHT,
         Suffix = "°",
         DisplayScale = 0.1f
       };
@@ -125,7 +125,7 @@ namespace galvaVex.RenderingPanelPlugin
         MinValue = 0,
         MaxValue = C.DEFAULT_MAX_INTENSITY * 100,
         Increment = 1,
-        Height = 24,
+        Height = C.CONTROL_HEIGHT,
         DisplayScale = 0.01f
       };
       _lightsBtn = new Button

@@ -140,7 +140,7 @@ namespace galvaVex.RenderingPanelPlugin
                 MinValue                = 64,
                 MaxValue                = 16448,
                 Increment               = 64,
-                Height                  = 24,
+                Height                  = C.CONTROL_HEIGHT,
             };
             _videoMemoryUsage_Max_Lbl = new Label
             {
@@ -169,7 +169,7 @@ namespace galvaVex.RenderingPanelPlugin
                 MinValue                = 0,
                 MaxValue                = 8,
                 Increment               = 1,
-                Height                  = 24,
+                Height                  = C.CONTROL_HEIGHT,
             };
             _skylightShadowQuality_Hightest_Lbl = new Label
             {
@@ -198,7 +198,7 @@ namespace galvaVex.RenderingPanelPlugin
                 MinValue                = 0,
                 MaxValue                = 12,
                 Increment               = 1,
-                Height                  = 24,
+                Height                  = C.CONTROL_HEIGHT,
             };
             _softEdgeQuality_SofterSlower_Lbl = new Label
             {
@@ -226,7 +226,7 @@ namespace galvaVex.RenderingPanelPlugin
                 MinValue                = 1,
                 MaxValue                = 16,
                 Increment               = 1,
-                Height                  = 24,
+                Height                  = C.CONTROL_HEIGHT,
             };
             _edgeBlur_Max_Lbl = new Label
             {
@@ -256,7 +256,7 @@ namespace galvaVex.RenderingPanelPlugin
                 MinValue                = 0,
                 MaxValue                = 50,
                 Increment               = 1,
-                Height                  = 24,
+                Height                  = C.CONTROL_HEIGHT,
             };
             _selfShadowArtifacts_Little_Lbl = new Label
             {
@@ -284,7 +284,7 @@ namespace galvaVex.RenderingPanelPlugin
                 MinValue                = 0,
                 MaxValue                = 100,
                 Increment               = 1,
-                Height                  = 24,
+                Height                  = C.CONTROL_HEIGHT,
                 Suffix                  = "%"
             };
             _transparentObjects_AlwaysCast_Lbl = new Label
@@ -322,7 +322,7 @@ namespace galvaVex.RenderingPanelPlugin
                 MinValue    = 0,
                 MaxValue    = 100,
                 Increment   = 1,
-                Height      = 24,
+                Height      = C.CONTROL_HEIGHT,
                 Suffix      = "%"
             };
             _shadowIntensity_Percent_Lbl = new Label
@@ -365,7 +365,7 @@ namespace galvaVex.RenderingPanelPlugin
                 titleLbl.Font = new Font(FontFamilies.Sans, 7.5f, FontStyle.None, FontDecoration.None);
                 titleLbl.TextColor = Color.FromGrayscale(0.4f);
 
-                var sliderBox = new DynamicLayout { DefaultSpacing = new Size(5, 0) };
+                var sliderBox = new DynamicLayout { DefaultSpacing = new Size(C.SPACING, 0) };
                 sliderBox.BeginHorizontal();
                 // Only the slider scales horizontally. The side labels keep their fixed widths, so
                 // sliders in different rows line up.

@@ -426,7 +426,7 @@ namespace galvaVex.TransformCommands
       var dim = LinearDimension.Create(AnnotationType.Aligned, style, frame, frame.XAxis, a, b, t, 0);
       if (dim == null) return; // failed to create, maybe too small?
       // only changes scale when asked
-      if (f_scale > 0 && Math.Abs(f_scale - style.DimensionScale) > 2.3283064365386963e-10) dim.DimensionScale = f_scale;
+      if (f_scale > 0 && Math.Abs(f_scale - style.DimensionScale) > RhinoMath.ZeroTolerance) dim.DimensionScale = f_scale;
       var id = doc.Objects.AddLinearDimension(dim);
       if (id != Guid.Empty) v_added.Add(id);
     }

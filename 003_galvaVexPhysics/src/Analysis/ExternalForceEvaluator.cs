@@ -31,7 +31,7 @@ namespace galvaVex.Physics.Analysis
 
 	public static class ExternalForceEvaluator
 	{
-		private const double LengthEpsilon = 2.3283064365386963e-10;
+		private const double LengthEpsilon = RhinoMath.ZeroTolerance;
 
 		/// <summary>
 		/// Safety factors of the active loads against tipping, sliding and lifting; the

@@ -481,8 +481,8 @@ namespace galvaVex.Physics.Analysis
             double f_k_v = Math.Abs(v_curvature.Kappa(1));
             // Curvature near the square root of double epsilon counts as zero, meaning line
             // contact along that direction.
-            bool b_line_u = f_k_u <= 1.490116119385e-8;
-            bool b_line_v = f_k_v <= 1.490116119385e-8;
+            bool b_line_u = f_k_u <= RhinoMath.SqrtEpsilon;
+            bool b_line_v = f_k_v <= RhinoMath.SqrtEpsilon;
             if (b_line_u || b_line_v)
             {
                 // Line contact: the isocurve samples registered above bound the footprint.
@@ -571,7 +571,7 @@ namespace galvaVex.Physics.Analysis
             {
                 double f_end = (i_direction < 0 ? v_domain.T0 : v_domain.T1) - f_start;
                 // A start within about 2^-32 of the domain edge leaves no room to extend that way.
-                if (Math.Abs(f_end) <= 2.3283064365386963e-10) continue; // already at the edge
+                if (Math.Abs(f_end) <= RhinoMath.ZeroTolerance) continue; // already at the edge
 
                 double f_low = f_start;   // highest v' proven acceptable; starts at the lowest point
                 double f_high = double.NaN; // lowest v' proven unacceptable

@@ -37,7 +37,7 @@ namespace galvaVex.Physics.Solvers
         /// This is standard gravity expressed in millimetres; FromDocument replaces it when a
         /// document is given.
         /// </summary>
-        public double Gravity = 9806.65;            // mm/s^2
+        public double Gravity = GL.GRAVITY_MM_S2;            // mm/s^2
 
         public bool MultiThread    = true;
 

@@ -26,7 +26,7 @@ namespace galvaVex.Physics.Solvers
         public double MaxSeconds = 20.0;
         public int MaxImpacts = 300;
         public double ImpactRetention = 1.0;
-        public double Gravity = 9806.65;
+        public double Gravity = GL.GRAVITY_MM_S2;
         public double NewtonScale = 1000000.0;
         public bool SustainedLoad;
     }
