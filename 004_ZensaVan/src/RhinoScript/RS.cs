@@ -1072,7 +1072,7 @@ namespace ZensaVan.RhinoScript
                 pDoc.Views.Redraw();
             }
 
-            CustomGetObject_inGetObject getobjSingle = new CustomGetObject_inGetObject(fnCustomFilter);
+            FilteredGetObject getobjSingle = new FilteredGetObject(fnCustomFilter);
             // Optional items
             if (!string.IsNullOrEmpty(strMessage))
             {
@@ -1135,7 +1135,7 @@ namespace ZensaVan.RhinoScript
             // object passes this check.
             HashSet<Guid> setAllowedObjs = ienumAllowedObjects == null ? null : new HashSet<Guid>(ienumAllowedObjects);
 
-            CustomGetObject_inGetObjects getobjMultiple = new CustomGetObject_inGetObjects(fnCustomFilter, setAllowedObjs);
+            FilteredGetObjects getobjMultiple = new FilteredGetObjects(fnCustomFilter, setAllowedObjs);
             // Optional items
             getobjMultiple.SetCommandPrompt(strMessage ?? "Select objects");
             if (eFilter != ObjectType.AnyObject)
@@ -1221,11 +1221,11 @@ namespace ZensaVan.RhinoScript
 
             return pObj.Geometry.GetBoundingBox(pTransform.Value);
         }
-        internal class CustomGetObject_inGetObject : GetObject
+        internal class FilteredGetObject : GetObject
         {
             private readonly Func<RhinoObject, GeometryBase, ComponentIndex, bool> _filterFunc;
 
-            public CustomGetObject_inGetObject(Func<RhinoObject, GeometryBase, ComponentIndex, bool> fnFilter)
+            public FilteredGetObject(Func<RhinoObject, GeometryBase, ComponentIndex, bool> fnFilter)
             {
                 this._filterFunc = fnFilter;
             }
@@ -1249,13 +1249,13 @@ namespace ZensaVan.RhinoScript
                 return true;
             }
         }
-        internal class CustomGetObject_inGetObjects : GetObject
+        internal class FilteredGetObjects : GetObject
         {
             private readonly Func<RhinoObject, GeometryBase, ComponentIndex, bool> _filterFunc;
 
             private readonly HashSet<Guid> _allowedIds;
 
-            public CustomGetObject_inGetObjects(Func<RhinoObject, GeometryBase, ComponentIndex, bool> fnFilter, HashSet<Guid> setAllowedIds = null)
+            public FilteredGetObjects(Func<RhinoObject, GeometryBase, ComponentIndex, bool> fnFilter, HashSet<Guid> setAllowedIds = null)
             {
                 this._filterFunc = fnFilter;
                 this._allowedIds = setAllowedIds;
