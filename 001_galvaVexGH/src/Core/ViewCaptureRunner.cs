@@ -84,7 +84,7 @@ namespace galvaVex.GH.Core
             bool wasMaximized = v_activeView.Maximized;
             bool wasFloating  = v_view.Floating;
             DisplayPipelineAttributes.FrameBufferFillMode oldFillMode = attr.FillMode;
-            Color oldFill = Color.Black, oldGround = Color.Black, oldGradLo = Color.Black, oldGradHi = Color.Black;
+            Color oldFill, oldGround, oldGradLo, oldGradHi;
             // The fill colours are read before the try block so the finally block can always put
             // them back.
             attr.GetFill(out oldFill, out oldGround, out oldGradLo, out oldGradHi);

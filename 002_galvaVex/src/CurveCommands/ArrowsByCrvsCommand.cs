@@ -539,9 +539,9 @@ namespace galvaVex.CurveCommands
         private static bool Meet(Line a, Line b, out Point3d at)
         {
             at = Point3d.Unset;
-            double f_a, f_b;
+            double f_a;
             // Intersection of the infinite lines. The point is taken on line a.
-            if (!Intersection.LineLine(a, b, out f_a, out f_b)) return false;
+            if (!Intersection.LineLine(a, b, out f_a, out _)) return false;
             at = a.PointAt(f_a);
             return at.IsValid;
         }

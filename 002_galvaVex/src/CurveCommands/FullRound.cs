@@ -334,7 +334,7 @@ internal static class FullRound
         var via1 = new Line(p1, p1 + d0 + d1);
         var via2 = new Line(p2, p2 + d2 - d1);
         // Parallel bisectors, as for two parallel sides, have no intersection and give no centre.
-        if (!Intersection.LineLine(via1, via2, out var a, out var b))
+        if (!Intersection.LineLine(via1, via2, out var a, out _))
             return false;
 
         centre = via1.PointAt(a);

@@ -182,7 +182,7 @@ public class FullRoundCrvCommand : Command
         /// </summary>
         var via1 = new Line(p1, p1 + d0 + d1);
         var via2 = new Line(p2, p2 + d2 - d1);
-        if (!Intersection.LineLine(via1, via2, out var t_a, out var t_b))
+        if (!Intersection.LineLine(via1, via2, out var t_a, out _))
             return null;
 
         var centre = via1.PointAt(t_a);

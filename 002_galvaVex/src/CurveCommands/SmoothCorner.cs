@@ -394,7 +394,7 @@ namespace galvaVex.CurveCommands
             m_turn = cross > 0 ? 1 : -1;
             double theta = Math.Acos(Math.Max(-1.0, Math.Min(1.0, da * db)));
             Point3d corner;
-            if (!Intersection.LineLine(new Line(start, start + da), new Line(end, end + db), out ta, out tb)) return null;
+            if (!Intersection.LineLine(new Line(start, start + da), new Line(end, end + db), out ta, out _)) return null;
             corner = new Line(start, start + da).PointAt(ta);
             m_corner = corner;
 

@@ -117,7 +117,7 @@ namespace galvaVex.EditCommands
                 if (degree < min) min = degree;
                 if (degree > max) max = degree;
             }
-            string s = "";
+            string s;
             if(min==max)
                 s = string.Format(L.STR("New degree(current degree is {0})"), max);
             else

@@ -135,7 +135,7 @@ namespace galvaVex.EditCommands
                 if (d2 > max2) max2 = d2;
             }
 
-            string s = "";
+            string s;
             if (min1 == max1)
                 s = string.Format(L.STR("New U degree(current degree is {0})"), max1);
             else

@@ -109,7 +109,7 @@ namespace galvaVex.EditCommands
             gp.SetBasePoint(startPt, true);
             gp.DrawLineFromPoint(startPt, true);
 
-            Point3d endPt = Point3d.Unset;
+            Point3d endPt;
             while (true)
             {
                 if (gp.Get() != GetResult.Point) return Result.Cancel;

@@ -119,7 +119,7 @@ namespace galvaVex.EditCommands
                 bool closed   = nc.IsClosed;
                 bool periodic = nc.IsPeriodic;
                 int  deg      = nc.Degree;
-                NurbsCurve newCurve = null;
+                NurbsCurve newCurve;
                 bool reversed = false;
 
                 if (closed)

@@ -189,9 +189,7 @@ namespace galvaVex.ObjectColorCommand
             // 색정보 받기
             string colorData = RCL.Input_GetString(L.STR("Color"));
             if (colorData == null) { return false; }
-            // This default is always overwritten: either the RGB branch assigns it or the method
-            // returns false.
-            System.Drawing.Color color = System.Drawing.Color.White;
+            System.Drawing.Color color;
 
             // 체크(RGB값인지)
             string[] rgb = colorData.Split(',');

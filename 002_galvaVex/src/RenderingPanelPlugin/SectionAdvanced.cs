@@ -100,13 +100,13 @@ namespace galvaVex.RenderingPanelPlugin
             try
             {
                 // Samples
-                int samples = 0;
+                int samples;
                 // When "Samples" is missing, the box shows 0.
                 RhinoDoc.ActiveDoc.RenderSettings.UserDictionary.TryGetInteger("Samples", out samples);
                 _samplesTxt.SetText(samples.ToString());
 
                 // Use Custom Samples
-                bool isCustomQuality = false;
+                bool isCustomQuality;
                 // When the flag is missing, it stays false and the saved AntialiasLevel decides
                 // the selection.
                 RhinoDoc.ActiveDoc.RenderSettings.UserDictionary.TryGetBool(
@@ -213,7 +213,7 @@ namespace galvaVex.RenderingPanelPlugin
 
         private void OnSamplesTxt_UserTextChanged(object p_sender, EventArgs p_e)
         {
-            int samples = 0;
+            int samples;
             // Text that does not parse as an integer, including empty text, is stored as 0.
             int.TryParse(
                 _samplesTxt.Text,

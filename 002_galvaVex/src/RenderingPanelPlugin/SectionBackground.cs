@@ -430,9 +430,6 @@ namespace galvaVex.RenderingPanelPlugin
             _isInitializing = true;
             try
             {
-                var selBg = _envPicker.SelectedValue?.Env?.Id;
-                var selRefl = _envPickerRefl.SelectedValue?.Env?.Id;
-                var selLight = _envPickerLight.SelectedValue?.Env?.Id;
                 LoadPreviewDropDowns();
                 SyncSelections();
             }

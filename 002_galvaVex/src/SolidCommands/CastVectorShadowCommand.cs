@@ -270,7 +270,7 @@ namespace galvaVex.SolidCommands
 
             // The hatch runs on the current selection, so it is only started when at least one
             // closed curve was added and all the result curves share a plane.
-            if (any && Coplanar(result, tol, out plane))
+            if (any && Coplanar(result, tol, out _))
             {
                 Utilities.Macro.Run("_Hatch", true);
             }

@@ -291,11 +291,11 @@ namespace galvaVex.TransformCommands
                 guides.Labels.Add(Tuple.Create(pt_2, "2", REFERENCE));
                 doc.Views.Redraw();
 
-                double t1, t2;
+                double t1;
                 // Only the crossing point of the two axes is used from here on. The parameters are
                 // taken on the infinite lines, so t1 may fall outside the drawn segment. Parallel
                 // axes end the command with no change.
-                if (!Intersection.LineLine(line_1, line_2, out t1, out t2))
+                if (!Intersection.LineLine(line_1, line_2, out t1, out _))
                 {
                     RhinoApp.WriteLine(L.STR("Parallel"));
                     return Result.Nothing;

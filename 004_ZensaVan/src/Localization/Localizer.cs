@@ -43,7 +43,7 @@ namespace ZensaVan.Localization
                 _culture = new CultureInfo(currentLanagueID);
             }
 
-            string text = "";
+            string text;
             string key = _culture.Name + ":" + s_key;
 
             if (_texts.TryGetValue(key, out text))

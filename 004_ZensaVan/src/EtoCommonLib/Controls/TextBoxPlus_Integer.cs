@@ -44,23 +44,21 @@ namespace ZensaVan.EtoCommonLib.Controls
 
         private void OnTextBox_TextChanging(object p_sender, TextChangingEventArgs p_e)
         {
-            TextChangingEventArgs event_args = p_e;
-
             try
             {
                 // Any edit whose resulting text fails to parse is cancelled, including empty text.
                 // With the defaults 0 to 100, typing "150" is also rejected.
-                int n = Int32.Parse(event_args.NewText);
+                int n = Int32.Parse(p_e.NewText);
 
                 if (n < MinValue || MaxValue < n)
                 {
-                    event_args.Cancel = true;
+                    p_e.Cancel = true;
                     return;
                 }
             }
             catch
             {
-                event_args.Cancel = true;
+                p_e.Cancel = true;
             }
         }
     }
