@@ -56,7 +56,7 @@ namespace Rhino
 
         static string ToStr(object o) => o is IFormattable f ? f.ToString(null, CultureInfo.InvariantCulture) : o?.ToString();
         static bool ToBool(object o) => o is bool b ? b : bool.Parse(ToStr(o));
-        static int ToInt(object o) => o is int i ? i : Convert.ToInt32(o is string s ? (object)int.Parse(s, CultureInfo.InvariantCulture) : o, CultureInfo.InvariantCulture);
+        static int ToInt(object o) => o is int i ? i : Convert.ToInt32(o is string s ? int.Parse(s, CultureInfo.InvariantCulture) : o, CultureInfo.InvariantCulture);
         static double ToDouble(object o) => o is double d ? d : (o is string s ? double.Parse(s, CultureInfo.InvariantCulture) : Convert.ToDouble(o, CultureInfo.InvariantCulture));
 
         public string GetString(string key) => TryGetString(key, out var v) ? v : throw new KeyNotFoundException(key);

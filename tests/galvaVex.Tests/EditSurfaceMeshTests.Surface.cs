@@ -154,7 +154,7 @@ public partial class EditSurfaceMeshTests
     {
         Vector3d[] d = { new(2, 0, 0), new(0, 3, 0) };
         Vector2d Across(int n_mode, bool b_acrossV, Vector3d tangent, Vector3d original = default)
-            => (Vector2d)Call(MATCH, "Across", n_mode, b_acrossV, tangent, d, (Func<Vector3d>)(() => original));
+            => (Vector2d)Call(MATCH, "Across", n_mode, b_acrossV, tangent, d, () => original);
         void Same(Vector2d expected, Vector2d actual)
             => Assert.True((expected - actual).Length < 1e-9, $"expected {expected}, got {actual}");
 

@@ -11,7 +11,7 @@ namespace lanviNex.Tests
     {
         public DialogTests() => Eto.Headless.HeadlessPlatform.Start();
 
-        static List<ImageResource> Rows(DialogMain dlg) => ((IEnumerable<object>)Kit.Field<GridView>(dlg, "_imagesGrd").DataStore).Cast<ImageResource>().ToList();
+        static List<ImageResource> Rows(DialogMain dlg) => Kit.Field<GridView>(dlg, "_imagesGrd").DataStore.Cast<ImageResource>().ToList();
 
         [Fact]
         public void Main_OpensOnTheAutoFolderBesideTheModel_AndTheRadiosSwitchThePath()

@@ -114,8 +114,8 @@ namespace galvaVex.GH.Core
                 {
                     // This offset is an estimate from character count times spacing, not the
                     // measured glyph width; with 5 characters and spacing 1 the line moves 4 left.
-                    case HAlign.Right: dx = ((double)v_texts[r].Length - 1.0) * d_space; break;
-                    case HAlign.Center: dx = ((double)v_texts[r].Length - 1.0) / 2.0 * d_space; break;
+                    case HAlign.Right: dx = (v_texts[r].Length - 1.0) * d_space; break;
+                    case HAlign.Center: dx = (v_texts[r].Length - 1.0) / 2.0 * d_space; break;
                     default: dx = 0.0; break;
                 }
                 Vector3d shift = new Vector3d(-dx, -r * d_lineHeight, 0.0);

@@ -224,8 +224,8 @@ namespace galvaVex.AnnotationCommands
             // cells of about 10.44. An extent of zero still gets one cell.
             int cols=Math.Max(1,(int)Math.Round((f_uMax-f_u)/step));
             int rows=Math.Max(1,(int)Math.Round((f_vMax-f_v)/step));
-            double spacingU=(f_uMax-f_u)/(double)cols;
-            double spacingV=(f_vMax-f_v)/(double)rows;
+            double spacingU=(f_uMax-f_u)/cols;
+            double spacingV=(f_vMax-f_v)/rows;
 
             var v_grid=new Point3d[rows+1,cols+1];
             for (int r=0;r<=rows;r++)

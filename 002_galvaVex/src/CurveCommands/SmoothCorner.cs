@@ -495,7 +495,7 @@ namespace galvaVex.CurveCommands
             for (int i = 1; i <= 15; i++)
             {
                 double s;
-                if (m_b.LengthParameter(in_lengthB * (double)i / 15, out s)) open.Add(m_b.PointAt(s));
+                if (m_b.LengthParameter(in_lengthB * i / 15, out s)) open.Add(m_b.PointAt(s));
             }
             m_scale = 0;
             for (int i = 1; i < open.Count; i++) m_scale += open[i].DistanceTo(open[i - 1]);

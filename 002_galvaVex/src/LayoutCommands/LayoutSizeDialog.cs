@@ -162,7 +162,7 @@ namespace galvaVex.LayoutCommands
             // The name is read before Fill clears the list, since the index may point at a
             // different entry once the edited list is loaded.
             string s_name = _named.SelectedIndex > 0
-                ? ((IListItem)_named.Items[_named.SelectedIndex]).Text : CUSTOM;
+                ? _named.Items[_named.SelectedIndex].Text : CUSTOM;
             Fill();
             _busy = true;
             _named.SelectedIndex = IndexOf(s_name);

@@ -379,7 +379,7 @@ namespace galvaVex.RenderingPanelPlugin
                     Orientation = Orientation.Vertical,
                     Spacing = 3,
                     HorizontalContentAlignment = HorizontalAlignment.Stretch,
-                    Items = { new StackLayoutItem(titleLbl, HorizontalAlignment.Left), (Control)sliderBox }
+                    Items = { new StackLayoutItem(titleLbl, HorizontalAlignment.Left), sliderBox }
                 };
 
             }

@@ -417,7 +417,7 @@ namespace galvaVex.SurfaceCommands
             }
             finally
             {
-                ((IDisposable)editor).Dispose();
+                editor.Dispose();
             }
 
             doc.Views.Redraw();

@@ -158,7 +158,7 @@ internal class DensityChoiceDialog : GadgetDialog<bool>
                         Spacing = new Size(5, 5),
                         Rows =
                         {
-                            new TableRow((Control)_fromLibrary, new Label { Text = L.STR("From") }, _named),
+                            new TableRow(_fromLibrary, new Label { Text = L.STR("From") }, _named),
                             new TableRow(_custom, new Label { Text = L.STR("Custom") }, new StackLayout
                             {
                                 Orientation = Orientation.Horizontal,

@@ -88,7 +88,7 @@ namespace galvaVex.Physics.Analysis
             {
                 // The progress callback increments the shared counter once per object reported by
                 // the resolver.
-                var v_mass = MassResolver.Compute(v_group.Objects, v_mass_options, p_cache, p_progress == null ? (Action<RhinoObject>)null : _ => p_progress(v_done++, v_total, GL.STR("Progress mass")));
+                var v_mass = MassResolver.Compute(v_group.Objects, v_mass_options, p_cache, p_progress == null ? null : _ => p_progress(v_done++, v_total, GL.STR("Progress mass")));
 
                 v_result.Warnings.AddRange(v_mass.Warnings);
                 v_result.InvalidObjectIds.AddRange(v_mass.InvalidObjectIds);

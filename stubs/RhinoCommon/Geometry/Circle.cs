@@ -64,7 +64,7 @@ namespace Rhino.Geometry
             return true;
         }
 
-        public NurbsCurve ToNurbsCurve() => IsValid ? new ArcCurve(this).ToNurbsCurve() as NurbsCurve : null;
+        public NurbsCurve ToNurbsCurve() => IsValid ? new ArcCurve(this).ToNurbsCurve() : null;
 
         /// Fitting a circle tangent to three curves is kernel work: not done here.
         public static Circle TryFitCircleTTT(Curve c1, Curve c2, Curve c3, double seedC1, double seedC2, double seedC3) => Unset;

@@ -35,6 +35,6 @@ namespace Rhino.Geometry
 
         public PolylineCurve ToPolylineCurve() => new PolylineCurve(this);
 
-        public NurbsCurve ToNurbsCurve() => Count < 2 ? null : new PolylineCurve(this).ToNurbsCurve() as NurbsCurve;
+        public NurbsCurve ToNurbsCurve() => Count < 2 ? null : new PolylineCurve(this).ToNurbsCurve();
     }
 }

@@ -94,7 +94,7 @@ namespace galvaVex.GH.Components.Utils
                 FileName = s_fileName,
                 WidthInPixel = i_width,
                 Rect = v_rect,
-                Background = b_hasBg ? (Color?)v_bg : null,
+                Background = b_hasBg ? v_bg : null,
                 Transparent = b_transparent,
                 DrawGrid = b_grid,
                 DrawAxis = b_axis,
