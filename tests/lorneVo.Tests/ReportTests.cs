@@ -52,7 +52,7 @@ namespace lorneVo.Tests
         public void Strings_EveryCultureResolvesEveryKeyTheCodeUses_WithTheSamePlaceholders()
         {
             // The keys are the literals the plug-in's code passes to STR, read from its sources.
-            string s_src = Path.Combine(Root(), "003_galvaVexPhysics", "src");
+            string s_src = Path.Combine(Root(), "galvaVex.Physics", "src");
             var v_keys = new SortedSet<string>();
             foreach (string s_file in Directory.GetFiles(s_src, "*.cs", SearchOption.AllDirectories).Where(f => !f.Contains("Localization")))
                 foreach (Match v_match in Regex.Matches(File.ReadAllText(s_file), @"\bSTR\((?:[^""();]*\?\s*)?""([^""]+)""(?:\s*:\s*""([^""]+)"")?"))
@@ -99,7 +99,7 @@ namespace lorneVo.Tests
         private static string Root()
         {
             string s_dir = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(s_dir, "003_galvaVexPhysics"))) s_dir = Path.GetDirectoryName(s_dir);
+            while (!Directory.Exists(Path.Combine(s_dir, "galvaVex.Physics"))) s_dir = Path.GetDirectoryName(s_dir);
             return s_dir;
         }
     }
