@@ -168,13 +168,13 @@ namespace ZensaVan.Tests
             v_drop.UserSelectedValueChanged += (s, e) => n_value++;
 
             v_drop.SetIndex(1);
-            Assert.Equal((1, 0), (v_drop.SelectedIndex, n_index));
+            Assert.Equal((1, 0, 0, 0), (v_drop.SelectedIndex, n_index, n_key, n_value));
 
-            n_key = n_value = 0;
             v_drop.SelectedIndex = 2;
             Assert.Equal((1, 0, 0), (n_index, n_key, n_value));
             v_drop.SetKey("a");
-            Assert.Equal("a", v_drop.SelectedKey);
+            v_drop.SetValue(v_drop.Items[1]);
+            Assert.Equal(("b", 1, 0, 0), (v_drop.SelectedKey, n_index, n_key, n_value));
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace ZensaVan.EtoCommonLib.Controls
 {
     /// <summary>
     /// DropDown raising User events only when index, key or value differs from the stored snapshot;
-    /// the Set methods update the snapshot first, so programmatic changes stay silent.
+    /// the Set methods raise none and update the whole snapshot, so programmatic changes stay silent.
     /// </summary>
     public class DropDownPlus : DropDown
     {
@@ -16,6 +16,7 @@ namespace ZensaVan.EtoCommonLib.Controls
         private int? _oldIndex = null;
         private string _oldKey = null;
         private Object _oldValue = null;
+        private bool _isSetting = false;
 
         #endregion
 
@@ -73,22 +74,29 @@ namespace ZensaVan.EtoCommonLib.Controls
 
         public void SetIndex(int n_index)
         {
-            // Only the index snapshot is set; the key and value snapshots keep their earlier
-            // values.
             _oldIndex = n_index;
-            SelectedIndex = _oldIndex.Value;
+            _isSetting = true;
+            try { SelectedIndex = _oldIndex.Value; }
+            finally { _isSetting = false; }
+            UpdateOldSelected();
         }
 
         public void SetKey(string s_key)
         {
             _oldKey = s_key;
-            SelectedKey = _oldKey;
+            _isSetting = true;
+            try { SelectedKey = _oldKey; }
+            finally { _isSetting = false; }
+            UpdateOldSelected();
         }
 
         public void SetValue(Object p_value)
         {
             _oldValue = p_value;
-            SelectedValue = _oldValue;
+            _isSetting = true;
+            try { SelectedValue = _oldValue; }
+            finally { _isSetting = false; }
+            UpdateOldSelected();
         }
         #endregion
 
@@ -96,7 +104,7 @@ namespace ZensaVan.EtoCommonLib.Controls
 
         private void OnDropDown_SelectedIndexChanged(object p_sender, EventArgs p_e)
         {
-            if (IsIndexChanged() == false)
+            if (_isSetting || IsIndexChanged() == false)
                 return;
             UpdateOldSelected();
             UserSelectedIndexChanged?.Invoke(this, p_e);
@@ -104,7 +112,7 @@ namespace ZensaVan.EtoCommonLib.Controls
 
         private void OnDropDown_SelectedKeyChanged(object p_sender, EventArgs p_e)
         {
-            if (IsKeyChanged() == false)
+            if (_isSetting || IsKeyChanged() == false)
                 return;
             UpdateOldSelected();
             UserSelectedKeyChanged?.Invoke(this, p_e);
@@ -112,7 +120,7 @@ namespace ZensaVan.EtoCommonLib.Controls
 
         private void OnDropDown_SelectedValueChanged(object p_sender, EventArgs p_e)
         {
-            if (IsValueChanged() == false)
+            if (_isSetting || IsValueChanged() == false)
                 return;
             UpdateOldSelected();
             UserSelectedValueChanged?.Invoke(this, p_e);
