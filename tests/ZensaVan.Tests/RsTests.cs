@@ -73,10 +73,10 @@ namespace ZensaVan.Tests
             Assert.Equal(TextHorizontalAlignment.Right, v_text.TextHorizontalAlignment);
             Assert.Equal(TextVerticalAlignment.Bottom, v_text.TextVerticalAlignment);
 
-            // Without a font name the bold probe has no face to look up: it only says so.
-            string s_out = Kit.Output(() => v_id = RS.AddText("Plain", Plane.WorldXY, 1, null, 0x1));
-            Assert.Contains("does not value a 'bold' property", s_out);
-            Assert.False(((TextEntity)RS.Geometry(v_id)).IsAllBold());
+            // Without a font name bold and italic are looked up on the current style's font.
+            v_text = (TextEntity)RS.Geometry(RS.AddText("Plain", Plane.WorldXY, 1, null, 0x1));
+            Assert.Equal((true, false), (v_text.IsAllBold(), v_text.IsAllItalic()));
+            Assert.True(((TextEntity)RS.Geometry(RS.AddText("Plain", Plane.WorldXY, 1, null, 0x2))).IsAllItalic());
         }
 
         [Fact]

@@ -407,11 +407,11 @@ namespace ZensaVan.RhinoScript
             }
 
             // Bold is only touched when the requested value differs from the starting one. The
-            // probe font is looked up under the caller's face name, which is null when the style
-            // font is in use; a null probe only logs a message and leaves the text unchanged.
+            // probe font is looked up under strFont, the caller's name or the style's quartet name;
+            // a null probe only logs a message and leaves the text unchanged.
             if (bBold != bCurrentBold)
             {
-                Font fntRhinoBold = Font.FromQuartetProperties(strFaceName, bBold, false);
+                Font fntRhinoBold = Font.FromQuartetProperties(strFont, bBold, false);
                 if (null == fntRhinoBold)
                 {
                     RhinoApp.WriteLine($"'{strFont}' does not value a 'bold' property so it will not be set.");
@@ -426,7 +426,7 @@ namespace ZensaVan.RhinoScript
             // ignores bold.
             if (bItalic != bCurrentItalic)
             {
-                Font fntRhinoItalic = Font.FromQuartetProperties(strFaceName, false, bItalic);
+                Font fntRhinoItalic = Font.FromQuartetProperties(strFont, false, bItalic);
                 if (null == fntRhinoItalic)
                 {
                     RhinoApp.WriteLine($"'{strFont}' does not value a 'italic' property so it will not be set.");
