@@ -138,7 +138,8 @@ namespace galvaVex.LayerCommands
                             !s_each_path.StartsWith(reference.FullPath + "::", StringComparison.Ordinal)) continue;
 
                         // The copy mirrors the source path under the prefix, so "Site::Roads"
-                        // becomes "WS-Site::Roads" and reruns land on the same target.
+                        // becomes "WS-Site::Roads" and reruns land on the same target, which
+                        // keeps the copies it holds.
                         string s_target_path = PREFIX + s_each_path;
                         int n_target = LayerPath.Ensure(doc, s_target_path);
                         if (n_target < 0) continue;
@@ -150,6 +151,9 @@ namespace galvaVex.LayerCommands
                         // layers still get a styled twin.
                         RhinoObject[] objs = doc.Objects.FindByLayer(each);
                         if (objs == null || objs.Length == 0) continue;
+                        // A target that already holds objects has the copies of an earlier run.
+                        RhinoObject[] copies = doc.Objects.FindByLayer(doc.Layers[n_target]);
+                        if (copies != null && copies.Length > 0) continue;
 
                         // Clone rather than re-home, because the source layer belongs to
                         // the attached file and must keep its objects untouched.
@@ -158,8 +162,6 @@ namespace galvaVex.LayerCommands
                             if (obj == null || obj.Geometry == null) continue;
                             ObjectAttributes attributes = obj.Attributes.Duplicate();
                             attributes.LayerIndex = n_target;
-                            // Geometry is added as a new object, so each rerun adds another copy
-                            // to the target layer.
                             doc.Objects.Add(obj.Geometry, attributes);
                         }
 
